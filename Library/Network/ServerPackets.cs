@@ -1,0 +1,19 @@
+using System.Drawing;
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>
+    /// Sent once to a client that connects: the character it plays. Its arrival creates the game scene.
+    /// </summary>
+    public sealed class StartInformation : Packet
+    {
+        public string Name { get; set; }
+        public MirClass Class { get; set; }
+        public int Level { get; set; }
+        public long Gold { get; set; }
+        public long HuntGold { get; set; }
+        public long GameGold { get; set; }
+        public int MapIndex { get; set; }
+        public Point Location { get; set; }
+    }
+}

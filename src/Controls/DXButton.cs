@@ -1,0 +1,41 @@
+using System.Drawing;
+using System.Windows.Forms;
+using Client.Envir;
+
+namespace Client.Controls
+{
+    public enum ButtonType
+    {
+        SmallButton,
+    }
+
+    public class DXButton : DXControl
+    {
+        public DXLabel Label { get; }
+        public ButtonType ButtonType { get; set; }
+        public LibraryFile LibraryFile { get; set; }
+        public int Index { get; set; } = -1;
+
+        public DXButton()
+        {
+            Border = true;
+            BackColour = Color.FromArgb(60, 50, 40);
+            Size = new Size(80, SmallButtonHeight + 4);
+
+            Label = new DXLabel
+            {
+                Parent = this,
+                AutoSize = false,
+                IsControl = false,
+                Size = Size,
+                DrawFormat = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter,
+            };
+        }
+
+        public override void OnSizeChanged(Size oValue, Size nValue)
+        {
+            base.OnSizeChanged(oValue, nValue);
+            if (Label != null) Label.Size = nValue;
+        }
+    }
+}

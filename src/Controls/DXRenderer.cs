@@ -1,0 +1,48 @@
+// The renderer's stand-in. The real client draws through Direct3D, which is not rebuilt here: instead the active
+// scene's tree of controls is drawn onto the main form with System.Drawing (back colour with opacity, border, text,
+// a blank placeholder for images, children in order and clipped to their parent).
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Client.Controls
+{
+    public static class DXRenderer
+    {
+        public static void Draw(Graphics graphics, DXControl control, float opacity = 1F)
+        {
+            if (control == null || !control.Visible || control.IsDisposed) return;
+
+            control.OnBeforeDraw();
+            opacity *= control.Opacity;
+            Rectangle area = control.DisplayArea;
+
+            if (control.BackColour != Color.Empty)
+                using (SolidBrush brush = new SolidBrush(Color.FromArgb((int)(control.BackColour.A * opacity), control.BackColour)))
+                    graphics.FillRectangle(brush, area);
+
+            if (control is DXImageControl)
+                graphics.FillRectangle(Brushes.DimGray, area);
+
+            if (control is DXLabel label && label.Text.Length > 0)
+            {
+                if (label.Outline)
+                    foreach (Point offset in new[] { new Point(-1, 0), new Point(1, 0), new Point(0, -1), new Point(0, 1) })
+                        TextRenderer.DrawText(graphics, label.Text, label.Font, new Rectangle(area.X + offset.X, area.Y + offset.Y, area.Width, area.Height), label.OutlineColour, label.DrawFormat | TextFormatFlags.NoPadding);
+
+                TextRenderer.DrawText(graphics, label.Text, label.Font, area, label.ForeColour, label.DrawFormat | TextFormatFlags.NoPadding);
+            }
+
+            if (control.Border)
+                using (Pen pen = new Pen(control.BorderColour))
+                    graphics.DrawRectangle(pen, area.X, area.Y, area.Width - 1, area.Height - 1);
+
+            Region clip = graphics.Clip;
+            graphics.IntersectClip(area);
+            foreach (DXControl child in control.Controls.ToArray())
+                Draw(graphics, child, opacity);
+            graphics.Clip = clip;
+
+            control.OnAfterDraw();
+        }
+    }
+}

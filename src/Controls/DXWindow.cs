@@ -1,0 +1,102 @@
+using System.Drawing;
+using System.Windows.Forms;
+using Client.UserModels;
+
+namespace Client.Controls
+{
+    public abstract class DXWindow : DXControl
+    {
+        private const int TitleHeight = 28, FooterHeight = 18, Edge = 5;
+
+        public abstract WindowType Type { get; }
+        public abstract bool CustomSize { get; }
+        public abstract bool AutomaticVisiblity { get; }
+
+        public DXLabel TitleLabel { get; }
+        public DXButton CloseButton { get; }
+
+        public bool HasTitle { get; set; } = true;
+        public bool HasFooter { get; set; } = true;
+        public bool HasTopBorder { get; set; } = true;
+        public bool AllowResize { get; set; }
+        public bool Movable { get; set; }
+
+        public WindowSetting Settings { get; set; }
+
+        /// <summary>The part of the window inside its title, footer and edges, in window coordinates.</summary>
+        public Rectangle ClientArea => new Rectangle(Edge, Top, Size.Width - Edge * 2, Size.Height - Top - Bottom);
+        private int Top => HasTitle ? TitleHeight : HasTopBorder ? Edge : 0;
+        private int Bottom => HasFooter ? FooterHeight : Edge;
+
+        private Point? _dragOffset;
+
+        protected DXWindow()
+        {
+            Parent = ActiveScene;
+            Border = true;
+            BackColour = Color.FromArgb(230, 16, 16, 16);
+
+            TitleLabel = new DXLabel
+            {
+                Parent = this,
+                IsControl = false,
+                ForeColour = Color.FromArgb(198, 166, 99),
+                Location = new Point(Edge + 3, 7),
+            };
+
+            CloseButton = new DXButton
+            {
+                Parent = this,
+                Size = new Size(18, 18),
+                Label = { Text = "X" },
+            };
+            CloseButton.MouseClick += (o, e) => Visible = false;
+        }
+
+        public void SetClientSize(Size clientSize)
+        {
+            Size = new Size(clientSize.Width + Edge * 2, clientSize.Height + Top + Bottom);
+        }
+
+        public override void OnSizeChanged(Size oValue, Size nValue)
+        {
+            base.OnSizeChanged(oValue, nValue);
+            if (CloseButton != null) CloseButton.Location = new Point(nValue.Width - CloseButton.Size.Width - Edge, Edge);
+        }
+
+        public override void OnVisibleChanged(bool oValue, bool nValue)
+        {
+            base.OnVisibleChanged(oValue, nValue);
+            if (nValue) BringToFront();
+        }
+
+        public virtual void ApplySettings()
+        {
+            if (Settings == null) return;
+
+            Location = Settings.Location;
+            if (CustomSize) Size = Settings.Size;
+        }
+
+        public override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            BringToFront();
+            if (Movable && e.Button == MouseButtons.Left) _dragOffset = e.Location;
+        }
+
+        /// <summary>Takes the mouse in main-form coordinates while the window is dragged.</summary>
+        public override void OnMouseMove(MouseEventArgs e)
+        {
+            if (_dragOffset == null) return;
+
+            Point origin = Parent?.DisplayArea.Location ?? Point.Empty;
+            Location = new Point(e.X - origin.X - _dragOffset.Value.X, e.Y - origin.Y - _dragOffset.Value.Y);
+        }
+
+        public override void OnMouseUp(MouseEventArgs e)
+        {
+            _dragOffset = null;
+        }
+    }
+}

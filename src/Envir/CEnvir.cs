@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using Client.Controls;
+using Client.Models;
+using Client.Scenes;
+using Library;
+using Library.Network;
+using S = Library.Network.ServerPackets;
+
+namespace Client.Envir
+{
+    public static class CEnvir
+    {
+        public static DateTime Now => DateTime.Now;
+
+        public static Form Target;
+        public static Connection Connection;
+        private static DateTime _nextConnect;
+
+        public static Dictionary<LibraryFile, MirLibrary> LibraryList = new Dictionary<LibraryFile, MirLibrary>();
+
+        public static bool TestServer;
+        public static string BuyAddress = string.Empty;
+
+        private static DXControl _mouseControl, _captureControl;
+
+        public static string ErrorFile => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Errors.txt");
+
+        public static void SaveError(string message)
+        {
+            try
+            {
+                File.AppendAllText(ErrorFile, $"[{Now:yyyy-MM-dd HH:mm:ss}] {message}{Environment.NewLine}");
+            }
+            catch (IOException) { }
+        }
+
+        public static float FontSize(float size) => size;
+
+        public static void Enqueue(Packet packet)
+        {
+            Connection?.Enqueue(packet);
+        }
+
+        /// <summary>
+        /// One tick: connects when not connected, handles the packets that arrived, processes the active scene and redraws.
+        /// </summary>
+        public static void GameLoop()
+        {
+            if (Connection == null && Now >= _nextConnect)
+                Connect();
+
+            if (Connection != null)
+            {
+                while (Connection != null && Connection.ReceiveList.TryDequeue(out Packet packet))
+                    if (!packet.Dispatch(typeof(CEnvir)))
+                        SaveError($"No handler for {packet.GetType().Name}.");
+
+                if (Connection != null && !Connection.Connected && Connection.ReceiveList.IsEmpty)
+                {
+                    Connection = null;
+                    GameScene.Game?.ReceiveChat("Disconnected from the server.", MessageType.System);
+                    _nextConnect = GameScene.Game == null ? Now.AddSeconds(1) : DateTime.MaxValue;
+                }
+            }
+
+            DXControl.ActiveScene?.Process();
+            Target?.Invalidate();
+        }
+
+        private static void Connect()
+        {
+            try
+            {
+                TcpClient client = new TcpClient();
+                client.Connect(Config.IPAddress, Config.Port);
+                Connection = new Connection(client);
+            }
+            catch (SocketException ex)
+            {
+                SaveError($"Connecting to {Config.IPAddress}:{Config.Port}: {ex.Message}");
+                _nextConnect = Now.AddSeconds(1);
+            }
+        }
+
+        /// <summary>Drops the connection and the game scene.</summary>
+        public static void Disconnect()
+        {
+            Connection?.Disconnect();
+            Connection = null;
+            _nextConnect = DateTime.MinValue;
+            _mouseControl = _captureControl = null;
+
+            GameScene.Game?.Dispose();
+            GameScene.Game = null;
+            DXControl.ActiveScene = null;
+        }
+
+        private static void Process(S.StartInformation p)
+        {
+            GameScene.Game?.Dispose();
+
+            MapObject.User = new UserObject
+            {
+                Name = p.Name,
+                Class = p.Class,
+                Level = p.Level,
+                Gold = p.Gold,
+                HuntGold = p.HuntGold,
+                GameGold = p.GameGold,
+                CurrentLocation = p.Location,
+            };
+            DXControl.ActiveScene = GameScene.Game = new GameScene();
+            GameScene.Game.ReceiveChat($"{p.Name}, level {p.Level} {p.Class}, has entered the game.", MessageType.System);
+        }
+
+        #region Mouse
+
+        // The main form's mouse, in form coordinates, routed to the top-most control under it that takes the mouse.
+        private static DXControl ControlAt(MouseEventArgs e) => DXControl.ActiveScene?.GetControl(e.Location);
+
+        public static void MouseDown(MouseEventArgs e)
+        {
+            _captureControl = ControlAt(e);
+            _captureControl?.OnMouseDown(_captureControl.ToLocal(e));
+        }
+
+        public static void MouseUp(MouseEventArgs e)
+        {
+            _captureControl?.OnMouseUp(e);
+            _captureControl = null;
+        }
+
+        public static void MouseMove(MouseEventArgs e)
+        {
+            _captureControl?.OnMouseMove(e);
+
+            DXControl control = ControlAt(e);
+            if (control == _mouseControl) return;
+
+            _mouseControl?.OnMouseLeave();
+            _mouseControl = control;
+            _mouseControl?.OnMouseEnter();
+        }
+
+        public static void MouseClick(MouseEventArgs e)
+        {
+            DXControl control = ControlAt(e);
+            control?.OnMouseClick(control.ToLocal(e));
+        }
+
+        public static void MouseWheel(MouseEventArgs e)
+        {
+            DXControl control = ControlAt(e);
+            control?.OnMouseWheel(control.ToLocal(e));
+        }
+
+        #endregion
+    }
+}

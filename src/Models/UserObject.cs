@@ -1,0 +1,13 @@
+using Library;
+
+namespace Client.Models
+{
+    public sealed class UserObject : MapObject
+    {
+        public MirClass Class { get; set; }
+        public int Level { get; set; }
+        public long Gold { get; set; }
+        public long HuntGold { get; set; }
+        public long GameGold { get; set; }
+    }
+}

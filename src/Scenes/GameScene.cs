@@ -1,0 +1,62 @@
+using System.Drawing;
+using Client.Controls;
+using Client.Envir;
+using Client.Models;
+using Client.Scenes.Views;
+using Library;
+
+namespace Client.Scenes
+{
+    /// <summary>
+    /// The scene the player plays in: it holds every window once, hidden until the menu opens it.
+    /// </summary>
+    public sealed class GameScene : DXControl
+    {
+        public static GameScene Game;
+
+        public UserObject User
+        {
+            get => MapObject.User;
+            set => MapObject.User = value;
+        }
+
+        public bool Observer { get; set; }
+
+        public MenuDialog MenuBox;
+        public ChatLogDialog ChatBox;
+
+        public ServerTimeDialog ServerTimeBox;
+        public ServerInfoDialog ServerInfoBox;
+        public ServerUpdatesDialog ServerUpdatesBox;
+
+        public GameScene()
+        {
+            Size = Config.GameSize;
+            BackColour = Color.FromArgb(24, 28, 24);
+
+            ChatBox = new ChatLogDialog { Parent = this };
+            ChatBox.Location = new Point(10, Size.Height - ChatBox.Size.Height - 10);
+
+            ServerTimeBox = new ServerTimeDialog { Parent = this, Visible = false, Location = new Point(450, 20) };
+            ServerInfoBox = new ServerInfoDialog { Parent = this, Visible = false, Location = new Point(150, 80) };
+            ServerUpdatesBox = new ServerUpdatesDialog { Parent = this, Visible = false, Location = new Point(170, 100) };
+
+            MenuBox = new MenuDialog { Parent = this };
+            MenuBox.AddButton("Server Time", ServerTimeBox);
+            MenuBox.AddButton("Server Guide", ServerInfoBox);
+            MenuBox.AddButton("Companion Stats", ServerUpdatesBox);
+            MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 10);
+        }
+
+        public void ReceiveChat(string message, MessageType type)
+        {
+            ChatBox.ReceiveChat(message, type);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (disposing && Game == this) Game = null;
+        }
+    }
+}

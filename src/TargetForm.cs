@@ -1,0 +1,39 @@
+using System.Drawing;
+using System.Windows.Forms;
+using Client.Controls;
+using Client.Envir;
+
+namespace Client
+{
+    /// <summary>
+    /// The main window: every control of the active scene is drawn on it, and its mouse is routed to them.
+    /// </summary>
+    public sealed class TargetForm : Form
+    {
+        public TargetForm()
+        {
+            Text = "Game Client";
+            ClientSize = Config.GameSize;
+            FormBorderStyle = FormBorderStyle.FixedSingle;
+            MaximizeBox = false;
+            BackColor = Color.Black;
+            DoubleBuffered = true;
+
+            MouseDown += (o, e) => CEnvir.MouseDown(e);
+            MouseUp += (o, e) => CEnvir.MouseUp(e);
+            MouseMove += (o, e) => CEnvir.MouseMove(e);
+            MouseClick += (o, e) => CEnvir.MouseClick(e);
+            MouseWheel += (o, e) => CEnvir.MouseWheel(e);
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+
+            if (DXControl.ActiveScene == null)
+                TextRenderer.DrawText(e.Graphics, $"Connecting to {Config.IPAddress}:{Config.Port}...", Font, ClientRectangle, Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            else
+                DXRenderer.Draw(e.Graphics, DXControl.ActiveScene);
+        }
+    }
+}

@@ -1,0 +1,121 @@
+// The stand-in game server. The real game server is not rebuilt: this one listens on 127.0.0.1, sends the start packet
+// with its one character to a client that connects, and answers each client packet with one handler method per packet
+// type (Process(C.X p)), from a small in-memory state. What the real server does on its own, the stand-in does when its
+// operator types a command (see Command).
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Library.Network;
+using S = Library.Network.ServerPackets;
+
+namespace Server
+{
+    public sealed class StandInServer
+    {
+        public const int DefaultPort = 7000;
+
+        public int Port { get; }
+        public Character Character { get; } = new Character();
+
+        private readonly TcpListener _listener;
+        private readonly List<Connection> _connections = new List<Connection>();
+        private volatile bool _running;
+
+        public StandInServer(int port)
+        {
+            _listener = new TcpListener(IPAddress.Loopback, port);
+            _listener.Start();
+            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
+        }
+
+        public void Start()
+        {
+            _running = true;
+            new Thread(Accept) { IsBackground = true }.Start();
+            new Thread(Loop) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            _running = false;
+            _listener.Stop();
+            lock (this)
+                foreach (Connection connection in _connections)
+                    connection.Disconnect();
+        }
+
+        private void Accept()
+        {
+            while (_running)
+            {
+                TcpClient client;
+                try
+                {
+                    client = _listener.AcceptTcpClient();
+                }
+                catch (SocketException) { break; }
+                catch (ObjectDisposedException) { break; }
+
+                lock (this)
+                {
+                    Connection connection = new Connection(client);
+                    _connections.Add(connection);
+                    connection.Enqueue(new S.StartInformation
+                    {
+                        Name = Character.Name,
+                        Class = Character.Class,
+                        Level = Character.Level,
+                        Gold = Character.Gold,
+                        HuntGold = Character.HuntGold,
+                        GameGold = Character.GameGold,
+                        MapIndex = Character.MapIndex,
+                        Location = Character.Location,
+                    });
+                }
+                Console.WriteLine("A client connected.");
+            }
+        }
+
+        private void Loop()
+        {
+            while (_running)
+            {
+                lock (this)
+                {
+                    _connections.RemoveAll(connection => !connection.Connected && connection.ReceiveList.IsEmpty);
+                    foreach (Connection connection in _connections)
+                        while (connection.ReceiveList.TryDequeue(out Packet packet))
+                            if (!packet.Dispatch(this))
+                                Console.WriteLine($"No handler for {packet.GetType().Name}.");
+                }
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Sends a packet to every connected client.</summary>
+        public void Send(Packet packet)
+        {
+            lock (this)
+                foreach (Connection connection in _connections)
+                    connection.Enqueue(packet);
+        }
+
+        /// <summary>
+        /// Carries out one operator command: its first word names it, the rest is its text. Returns what to print.
+        /// </summary>
+        public string Command(string line)
+        {
+            string[] words = (line ?? string.Empty).Trim().Split(new[] { ' ' }, 2);
+
+            switch (words[0].ToLowerInvariant())
+            {
+                case "":
+                    return null;
+                default:
+                    return $"Unknown command: {words[0]}";
+            }
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Client.Controls;
+using Client.Envir;
+using Client.Scenes;
+using Server;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Client.Tests
+{
+    /// <summary>The stand-in server on a free loopback port, and the client started against it until its game scene appears.</summary>
+    public sealed class GameSession : IDisposable
+    {
+        public StandInServer Server { get; } = new StandInServer(0);
+
+        public GameSession()
+        {
+            Server.Start();
+            Config.IPAddress = "127.0.0.1";
+            Config.Port = Server.Port;
+            PumpUntil(() => GameScene.Game != null);
+        }
+
+        public static void PumpUntil(Func<bool> done)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "timed out waiting for the client");
+                CEnvir.GameLoop();
+                Thread.Sleep(5);
+            }
+        }
+
+        public static void Click(DXControl control) => control.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+
+        public static DXButton MenuButton(string text) => GameScene.Game.MenuBox.Controls.OfType<DXButton>().Single(button => button.Label.Text == text);
+
+        public void Dispose()
+        {
+            CEnvir.Disconnect();
+            Server.Stop();
+        }
+    }
+}
