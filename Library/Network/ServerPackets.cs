@@ -17,3 +17,21 @@ namespace Library.Network.ServerPackets
         public Point Location { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>A server announcement, shown in the scene's banner for Duration seconds.</summary>
+    public sealed class ScrollingMessage : Packet
+    {
+        public string Message { get; set; }
+        public int Duration { get; set; }
+    }
+
+    /// <summary>Broadcast when a player reaches a level.</summary>
+    public sealed class LevelUpAnnouncement : Packet
+    {
+        public string Name { get; set; }
+        public int Level { get; set; }
+        public int FaceIndex { get; set; }
+    }
+}

@@ -117,6 +117,19 @@ namespace Client.Envir
             GameScene.Game.ReceiveChat($"{p.Name}, level {p.Level} {p.Class}, has entered the game.", MessageType.System);
         }
 
+        private static void Process(S.ScrollingMessage p)
+        {
+            GameScene.Game?.ScrollingMessageBox.ShowScrollingMessage(p.Message, p.Duration);
+        }
+
+        private static void Process(S.LevelUpAnnouncement p)
+        {
+            if (GameScene.Game == null) return;
+
+            if (p.Name == GameScene.Game.User.Name) GameScene.Game.User.Level = p.Level;
+            GameScene.Game.LevelUpAnnouncementBox.ShowAnnouncement(p.Name, p.Level, p.FaceIndex);
+        }
+
         #region Mouse
 
         // The main form's mouse, in form coordinates, routed to the top-most control under it that takes the mouse.

@@ -28,6 +28,8 @@ namespace Client.Scenes
         public ServerTimeDialog ServerTimeBox;
         public ServerInfoDialog ServerInfoBox;
         public ServerUpdatesDialog ServerUpdatesBox;
+        public ScrollingMessageDialog ScrollingMessageBox;
+        public LevelUpAnnouncementDialog LevelUpAnnouncementBox;
 
         public GameScene()
         {
@@ -41,11 +43,14 @@ namespace Client.Scenes
             ServerInfoBox = new ServerInfoDialog { Parent = this, Visible = false, Location = new Point(150, 80) };
             ServerUpdatesBox = new ServerUpdatesDialog { Parent = this, Visible = false, Location = new Point(170, 100) };
 
+            ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
+            LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
+
             MenuBox = new MenuDialog { Parent = this };
             MenuBox.AddButton("Server Time", ServerTimeBox);
             MenuBox.AddButton("Server Guide", ServerInfoBox);
             MenuBox.AddButton("Companion Stats", ServerUpdatesBox);
-            MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 10);
+            MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 90);
         }
 
         public void ReceiveChat(string message, MessageType type)

@@ -113,9 +113,29 @@ namespace Server
             {
                 case "":
                     return null;
+                case "announce":
+                    return Announce(words.Length > 1 ? words[1] : string.Empty);
+                case "levelup":
+                    return LevelUp();
                 default:
                     return $"Unknown command: {words[0]}";
             }
+        }
+
+        /// <summary>Shows the text in every client's banner for 30 seconds.</summary>
+        public string Announce(string text)
+        {
+            Send(new S.ScrollingMessage { Message = text, Duration = 30 });
+            return $"Announced: {text}";
+        }
+
+        /// <summary>The character gains a level, and every client is told.</summary>
+        public string LevelUp()
+        {
+            lock (this)
+                Character.Level++;
+            Send(new S.LevelUpAnnouncement { Name = Character.Name, Level = Character.Level, FaceIndex = (int)Character.Class });
+            return $"{Character.Name} is now level {Character.Level}.";
         }
     }
 }

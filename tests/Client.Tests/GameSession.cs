@@ -33,6 +33,7 @@ namespace Client.Tests
             {
                 Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "timed out waiting for the client");
                 CEnvir.GameLoop();
+                Application.DoEvents();
                 Thread.Sleep(5);
             }
         }

@@ -103,6 +103,7 @@ namespace Client.Scenes.Views
 
             Visible = true;
             BringToFront();
+            AutoHideTimer.Stop();
             AutoHideTimer.Start();
         }
 

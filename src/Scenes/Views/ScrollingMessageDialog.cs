@@ -19,6 +19,7 @@ namespace Client.Scenes.Views
         private int _scrollPosition = 0;
         private int _messageWidth = 0;
         private bool _isScrolling = false;
+        private System.Windows.Forms.Timer _hideTimer;
 
         public ScrollingMessageDialog()
         {
@@ -94,13 +95,15 @@ namespace Client.Scenes.Views
             else
             {
                 _isScrolling = false;
+                ScrollTimer.Stop();
                 // For example, a 400 px message is placed at x = 200.
                 MessageLabel.Location = new Point((Size.Width - _messageWidth) / 2, 5);
             }
 
             // Each call makes its own timer that stops and disposes itself on its first tick, for
-            // example 10 s becomes 10000 ms.
-            System.Windows.Forms.Timer hideTimer = new System.Windows.Forms.Timer
+            // example 10 s becomes 10000 ms; it replaces the previous call's, which would hide this message early.
+            _hideTimer?.Dispose();
+            System.Windows.Forms.Timer hideTimer = _hideTimer = new System.Windows.Forms.Timer
             {
                 Interval = durationSeconds * 1000,
                 Enabled = true
