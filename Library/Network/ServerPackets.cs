@@ -35,3 +35,11 @@ namespace Library.Network.ServerPackets
         public int FaceIndex { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    public sealed class HelpInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientHelpCategory> Categories { get; set; }
+    }
+}

@@ -32,6 +32,12 @@ namespace Client.Controls
             };
         }
 
+        /// <summary>A button's fore colour is its label's.</summary>
+        protected override void OnForeColourChanged()
+        {
+            if (Label != null) Label.ForeColour = ForeColour;
+        }
+
         public override void OnSizeChanged(Size oValue, Size nValue)
         {
             base.OnSizeChanged(oValue, nValue);

@@ -81,7 +81,16 @@ namespace Client.Controls
         public bool Border { get; set; }
         public Color BorderColour { get; set; } = Color.FromArgb(198, 166, 99);
         public Color BackColour { get; set; } = Color.Empty;
-        public Color ForeColour { get; set; } = Color.White;
+        private Color _foreColour = Color.White;
+        public Color ForeColour
+        {
+            get => _foreColour;
+            set
+            {
+                _foreColour = value;
+                OnForeColourChanged();
+            }
+        }
         public bool DrawTexture { get; set; }
         public float Opacity { get; set; } = 1F;
         public string Hint { get; set; }
@@ -109,6 +118,7 @@ namespace Client.Controls
         }
 
         public virtual void OnIsVisibleChanged(bool oValue, bool nValue) { }
+        protected virtual void OnForeColourChanged() { }
 
         public virtual void OnSizeChanged(Size oValue, Size nValue)
         {

@@ -130,6 +130,11 @@ namespace Client.Envir
             GameScene.Game.LevelUpAnnouncementBox.ShowAnnouncement(p.Name, p.Level, p.FaceIndex);
         }
 
+        private static void Process(S.HelpInfo p)
+        {
+            GameScene.Game?.HelpBox.UpdateHelpInfo(p.Categories);
+        }
+
         #region Mouse
 
         // The main form's mouse, in form coordinates, routed to the top-most control under it that takes the mouse.

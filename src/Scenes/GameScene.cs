@@ -25,6 +25,7 @@ namespace Client.Scenes
         public MenuDialog MenuBox;
         public ChatLogDialog ChatBox;
 
+        public HelpDialog HelpBox;
         public ServerTimeDialog ServerTimeBox;
         public ServerInfoDialog ServerInfoBox;
         public ServerUpdatesDialog ServerUpdatesBox;
@@ -39,6 +40,7 @@ namespace Client.Scenes
             ChatBox = new ChatLogDialog { Parent = this };
             ChatBox.Location = new Point(10, Size.Height - ChatBox.Size.Height - 10);
 
+            HelpBox = new HelpDialog { Parent = this, Visible = false, Location = new Point(130, 60) };
             ServerTimeBox = new ServerTimeDialog { Parent = this, Visible = false, Location = new Point(450, 20) };
             ServerInfoBox = new ServerInfoDialog { Parent = this, Visible = false, Location = new Point(150, 80) };
             ServerUpdatesBox = new ServerUpdatesDialog { Parent = this, Visible = false, Location = new Point(170, 100) };
@@ -47,6 +49,7 @@ namespace Client.Scenes
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
 
             MenuBox = new MenuDialog { Parent = this };
+            MenuBox.AddButton("Help", HelpBox);
             MenuBox.AddButton("Server Time", ServerTimeBox);
             MenuBox.AddButton("Server Guide", ServerInfoBox);
             MenuBox.AddButton("Companion Stats", ServerUpdatesBox);

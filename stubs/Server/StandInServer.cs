@@ -7,7 +7,9 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Library;
 using Library.Network;
+using C = Library.Network.ClientPackets;
 using S = Library.Network.ServerPackets;
 
 namespace Server
@@ -25,6 +27,8 @@ namespace Server
 
         public StandInServer(int port)
         {
+            Globals.Load(Globals.DataFile);
+
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
@@ -100,6 +104,11 @@ namespace Server
             lock (this)
                 foreach (Connection connection in _connections)
                     connection.Enqueue(packet);
+        }
+
+        private void Process(C.HelpRequestInfo p)
+        {
+            Send(new S.HelpInfo { Categories = Globals.HelpCategoryList.Binding });
         }
 
         /// <summary>

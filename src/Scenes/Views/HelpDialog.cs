@@ -42,7 +42,7 @@ namespace Client.Scenes.Views
 
         // Layout constants
         private const int SectionRowHeight = 52;
-        private const int MaxVisibleSections = 8;
+        private const int MaxVisibleSections = 7;
         private const int FallbackLineWrapLength = 95;
         private int categoryPanelWidth = 140;
         private int categoryPanelX;
@@ -123,7 +123,7 @@ namespace Client.Scenes.Views
                 Parent = this,
                 Location = new Point(contentX + contentWidth - 14, contentY + 76),
                 Size = new Size(14, contentHeight - 81),
-                VisibleSize = 8,
+                VisibleSize = MaxVisibleSections,
                 MaxValue = 0,
                 MinValue = 0,
                 Change = 1,
@@ -197,7 +197,8 @@ namespace Client.Scenes.Views
             // The largest scroll value puts the last category in the bottom slot. With 20
             // categories and 15 visible, the value runs from 0 to 5, and with 15 or fewer it stays
             // at 0.
-            CategoryScrollBar.MaxValue = Math.Max(0, Categories.Count - visibleButtons);
+            CategoryScrollBar.VisibleSize = visibleButtons;
+            CategoryScrollBar.MaxValue = Categories.Count;
             CategoryScrollBar.Visible = Categories.Count > visibleButtons;
 
             // The loop stops at the visible count or at the end of the list, whichever comes
@@ -337,9 +338,9 @@ namespace Client.Scenes.Views
                 // The scroll value is set to 0 before MaxValue shrinks, so the offset is never
                 // left above the new maximum.
                 ContentScrollBar.Value = 0;
-                // Each wrapped line takes one row. With 20 lines and 8 rows visible, the scroll
-                // runs from 0 to 12.
-                ContentScrollBar.MaxValue = Math.Max(0, FallbackLines.Count - MaxVisibleSections);
+                // Each wrapped line takes one row. With 20 lines and 7 rows visible, the scroll
+                // runs from 0 to 13.
+                ContentScrollBar.MaxValue = FallbackLines.Count;
                 ContentScrollBar.Visible = FallbackLines.Count > MaxVisibleSections;
 
                 UpdateSectionDisplay();
@@ -352,7 +353,7 @@ namespace Client.Scenes.Views
             EmptyLabel.Visible = false;
 
             ContentScrollBar.Value = 0;
-            ContentScrollBar.MaxValue = Math.Max(0, sections.Count - MaxVisibleSections);
+            ContentScrollBar.MaxValue = sections.Count;
             ContentScrollBar.Visible = sections.Count > MaxVisibleSections;
 
             UpdateSectionDisplay();
