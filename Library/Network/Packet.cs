@@ -17,13 +17,15 @@ namespace Library.Network
         {
             foreach (Type type in typeof(Packet).Assembly.GetTypes())
                 if (type.IsSubclassOf(typeof(Packet)) && !type.IsAbstract)
-                    Types[type.Namespace + "." + type.Name] = type;
+                    Types[WireName(type)] = type;
         }
+
+        /// <summary>"C." or "S." and the type's name: how a packet's type is named on the wire.</summary>
+        private static string WireName(Type type) => (type.Namespace.EndsWith(".ClientPackets") ? "C." : "S.") + type.Name;
 
         public string Encode()
         {
-            string space = GetType().Namespace.EndsWith(".ClientPackets") ? "C." : "S.";
-            return space + GetType().Name + " " + JsonConvert.SerializeObject(this);
+            return WireName(GetType()) + " " + JsonConvert.SerializeObject(this);
         }
 
         /// <summary>
@@ -32,11 +34,7 @@ namespace Library.Network
         public static Packet Decode(string line)
         {
             int split = line.IndexOf(' ');
-            if (split < 3) return null;
-
-            string name = line.Substring(0, split);
-            string space = name.StartsWith("C.") ? "Library.Network.ClientPackets." : name.StartsWith("S.") ? "Library.Network.ServerPackets." : null;
-            if (space == null || !Types.TryGetValue(space + name.Substring(2), out Type type)) return null;
+            if (split < 0 || !Types.TryGetValue(line.Substring(0, split), out Type type)) return null;
 
             return (Packet)JsonConvert.DeserializeObject(line.Substring(split + 1), type);
         }

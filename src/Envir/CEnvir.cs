@@ -95,7 +95,6 @@ namespace Client.Envir
             _mouseControl = _captureControl = null;
 
             GameScene.Game?.Dispose();
-            GameScene.Game = null;
             DXControl.ActiveScene = null;
         }
 
