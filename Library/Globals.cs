@@ -7,6 +7,8 @@ namespace Library
     public static class Globals
     {
         public static DBCollection<ClientHelpCategory> HelpCategoryList = new DBCollection<ClientHelpCategory>();
+        public static DBCollection<ClientWorldEventInfo> WorldEventInfoList = new DBCollection<ClientWorldEventInfo>();
+        public static DBCollection<ClientCalendarEventInfo> CalendarEventInfoList = new DBCollection<ClientCalendarEventInfo>();
 
         public static string DataFile => Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Data", "GameData.json");
 
@@ -14,6 +16,8 @@ namespace Library
         {
             Session session = new Session(fileName);
             HelpCategoryList = session.GetCollection<ClientHelpCategory>();
+            WorldEventInfoList = session.GetCollection<ClientWorldEventInfo>();
+            CalendarEventInfoList = session.GetCollection<ClientCalendarEventInfo>();
         }
     }
 }

@@ -4,4 +4,9 @@ namespace Library.Network.ClientPackets
     public sealed class HelpRequestInfo : Packet
     {
     }
+
+    /// <summary>Asks for the calendar events; answered with S.CalendarInfo.</summary>
+    public sealed class CalendarRequestInfo : Packet
+    {
+    }
 }

@@ -43,3 +43,17 @@ namespace Library.Network.ServerPackets
         public System.Collections.Generic.List<ClientHelpCategory> Categories { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>The world events running now; sent at start and whenever one changes.</summary>
+    public sealed class WorldEventInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientWorldEventInfo> Events { get; set; }
+    }
+
+    public sealed class CalendarInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientCalendarEventInfo> Events { get; set; }
+    }
+}

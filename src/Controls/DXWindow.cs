@@ -1,12 +1,16 @@
+using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
+using Client.Envir;
 using Client.UserModels;
+using MirDB;
 
 namespace Client.Controls
 {
     public abstract class DXWindow : DXControl
     {
-        private const int TitleHeight = 28, FooterHeight = 18, Edge = 5;
+        private const int TitleHeight = 28, FooterHeight = 18, Edge = 5, ResizeGrip = 10, MinimumSize = 50;
 
         public abstract WindowType Type { get; }
         public abstract bool CustomSize { get; }
@@ -29,6 +33,7 @@ namespace Client.Controls
         private int Bottom => HasFooter ? FooterHeight : Edge;
 
         private Point? _dragOffset;
+        private bool _resizing;
 
         protected DXWindow()
         {
@@ -78,16 +83,42 @@ namespace Client.Controls
             if (CustomSize) Size = Settings.Size;
         }
 
+        /// <summary>
+        /// Takes this window's saved setting from the client's settings file (a new one holds its present place and size)
+        /// and applies it. Moving or resizing the window by the mouse saves it again.
+        /// </summary>
+        public void LoadSettings()
+        {
+            DBCollection<WindowSetting> settings = CEnvir.Session.GetCollection<WindowSetting>();
+            Settings = settings.Binding.FirstOrDefault(x => x.Window == Type);
+            if (Settings == null)
+            {
+                Settings = settings.CreateNewObject();
+                Settings.Window = Type;
+                Settings.Location = Location;
+                Settings.Size = Size;
+            }
+            ApplySettings();
+        }
+
         public override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
             BringToFront();
-            if (Movable && e.Button == MouseButtons.Left) _dragOffset = e.Location;
+            if (e.Button != MouseButtons.Left) return;
+
+            if (AllowResize && e.X >= Size.Width - ResizeGrip && e.Y >= Size.Height - ResizeGrip) _resizing = true;
+            else if (Movable) _dragOffset = e.Location;
         }
 
-        /// <summary>Takes the mouse in main-form coordinates while the window is dragged.</summary>
+        /// <summary>Takes the mouse in main-form coordinates while the window is dragged or resized by its corner.</summary>
         public override void OnMouseMove(MouseEventArgs e)
         {
+            if (_resizing)
+            {
+                Size = new Size(Math.Max(MinimumSize, e.X - DisplayArea.X), Math.Max(MinimumSize, e.Y - DisplayArea.Y));
+                return;
+            }
             if (_dragOffset == null) return;
 
             Point origin = Parent?.DisplayArea.Location ?? Point.Empty;
@@ -96,7 +127,14 @@ namespace Client.Controls
 
         public override void OnMouseUp(MouseEventArgs e)
         {
+            if ((_dragOffset != null || _resizing) && Settings != null)
+            {
+                Settings.Location = Location;
+                if (CustomSize) Settings.Size = Size;
+                CEnvir.Session.Save(true);
+            }
             _dragOffset = null;
+            _resizing = false;
         }
     }
 }

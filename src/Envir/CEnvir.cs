@@ -8,6 +8,7 @@ using Client.Models;
 using Client.Scenes;
 using Library;
 using Library.Network;
+using MirDB;
 using S = Library.Network.ServerPackets;
 
 namespace Client.Envir
@@ -21,6 +22,9 @@ namespace Client.Envir
         private static DateTime _nextConnect;
 
         public static Dictionary<LibraryFile, MirLibrary> LibraryList = new Dictionary<LibraryFile, MirLibrary>();
+
+        /// <summary>The client's own saved settings (window places and sizes), in Settings.json beside the program.</summary>
+        public static Session Session = new Session(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.json"));
 
         public static bool TestServer;
         public static string BuyAddress = string.Empty;
@@ -132,6 +136,19 @@ namespace Client.Envir
         private static void Process(S.HelpInfo p)
         {
             GameScene.Game?.HelpBox.UpdateHelpInfo(p.Categories);
+        }
+
+        private static void Process(S.WorldEventInfo p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.WorldEventBox.UpdateWorldEventInfo(p.Events);
+            GameScene.Game.WorldEventTrackerBox.PopulateEvents();
+        }
+
+        private static void Process(S.CalendarInfo p)
+        {
+            GameScene.Game?.CalendarBox.UpdateCalendarEvents(p.Events);
         }
 
         #region Mouse

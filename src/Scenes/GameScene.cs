@@ -31,6 +31,9 @@ namespace Client.Scenes
         public ServerUpdatesDialog ServerUpdatesBox;
         public ScrollingMessageDialog ScrollingMessageBox;
         public LevelUpAnnouncementDialog LevelUpAnnouncementBox;
+        public WorldEventDialog WorldEventBox;
+        public WorldEventTrackerDialog WorldEventTrackerBox;
+        public CalendarDialog CalendarBox;
 
         public GameScene()
         {
@@ -44,6 +47,8 @@ namespace Client.Scenes
             ServerTimeBox = new ServerTimeDialog { Parent = this, Visible = false, Location = new Point(450, 20) };
             ServerInfoBox = new ServerInfoDialog { Parent = this, Visible = false, Location = new Point(150, 80) };
             ServerUpdatesBox = new ServerUpdatesDialog { Parent = this, Visible = false, Location = new Point(170, 100) };
+            WorldEventBox = new WorldEventDialog { Parent = this, Visible = false, Location = new Point(50, 40) };
+            CalendarBox = new CalendarDialog { Parent = this, Visible = false, Location = new Point(110, 60) };
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -53,7 +58,13 @@ namespace Client.Scenes
             MenuBox.AddButton("Server Time", ServerTimeBox);
             MenuBox.AddButton("Server Guide", ServerInfoBox);
             MenuBox.AddButton("Companion Stats", ServerUpdatesBox);
+            MenuBox.AddButton("World Events", WorldEventBox);
+            MenuBox.AddButton("Calendar", CalendarBox);
             MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 90);
+
+            WorldEventTrackerBox = new WorldEventTrackerDialog { Parent = this, Visible = false };
+            WorldEventTrackerBox.Location = new Point(Size.Width - WorldEventTrackerBox.Size.Width - 10, MenuBox.Location.Y + MenuBox.Size.Height + 10);
+            WorldEventTrackerBox.LoadSettings();
         }
 
         public void ReceiveChat(string message, MessageType type)

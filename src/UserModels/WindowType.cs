@@ -1,4 +1,5 @@
 using System.Drawing;
+using MirDB;
 
 namespace Client.UserModels
 {
@@ -28,9 +29,10 @@ namespace Client.UserModels
         WorldEventTrackerBox,
     }
 
-    /// <summary>A window's saved place and size.</summary>
-    public sealed class WindowSetting
+    /// <summary>A window's saved place and size, kept in the client's settings file (CEnvir.Session).</summary>
+    public sealed class WindowSetting : DBObject
     {
+        public WindowType Window { get; set; }
         public Point Location { get; set; }
         public Size Size { get; set; }
         public int Extra { get; set; }

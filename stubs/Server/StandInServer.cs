@@ -4,6 +4,7 @@
 // operator types a command (see Command).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -23,6 +24,7 @@ namespace Server
 
         private readonly TcpListener _listener;
         private readonly List<Connection> _connections = new List<Connection>();
+        private readonly DateTime _started = DateTime.Now;
         private volatile bool _running;
 
         public StandInServer(int port)
@@ -77,6 +79,7 @@ namespace Server
                         MapIndex = Character.MapIndex,
                         Location = Character.Location,
                     });
+                    connection.Enqueue(WorldEvents());
                 }
                 Console.WriteLine("A client connected.");
             }
@@ -111,6 +114,26 @@ namespace Server
             Send(new S.HelpInfo { Categories = Globals.HelpCategoryList.Binding });
         }
 
+        private void Process(C.CalendarRequestInfo p)
+        {
+            Send(new S.CalendarInfo { Events = Globals.CalendarEventInfoList.Binding });
+        }
+
+        /// <summary>The world events of the game data that still run, each with the time it has left since the server started.</summary>
+        private IEnumerable<ClientWorldEventInfo> RunningWorldEvents() =>
+            Globals.WorldEventInfoList.Binding.Where(worldEvent => worldEvent.TimeRemaining > DateTime.Now - _started);
+
+        private S.WorldEventInfo WorldEvents() => new S.WorldEventInfo
+        {
+            Events = RunningWorldEvents().Select(worldEvent => new ClientWorldEventInfo
+            {
+                EventName = worldEvent.EventName,
+                Description = worldEvent.Description,
+                TimeRemaining = worldEvent.TimeRemaining - (DateTime.Now - _started),
+                Monsters = worldEvent.Monsters,
+            }).ToList(),
+        };
+
         /// <summary>
         /// Carries out one operator command: its first word names it, the rest is its text. Returns what to print.
         /// </summary>
@@ -126,6 +149,8 @@ namespace Server
                     return Announce(words.Length > 1 ? words[1] : string.Empty);
                 case "levelup":
                     return LevelUp();
+                case "kill":
+                    return Kill(words.Length > 1 ? words[1] : string.Empty);
                 default:
                     return $"Unknown command: {words[0]}";
             }
@@ -145,6 +170,25 @@ namespace Server
                 Character.Level++;
             Send(new S.LevelUpAnnouncement { Name = Character.Name, Level = Character.Level, FaceIndex = (int)Character.Class });
             return $"{Character.Name} is now level {Character.Level}.";
+        }
+
+        /// <summary>The character kills one of the named monster: each running world event that still needs it counts the kill, and every client gets the events again.</summary>
+        public string Kill(string monsterName)
+        {
+            int counted = 0;
+            lock (this)
+                foreach (ClientWorldEventInfo worldEvent in RunningWorldEvents())
+                    foreach (ClientWorldEventMonster monster in worldEvent.Monsters ?? new List<ClientWorldEventMonster>())
+                        if (string.Equals(monster.MonsterName, monsterName, StringComparison.OrdinalIgnoreCase) && monster.CurrentKills < monster.RequiredKills)
+                        {
+                            monster.CurrentKills++;
+                            counted++;
+                        }
+
+            if (counted == 0) return $"No running world event needs {monsterName}.";
+
+            Send(WorldEvents());
+            return $"{monsterName} killed: {counted} world event objective(s) counted it.";
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
@@ -39,6 +40,10 @@ namespace Client.Tests
         }
 
         public static void Click(DXControl control) => control.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+
+        /// <summary>The text of every label under the control.</summary>
+        public static List<string> Texts(DXControl control) =>
+            control.Controls.SelectMany(c => (c is DXLabel label ? new[] { label.Text } : new string[0]).Concat(Texts(c))).ToList();
 
         public static DXButton MenuButton(string text) => GameScene.Game.MenuBox.Controls.OfType<DXButton>().Single(button => button.Label.Text == text);
 

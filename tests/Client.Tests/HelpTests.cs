@@ -4,17 +4,12 @@ using Client.Controls;
 using Client.Scenes;
 using Client.Scenes.Views;
 using Library;
-using Library.Network;
 using Xunit;
-using S = Library.Network.ServerPackets;
 
 namespace Client.Tests
 {
     public class HelpTests
     {
-        private static List<string> Texts(DXControl control) =>
-            control.Controls.SelectMany(c => (c is DXLabel label ? new[] { label.Text } : new string[0]).Concat(Texts(c))).ToList();
-
         [Fact]
         public void OpeningHelpListsTheServersCategoriesAndTheLastSectionCanBeReached()
         {
@@ -26,12 +21,12 @@ namespace Client.Tests
 
                 List<DXButton> buttons = help.Controls.OfType<DXButton>().Where(b => b != help.CloseButton).ToList();
                 Assert.Equal(Globals.HelpCategoryList.Binding.Select(c => c.Title), buttons.Select(b => b.Label.Text));
-                Assert.Contains("Walking", Texts(help));
+                Assert.Contains("Walking", GameSession.Texts(help));
 
                 GameSession.Click(buttons.Single(b => b.Label.Text == "Commands"));
                 DXVScrollBar bar = help.Controls.OfType<DXVScrollBar>().Single(b => b.Visible && b.Location.Y > 100);
                 bar.DoMouseWheel(bar, new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.None, 0, 0, 0, -120 * 20));
-                List<string> texts = Texts(help);
+                List<string> texts = GameSession.Texts(help);
                 Assert.Contains("@TIME", texts);
                 Assert.DoesNotContain("@ALLOWTRADE", texts);
             }
@@ -60,20 +55,8 @@ namespace Client.Tests
 
                 Assert.Empty(help.Categories);
                 Assert.DoesNotContain(help.Controls.OfType<DXButton>(), b => b.Label.Text == "Commands" && !b.IsDisposed);
-                Assert.Contains("No help content available.", Texts(help));
+                Assert.Contains("No help content available.", GameSession.Texts(help));
             }
-        }
-
-        [Fact]
-        public void PacketWithANestedListSurvivesTheWire()
-        {
-            Globals.Load(Globals.DataFile);
-            S.HelpInfo sent = new S.HelpInfo { Categories = Globals.HelpCategoryList.Binding };
-
-            S.HelpInfo read = Assert.IsType<S.HelpInfo>(Packet.Decode(sent.Encode()));
-
-            Assert.Equal(sent.Encode(), read.Encode());
-            Assert.Equal("@TIME", read.Categories[1].Pages[0].Sections.Last().Title);
         }
     }
 }

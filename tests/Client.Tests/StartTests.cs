@@ -60,7 +60,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void PacketSurvivesTheWireBothWays()
+        public void PacketsWithPointsNestedListsAndDatesSurviveTheWire()
         {
             S.StartInformation sent = new S.StartInformation { Name = "Ann", Class = MirClass.Taoist, Level = 7, GameGold = 3, Location = new Point(4, 5) };
 
@@ -69,6 +69,13 @@ namespace Client.Tests
             Assert.Equal(sent.Encode(), read.Encode());
             Assert.Equal(new Point(4, 5), read.Location);
             Assert.Null(Packet.Decode("S.NoSuchPacket {}"));
+
+            Globals.Load(Globals.DataFile);
+            S.CalendarInfo calendar = new S.CalendarInfo { Events = Globals.CalendarEventInfoList.Binding };
+            S.CalendarInfo calendarRead = Assert.IsType<S.CalendarInfo>(Packet.Decode(calendar.Encode()));
+            Assert.Equal(calendar.Encode(), calendarRead.Encode());
+            Assert.Equal(new DateTime(2027, 1, 15), calendarRead.Events.Single(e => e.EventName == "Server Anniversary").EventDate);
+            Assert.Equal(Stat.MP, calendarRead.Events[0].Stats[1].Stat);
         }
 
         [Fact]

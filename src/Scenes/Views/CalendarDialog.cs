@@ -28,10 +28,10 @@ namespace Client.Scenes.Views
         public DXVScrollBar EventScrollBar;
         public CalendarEventRow[] EventRows;
         /// <summary>
-        /// MaxVisibleEvents rows of EventRowHeight px fit the area under the "Events:" header, 8 ×
-        /// 30 = 240 px.
+        /// MaxVisibleEvents rows of EventRowHeight px fit the area under the day's header, 4 × 30 =
+        /// 120 px.
         /// </summary>
-        private const int MaxVisibleEvents = 8;
+        private const int MaxVisibleEvents = 4;
         private const int EventRowHeight = 30;
 
         private DateTime _currentMonth;
@@ -152,7 +152,7 @@ namespace Client.Scenes.Views
             EventScrollBar = new DXVScrollBar
             {
                 Parent = this,
-                Location = new Point(ClientArea.Right - 20, ClientArea.Y + 410),
+                Location = new Point(ClientArea.Right - 20, ClientArea.Y + 430),
                 Size = new Size(14, 120),
                 VisibleSize = MaxVisibleEvents,
                 MaxValue = 0,
@@ -160,14 +160,14 @@ namespace Client.Scenes.Views
                 Change = 1
             };
 
-            // Event rows (8 visible at once)
+            // Event rows (4 visible at once)
             EventRows = new CalendarEventRow[MaxVisibleEvents];
             for (int i = 0; i < MaxVisibleEvents; i++)
             {
                 EventRows[i] = new CalendarEventRow
                 {
                     Parent = this,
-                    Location = new Point(ClientArea.X + 10, ClientArea.Y + 410 + (i * EventRowHeight)),
+                    Location = new Point(ClientArea.X + 10, ClientArea.Y + 430 + (i * EventRowHeight)),
                     Size = new Size(ClientArea.Width - 35, 28), // Width adjusted for scrollbar
                     Visible = false
                 };
@@ -362,7 +362,7 @@ namespace Client.Scenes.Views
                 return;
             }
 
-            // MaxValue is the total count, and the scrollbar shows only when there are more than 8
+            // MaxValue is the total count, and the scrollbar shows only when there are more than 4
             // events. The value is not reset when the day changes, so a list shorter than the old
             // offset can start partway down.
             EventScrollBar.MaxValue = events.Count;

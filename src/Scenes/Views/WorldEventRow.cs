@@ -111,8 +111,9 @@ namespace Client.Scenes.Views
             // Update monster kill progress
             if (worldEvent.Monsters != null && worldEvent.Monsters.Count > 0)
             {
-                // Objective i sits at y = 65 + 15 * i.
-                int monsterYOffset = 65;
+                // Objectives sit on the right of the row, objective i at y = 5 + 15 * i, so five fit
+                // its height.
+                int monsterYOffset = 5;
                 // Objectives past the tenth are not shown, matching the array size of 10.
                 for (int i = 0; i < worldEvent.Monsters.Count && i < 10; i++)
                 {
@@ -124,7 +125,7 @@ namespace Client.Scenes.Views
                         MonsterLabels[i] = new DXLabel
                         {
                             Parent = this,
-                            Location = new Point(5, monsterYOffset),
+                            Location = new Point(420, monsterYOffset),
                             ForeColour = Color.LightCyan,
                             Font = new Font(Config.FontName, 9F),
                             Size = new Size(200, 14),
@@ -135,7 +136,7 @@ namespace Client.Scenes.Views
                         ProgressLabels[i] = new DXLabel
                         {
                             Parent = this,
-                            Location = new Point(210, monsterYOffset),
+                            Location = new Point(625, monsterYOffset),
                             ForeColour = Color.White,
                             Font = new Font(Config.FontName, 9F),
                             Size = new Size(150, 14),

@@ -245,7 +245,7 @@ namespace Client.Scenes.Views
                 if (evt.TimeRemaining.TotalSeconds > 0)
                 {
                     TimeSpan ts = evt.TimeRemaining;
-                    string timeText = string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
+                    string timeText = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
                     DXLabel timeLabel = new DXLabel
                     {
                         Text = "Time: " + timeText,
@@ -329,7 +329,7 @@ namespace Client.Scenes.Views
                         ts = ts.Subtract(TimeSpan.FromSeconds(1));
                         // Clamps at zero so the label never shows a negative time.
                         if (ts.TotalSeconds < 0) ts = TimeSpan.Zero;
-                        string timeText = string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
+                        string timeText = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
                         timeLabel.Text = "Time: " + timeText;
                         // The reduced value is written back to the event, so the next tick counts
                         // down from here and not from the value received.
