@@ -16,3 +16,88 @@ namespace Library
         Beastmaster,
     }
 }
+
+namespace Library
+{
+    public enum ItemType
+    {
+        Nothing,
+        Weapon,
+        Armour,
+        Helmet,
+        Necklace,
+        Bracelet,
+        Ring,
+        Shoes,
+        Shield,
+        Transform,
+        Hook,
+        Float,
+        Bait,
+        Finder,
+        Reel,
+        Pole,
+        Awakening,
+        Fashion,
+        Potion,
+        Scroll,
+        HorseFeed,
+        Grabber,
+        AwakeningChance,
+        AwakeningFree,
+        PetEgg,
+        Tool,
+        Component,
+        Gem,
+        EffectToken,
+        WingToken,
+        Costume,
+    }
+
+    [System.Flags]
+    public enum UserItemFlags
+    {
+        None = 0,
+        Locked = 1,
+        Expirable = 2,
+    }
+
+    public enum ItemEffect
+    {
+        None,
+        Gold,
+    }
+
+    public enum Currency
+    {
+        Gold,
+        GameGold,
+        HuntGold,
+    }
+
+    public enum GridType
+    {
+        None,
+        Inventory,
+    }
+
+    public enum MarketPlaceStoreSort
+    {
+        [System.ComponentModel.Description("Name A-Z")]
+        NameAZ,
+        [System.ComponentModel.Description("Price High-Low")]
+        PriceHighLow,
+        [System.ComponentModel.Description("Price Low-High")]
+        PriceLowHigh,
+        [System.ComponentModel.Description("Favourites")]
+        FavouriteFirst,
+    }
+
+    public enum WeeklyChallengeType
+    {
+        KillMonsters,
+        GainExperience,
+        CompleteQuests,
+        EarnHuntGold,
+    }
+}

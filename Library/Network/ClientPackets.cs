@@ -10,3 +10,56 @@ namespace Library.Network.ClientPackets
     {
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    /// <summary>Buys Count of a game store entry, paid in hunt gold when UseHuntGold and the entry has a hunt gold price, else in game gold.</summary>
+    public sealed class MarketPlaceStoreBuy : Packet
+    {
+        public int Index { get; set; }
+        public long Count { get; set; }
+        public bool UseHuntGold { get; set; }
+    }
+
+    /// <summary>Buys Count of a game store entry for the player named Recipient.</summary>
+    public sealed class GameStoreGift : Packet
+    {
+        public int Index { get; set; }
+        public long Count { get; set; }
+        public bool UseHuntGold { get; set; }
+        public string Recipient { get; set; }
+    }
+
+    /// <summary>Adds a game store entry to the favourites, or takes it out; answered with S.GameStoreFavourite.</summary>
+    public sealed class GameStoreFavouriteToggle : Packet
+    {
+        public int Index { get; set; }
+    }
+
+    public sealed class DailyLoginRequestInfo : Packet
+    {
+    }
+
+    public sealed class WeeklyChallengeRequestInfo : Packet
+    {
+    }
+
+    public sealed class WeeklyChallengeClaimReward : Packet
+    {
+        public WeeklyChallengeType Type { get; set; }
+    }
+
+    public sealed class SeasonPassRequestInfo : Packet
+    {
+    }
+
+    public sealed class SeasonPassPurchasePremium : Packet
+    {
+    }
+
+    public sealed class SeasonPassClaimReward : Packet
+    {
+        public int Tier { get; set; }
+        public bool IsPremium { get; set; }
+    }
+}

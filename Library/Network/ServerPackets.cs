@@ -57,3 +57,66 @@ namespace Library.Network.ServerPackets
         public System.Collections.Generic.List<ClientCalendarEventInfo> Events { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>A line for the chat log: a result or a refusal.</summary>
+    public sealed class Chat : Packet
+    {
+        public string Text { get; set; }
+        public MessageType Type { get; set; }
+    }
+
+    /// <summary>Every item the character holds, each at its Slot; sent at start and after every change.</summary>
+    public sealed class InventoryInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientUserItem> Items { get; set; }
+    }
+
+    /// <summary>The character's balances, after they change.</summary>
+    public sealed class GoldChanged : Packet
+    {
+        public long Gold { get; set; }
+        public long HuntGold { get; set; }
+        public long GameGold { get; set; }
+    }
+
+    public sealed class GameStoreFavourites : Packet
+    {
+        public System.Collections.Generic.List<int> Favourites { get; set; }
+    }
+
+    public sealed class GameStoreFavourite : Packet
+    {
+        public int Index { get; set; }
+        public bool Favourited { get; set; }
+    }
+
+    /// <summary>The best-selling store entries, best first.</summary>
+    public sealed class GameStoreTopItems : Packet
+    {
+        public System.Collections.Generic.List<int> Items { get; set; }
+    }
+
+    public sealed class DailyLoginInfo : Packet
+    {
+        public System.DateTime WeekStart { get; set; }
+        public bool[] ClaimedDays { get; set; }
+        public int CurrentDay { get; set; }
+        public System.Collections.Generic.List<ClientDailyLoginReward> Rewards { get; set; }
+    }
+
+    public sealed class WeeklyChallengeInfo : Packet
+    {
+        public System.DateTime WeekStartDate { get; set; }
+        /// <summary>The day after the week's last day.</summary>
+        public System.DateTime WeekEndDate { get; set; }
+        public System.Collections.Generic.List<WeeklyChallengeEntry> Entries { get; set; }
+    }
+
+    public sealed class SeasonPassInfo : Packet
+    {
+        public ClientSeasonPassInfo SeasonPass { get; set; }
+        public ClientUserSeasonPass UserProgress { get; set; }
+    }
+}

@@ -14,7 +14,18 @@ namespace Client.Controls
         public DXLabel Label { get; }
         public ButtonType ButtonType { get; set; }
         public LibraryFile LibraryFile { get; set; }
-        public int Index { get; set; } = -1;
+
+        private int _index = -1;
+        /// <summary>The image of an image button. Its art is not shipped: the button becomes a blank placeholder of an icon's size, tinted by ForeColour.</summary>
+        public int Index
+        {
+            get => _index;
+            set
+            {
+                _index = value;
+                if (value >= 0) Size = new Size(16, 16);
+            }
+        }
 
         public DXButton()
         {

@@ -48,7 +48,8 @@ namespace Client.Controls
         {
             if (!AutoSize) return;
 
-            Size = Text.Length == 0 ? Size.Empty : TextRenderer.MeasureText(Text, Font, Size.Empty, DrawFormat | TextFormatFlags.NoPadding);
+            // One pixel more than measured, or the last letter may be clipped.
+            Size = Text.Length == 0 ? Size.Empty : TextRenderer.MeasureText(Text, Font, Size.Empty, DrawFormat | TextFormatFlags.NoPadding) + new Size(1, 0);
         }
     }
 }

@@ -151,6 +151,61 @@ namespace Client.Envir
             GameScene.Game?.CalendarBox.UpdateCalendarEvents(p.Events);
         }
 
+        private static void Process(S.Chat p)
+        {
+            GameScene.Game?.ReceiveChat(p.Text, p.Type);
+        }
+
+        private static void Process(S.InventoryInfo p)
+        {
+            if (GameScene.Game == null) return;
+
+            Array.Clear(GameScene.Game.Inventory, 0, GameScene.Game.Inventory.Length);
+            foreach (ClientUserItem item in p.Items)
+                GameScene.Game.Inventory[item.Slot] = item;
+            GameScene.Game.InventoryBox.Grid.ItemGrid = GameScene.Game.Inventory;
+        }
+
+        private static void Process(S.GoldChanged p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.User.Gold = p.Gold;
+            GameScene.Game.User.HuntGold = p.HuntGold;
+            GameScene.Game.User.GameGold = p.GameGold;
+            GameScene.Game.GameStoreBox.RefreshCurrency();
+        }
+
+        private static void Process(S.GameStoreFavourites p)
+        {
+            GameScene.Game?.GameStoreBox.SetFavourites(p.Favourites);
+        }
+
+        private static void Process(S.GameStoreFavourite p)
+        {
+            GameScene.Game?.GameStoreBox.SetFavourite(p.Index, p.Favourited);
+        }
+
+        private static void Process(S.GameStoreTopItems p)
+        {
+            GameScene.Game?.GameStoreBox.SetTopItems(p.Items);
+        }
+
+        private static void Process(S.DailyLoginInfo p)
+        {
+            GameScene.Game?.DailyLoginBox.UpdateDailyLoginInfo(p.WeekStart, p.ClaimedDays, p.CurrentDay, p.Rewards);
+        }
+
+        private static void Process(S.WeeklyChallengeInfo p)
+        {
+            GameScene.Game?.WeeklyChallengeBox.UpdateInfo(p);
+        }
+
+        private static void Process(S.SeasonPassInfo p)
+        {
+            GameScene.Game?.SeasonPassBox.UpdateSeasonPassInfo(p.SeasonPass, p.UserProgress);
+        }
+
         #region Mouse
 
         // The main form's mouse, in form coordinates, routed to the top-most control under it that takes the mouse.

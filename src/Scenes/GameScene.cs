@@ -4,6 +4,8 @@ using Client.Envir;
 using Client.Models;
 using Client.Scenes.Views;
 using Library;
+using Library.Network;
+using C = Library.Network.ClientPackets;
 
 namespace Client.Scenes
 {
@@ -34,6 +36,14 @@ namespace Client.Scenes
         public WorldEventDialog WorldEventBox;
         public WorldEventTrackerDialog WorldEventTrackerBox;
         public CalendarDialog CalendarBox;
+        public InventoryDialog InventoryBox;
+        public GameStoreDialog GameStoreBox;
+        public DailyLoginDialog DailyLoginBox;
+        public WeeklyChallengeDialog WeeklyChallengeBox;
+        public SeasonPassDialog SeasonPassBox;
+
+        /// <summary>The character's items by slot, as the server last sent them.</summary>
+        public ClientUserItem[] Inventory = new ClientUserItem[Globals.InventorySize];
 
         public GameScene()
         {
@@ -49,6 +59,15 @@ namespace Client.Scenes
             ServerUpdatesBox = new ServerUpdatesDialog { Parent = this, Visible = false, Location = new Point(170, 100) };
             WorldEventBox = new WorldEventDialog { Parent = this, Visible = false, Location = new Point(50, 40) };
             CalendarBox = new CalendarDialog { Parent = this, Visible = false, Location = new Point(110, 60) };
+            InventoryBox = new InventoryDialog { Parent = this, Visible = false, Location = new Point(520, 300) };
+            InventoryBox.Grid.ItemGrid = Inventory;
+            GameStoreBox = new GameStoreDialog { Parent = this, Visible = false, Location = new Point(20, 40) };
+            DailyLoginBox = new DailyLoginDialog { Parent = this, Visible = false, Location = new Point(150, 80) };
+            WeeklyChallengeBox = new WeeklyChallengeDialog { Parent = this, Visible = false, Location = new Point(170, 100) };
+            SeasonPassBox = new SeasonPassDialog { Parent = this, Visible = false, Location = new Point(130, 20) };
+            RequestWhenOpened(DailyLoginBox, () => new C.DailyLoginRequestInfo());
+            RequestWhenOpened(WeeklyChallengeBox, () => new C.WeeklyChallengeRequestInfo());
+            RequestWhenOpened(SeasonPassBox, () => new C.SeasonPassRequestInfo());
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -60,11 +79,25 @@ namespace Client.Scenes
             MenuBox.AddButton("Companion Stats", ServerUpdatesBox);
             MenuBox.AddButton("World Events", WorldEventBox);
             MenuBox.AddButton("Calendar", CalendarBox);
+            MenuBox.AddButton("Inventory", InventoryBox);
+            MenuBox.AddButton("Game Store", GameStoreBox);
+            MenuBox.AddButton("Daily Login", DailyLoginBox);
+            MenuBox.AddButton("Weekly Challenges", WeeklyChallengeBox);
+            MenuBox.AddButton("Season Pass", SeasonPassBox);
             MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 90);
 
             WorldEventTrackerBox = new WorldEventTrackerDialog { Parent = this, Visible = false };
             WorldEventTrackerBox.Location = new Point(Size.Width - WorldEventTrackerBox.Size.Width - 10, MenuBox.Location.Y + MenuBox.Size.Height + 10);
             WorldEventTrackerBox.LoadSettings();
+        }
+
+        /// <summary>Asks the server for the window's contents each time it is opened.</summary>
+        private static void RequestWhenOpened(DXWindow window, System.Func<Packet> request)
+        {
+            window.VisibleChanged += (o, e) =>
+            {
+                if (window.Visible) CEnvir.Enqueue(request());
+            };
         }
 
         public void ReceiveChat(string message, MessageType type)

@@ -1,4 +1,5 @@
 // Part of the stand-in game server (not the real one): the one character it plays the client as.
+using System.Collections.Generic;
 using System.Drawing;
 using Library;
 
@@ -15,5 +16,21 @@ namespace Server
         public long GameGold;
         public int MapIndex = 1;
         public Point Location = new Point(20, 20);
+        /// <summary>Company seals, the weekly challenges' reward.</summary>
+        public long Company;
+
+        /// <summary>The items held, each at its slot (Globals.InventorySize slots).</summary>
+        public List<ClientUserItem> Inventory = new List<ClientUserItem>
+        {
+            new ClientUserItem { Index = 1, InfoIndex = 2, Count = 20, Slot = 0 },
+            new ClientUserItem { Index = 2, InfoIndex = 4, Count = 5, Slot = 1 },
+            new ClientUserItem { Index = 3, InfoIndex = 6, Count = 1, Slot = 2 },
+        };
+        public HashSet<int> StoreFavourites = new HashSet<int>();
+        public HashSet<WeeklyChallengeType> WeeklyClaims = new HashSet<WeeklyChallengeType>();
+
+        public int SeasonExperience = 3500;
+        public bool SeasonPremium;
+        public List<ClientSeasonPassClaim> SeasonClaims = new List<ClientSeasonPassClaim>();
     }
 }

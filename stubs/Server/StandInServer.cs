@@ -15,7 +15,7 @@ using S = Library.Network.ServerPackets;
 
 namespace Server
 {
-    public sealed class StandInServer
+    public sealed partial class StandInServer
     {
         public const int DefaultPort = 7000;
 
@@ -80,6 +80,9 @@ namespace Server
                         Location = Character.Location,
                     });
                     connection.Enqueue(WorldEvents());
+                    connection.Enqueue(InventoryInfo());
+                    connection.Enqueue(new S.GameStoreFavourites { Favourites = Character.StoreFavourites.ToList() });
+                    connection.Enqueue(TopItems());
                 }
                 Console.WriteLine("A client connected.");
             }

@@ -45,6 +45,11 @@ namespace Client.Tests
         public static List<string> Texts(DXControl control) =>
             control.Controls.SelectMany(c => (c is DXLabel label ? new[] { label.Text } : new string[0]).Concat(Texts(c))).ToList();
 
+        /// <summary>How many of the item the inventory holds.</summary>
+        public static long Held(string name) => GameScene.Game.Inventory.Where(x => x?.Info.ItemName == name).Sum(x => x.Count);
+
+        public static string Chat => GameScene.Game.ChatBox.LogLabel.Text;
+
         public static DXButton MenuButton(string text) => GameScene.Game.MenuBox.Controls.OfType<DXButton>().Single(button => button.Label.Text == text);
 
         public void Dispose()

@@ -295,7 +295,7 @@ namespace Client.Scenes.Views
                     if (string.IsNullOrEmpty(CEnvir.BuyAddress))
                         return;
                     // The page address is the configured prefix with the character name appended.
-                    Process.Start($"{CEnvir.BuyAddress}{MapObject.User.Name}");
+                    System.Diagnostics.Process.Start($"{CEnvir.BuyAddress}{MapObject.User.Name}");
 
                 };
             };
@@ -803,6 +803,7 @@ namespace Client.Scenes.Views
             // The scroll bar range is the full result count. Together with VisibleSize 9, this
             // limits Value so the last page is full when possible.
             StoreScrollBar.MaxValue = StoreSearchResults.Count;
+            StoreInfo selected = SelectedStoreRow?.StoreInfo;
 
             for (int i = 0; i < StoreRows.Length; i++)
             {
@@ -818,6 +819,11 @@ namespace Client.Scenes.Views
                 StoreRows[i].Visible = true;
                 StoreRows[i].StoreInfo = StoreSearchResults[i + StoreScrollBar.Value];
             }
+
+            // A selected row that now shows another entry (or none) is let go, so that the buy
+            // panel never describes, or buys, another entry than the one highlighted.
+            if (SelectedStoreRow != null && SelectedStoreRow.StoreInfo != selected)
+                SelectedStoreRow = null;
         }
 
         private void UpdateBuyPanel()

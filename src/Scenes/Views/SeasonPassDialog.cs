@@ -656,12 +656,12 @@ namespace Client.Scenes.Views
             // Update free button based on current tier
             var tierReached = currentTier >= reward.Tier;
             // A tier counts as reached only when both the tier number and the experience check
-            // pass.
-            ClaimFreeButton.Enabled = !isClaimed && tierReached && canClaim;
+            // pass. A premium-only reward has no free claim.
+            ClaimFreeButton.Enabled = !isClaimed && tierReached && canClaim && !reward.IsPremiumOnly;
             ClaimFreeButton.Label.Text = isClaimed ? "Claimed" : "Claim Free";
 
             // Update premium button
-            ClaimPremiumButton.Enabled = !isPremiumClaimed && tierReached && canClaim && hasPremium && !reward.IsPremiumOnly;
+            ClaimPremiumButton.Enabled = !isPremiumClaimed && tierReached && canClaim && hasPremium;
             // Without premium, the label reads "Premium Only" while the button stays disabled.
             ClaimPremiumButton.Label.Text = isPremiumClaimed ? "Claimed" : (hasPremium ? "Claim Premium" : "Premium Only");
             // Premium-only rewards hide this button from players without premium.
