@@ -66,6 +66,14 @@ namespace Client.Tests
                 GameSession.Click(store.BuyButton);
                 GameSession.PumpUntil(() => GameSession.Held("Iron Sword") == 1);
                 GameSession.PumpUntil(() => store.GameGoldBox.Value == 300);
+
+                DXButton buyGameGold = store.Controls.SelectMany(c => c.Controls).OfType<DXButton>().Single(b => b.Label.Text == "Buy Game Gold");
+                Assert.True(buyGameGold.Enabled);
+                GameSession.Click(buyGameGold);
+                DXMessageBox box = GameScene.Game.Controls.OfType<DXMessageBox>().Single();
+                Assert.Contains("Do you want to continue?", GameSession.Texts(box).Single(t => t.Length > 20));
+                GameSession.Click(box.YesButton);
+                Assert.True(box.IsDisposed);
             }
         }
 
