@@ -44,6 +44,8 @@ namespace Client.Tests
                 GameSession.PumpUntil(() => GameSession.Held("Health Potion") == 23);
                 GameSession.PumpUntil(() => store.HuntGoldBox.Value == 1350);
                 Assert.Equal(1350, GameScene.Game.User.HuntGold);
+                GameSession.PumpUntil(() => store.TopItems.Count == 1);
+                Assert.Contains("Health Potion", GameSession.Texts(store).Last());
                 Assert.Contains("You bought 3 x Health Potion.", GameSession.Chat);
                 Assert.Equal(GameSession.Held("Health Potion"), GameScene.Game.InventoryBox.Grid.Grid[0].Item.Count);
             }
