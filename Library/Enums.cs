@@ -79,6 +79,21 @@ namespace Library
     {
         None,
         Inventory,
+        Inspect,
+        HeroPathShop,
+    }
+
+    public enum AchievementType
+    {
+        Kill,
+        Level,
+    }
+
+    public enum MilestoneGrade
+    {
+        Normal,
+        Elite,
+        Exceptional,
     }
 
     public enum MarketPlaceStoreSort

@@ -15,6 +15,14 @@ namespace Library
         public static DBCollection<ClientDailyLoginReward> DailyLoginRewardList = new DBCollection<ClientDailyLoginReward>();
         public static DBCollection<WeeklyChallengeEntry> WeeklyChallengeList = new DBCollection<WeeklyChallengeEntry>();
         public static DBCollection<ClientSeasonPassInfo> SeasonPassInfoList = new DBCollection<ClientSeasonPassInfo>();
+        public static DBCollection<MonsterInfo> MonsterInfoList = new DBCollection<MonsterInfo>();
+        public static DBCollection<AchievementInfo> AchievementInfoList = new DBCollection<AchievementInfo>();
+        public static DBCollection<MilestoneInfo> MilestoneInfoList = new DBCollection<MilestoneInfo>();
+        public static DBCollection<ParagonInfoStat> ParagonInfoStatList = new DBCollection<ParagonInfoStat>();
+        public static DBCollection<ClientUserHuntLog> HuntLogList = new DBCollection<ClientUserHuntLog>();
+        public static DBCollection<ClientHeroPathQuest> HeroPathQuestList = new DBCollection<ClientHeroPathQuest>();
+        public static DBCollection<ClientHeroPathMilestone> HeroPathMilestoneList = new DBCollection<ClientHeroPathMilestone>();
+        public static DBCollection<ClientHeroPathShopItem> HeroPathShopList = new DBCollection<ClientHeroPathShopItem>();
 
         /// <summary>The slots of a character's inventory.</summary>
         public const int InventorySize = 40;
@@ -32,6 +40,14 @@ namespace Library
             DailyLoginRewardList = session.GetCollection<ClientDailyLoginReward>();
             WeeklyChallengeList = session.GetCollection<WeeklyChallengeEntry>();
             SeasonPassInfoList = session.GetCollection<ClientSeasonPassInfo>();
+            MonsterInfoList = session.GetCollection<MonsterInfo>();
+            AchievementInfoList = session.GetCollection<AchievementInfo>();
+            MilestoneInfoList = session.GetCollection<MilestoneInfo>();
+            ParagonInfoStatList = session.GetCollection<ParagonInfoStat>();
+            HuntLogList = session.GetCollection<ClientUserHuntLog>();
+            HeroPathQuestList = session.GetCollection<ClientHeroPathQuest>();
+            HeroPathMilestoneList = session.GetCollection<ClientHeroPathMilestone>();
+            HeroPathShopList = session.GetCollection<ClientHeroPathShopItem>();
         }
     }
 }

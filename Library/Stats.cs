@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
 
 namespace Library
 {
@@ -9,10 +12,31 @@ namespace Library
         HP,
         [Description("Mana")]
         MP,
+        [Description("DC")]
+        MinimumDC,
+        [Description("DC")]
+        MaximumDC,
+        [Description("AC")]
+        MinimumAC,
+        [Description("AC")]
+        MaximumAC,
     }
 
+    /// <summary>An amount for each of some stats; a stat it does not hold reads 0.</summary>
     public sealed class Stats
     {
+        public Dictionary<Stat, int> Values { get; set; } = new Dictionary<Stat, int>();
+
+        public int this[Stat stat]
+        {
+            get => Values.TryGetValue(stat, out int value) ? value : 0;
+            set => Values[stat] = value;
+        }
+
+        /// <summary>The sum of the amounts (a character's spent paragon points).</summary>
+        [JsonIgnore]
+        public int Count => Values.Values.Sum();
+
         /// <summary>The stat's display name, or null when it has none.</summary>
         public static string GetName(Stat stat)
         {

@@ -63,3 +63,44 @@ namespace Library.Network.ClientPackets
         public bool IsPremium { get; set; }
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    public sealed class HeroPathRequestInfo : Packet
+    {
+    }
+
+    /// <summary>Claims the hero path reward for RequiredCompletions quests; 0 claims every reward reached.</summary>
+    public sealed class HeroPathClaimMilestone : Packet
+    {
+        public int RequiredCompletions { get; set; }
+    }
+
+    public sealed class HeroPathBuyShopItem : Packet
+    {
+        public int ShopIndex { get; set; }
+        public int Amount { get; set; }
+    }
+
+    /// <summary>Spends a paragon point on the stat.</summary>
+    public sealed class Paragon : Packet
+    {
+        public Stat Stat { get; set; }
+    }
+
+    public sealed class MilestoneClaim : Packet
+    {
+        public int Index { get; set; }
+    }
+
+    /// <summary>Wears the milestone's title (Active), or takes it off.</summary>
+    public sealed class MilestoneActive : Packet
+    {
+        public int Index { get; set; }
+        public bool Active { get; set; }
+    }
+
+    public sealed class HuntLogRequestInfo : Packet
+    {
+    }
+}

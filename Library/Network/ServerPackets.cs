@@ -120,3 +120,48 @@ namespace Library.Network.ServerPackets
         public ClientUserSeasonPass UserProgress { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    public sealed class HeroPathInfo : Packet
+    {
+        public string EventName { get; set; }
+        public string Description { get; set; }
+        public int Coins { get; set; }
+        public int CompletedCount { get; set; }
+        public System.Collections.Generic.List<ClientHeroPathQuest> Quests { get; set; }
+        public System.Collections.Generic.List<ClientHeroPathMilestone> Milestones { get; set; }
+        public System.Collections.Generic.List<ClientHeroPathShopItem> Shop { get; set; }
+    }
+
+    /// <summary>The character's paragon level and the points spent on each stat; sent at start and after a point is spent.</summary>
+    public sealed class ParagonInfo : Packet
+    {
+        public int ParagonLevel { get; set; }
+        public Stats SpentStats { get; set; }
+    }
+
+    /// <summary>The character's achievement progress and kill counts; sent at start and after they change.</summary>
+    public sealed class AchievementProgressInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientAchievementProgress> Progress { get; set; }
+        public System.Collections.Generic.List<ClientUserMonster> Monsters { get; set; }
+    }
+
+    /// <summary>The character's milestones; sent at start and after one changes.</summary>
+    public sealed class MilestoneList : Packet
+    {
+        public System.Collections.Generic.List<ClientUserMilestone> Milestones { get; set; }
+    }
+
+    /// <summary>The character has just earned a milestone's title.</summary>
+    public sealed class MilestoneAchieved : Packet
+    {
+        public SystemModels.MilestoneInfo Info { get; set; }
+    }
+
+    public sealed class HuntLogInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientUserHuntLog> HuntLogs { get; set; }
+    }
+}

@@ -31,8 +31,11 @@ namespace Client.Controls
                 _parent = value;
                 _parent?.Controls.Add(this);
                 UpdateIsVisible();
+                OnParentChanged();
             }
         }
+
+        protected virtual void OnParentChanged() { }
 
         private Point _location;
         public Point Location
@@ -184,6 +187,10 @@ namespace Client.Controls
         {
             MouseLeave?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Draws part of an image onto the scene, during the control's drawing (see <see cref="DXRenderer.PresentTexture"/>).</summary>
+        protected static void PresentTexture(object texture, DXControl parent, Rectangle displayArea, Color colour, DXControl control) =>
+            DXRenderer.PresentTexture(texture, displayArea, colour);
 
         public void OnBeforeDraw() => BeforeDraw?.Invoke(this, EventArgs.Empty);
         public void OnAfterDraw() => AfterDraw?.Invoke(this, EventArgs.Empty);

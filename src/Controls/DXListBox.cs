@@ -67,6 +67,13 @@ namespace Client.Controls
             if (Enabled && Parent is DXListBox list) list.SelectedItem = this;
             base.OnMouseClick(e);
         }
+
+        /// <summary>A selected row that goes leaves its list with no selection.</summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Parent is DXListBox list && list.SelectedItem == this) list.SelectedItem = null;
+            base.Dispose(disposing);
+        }
     }
 
     /// <summary>

@@ -8,9 +8,21 @@ namespace Client.Controls
 {
     public static class DXRenderer
     {
+        private static Graphics _graphics;
+
+        /// <summary>An image drawn by a control while it draws: the art is not shipped, so its area is filled in the colour.</summary>
+        public static void PresentTexture(object texture, Rectangle displayArea, Color colour)
+        {
+            if (_graphics == null) return;
+            using (SolidBrush brush = new SolidBrush(colour))
+                _graphics.FillRectangle(brush, displayArea);
+        }
+
         public static void Draw(Graphics graphics, DXControl control, float opacity = 1F, bool enabled = true)
         {
             if (control == null || !control.Visible || control.IsDisposed) return;
+
+            _graphics = graphics;
 
             control.OnBeforeDraw();
             opacity *= control.Opacity;
@@ -30,9 +42,9 @@ namespace Client.Controls
 
             if (control is DXLabel label && label.Text.Length > 0)
             {
-                // Text is wrapped only where the label asks for it (or breaks its own lines); otherwise it is clipped.
+                // Text wraps inside a label of several lines; a label one line high shows as much of its line as fits.
                 TextFormatFlags format = label.DrawFormat | TextFormatFlags.NoPadding;
-                if ((format & TextFormatFlags.WordBreak) == 0 && !label.Text.Contains("\n")) format |= TextFormatFlags.SingleLine;
+                if (area.Height < label.Font.Height * 2 && !label.Text.Contains("\n")) format |= TextFormatFlags.SingleLine;
 
                 if (label.Outline)
                     foreach (Point offset in new[] { new Point(-1, 0), new Point(1, 0), new Point(0, -1), new Point(0, 1) })

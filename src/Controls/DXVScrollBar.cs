@@ -14,7 +14,8 @@ namespace Client.Controls
         private readonly DXControl _thumb;
 
         public int MinValue { get; set; }
-        public int Change { get; set; } = 1;
+        /// <summary>The step of a button or a wheel notch; lists that scroll by pixels and set none (AchievementDialog) move 15, as the tracker does.</summary>
+        public int Change { get; set; } = 15;
 
         private int _maxValue, _visibleSize;
         public int MaxValue

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using Client.Controls;
@@ -21,7 +22,7 @@ namespace Client.Envir
         public static Connection Connection;
         private static DateTime _nextConnect;
 
-        public static Dictionary<LibraryFile, MirLibrary> LibraryList = new Dictionary<LibraryFile, MirLibrary>();
+        public static Dictionary<LibraryFile, MirLibrary> LibraryList = Enum.GetValues(typeof(LibraryFile)).Cast<LibraryFile>().ToDictionary(file => file, file => new MirLibrary());
 
         /// <summary>The client's own saved settings (window places and sizes), in Settings.json beside the program.</summary>
         public static Session Session = new Session(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.json"));
@@ -204,6 +205,44 @@ namespace Client.Envir
         private static void Process(S.SeasonPassInfo p)
         {
             GameScene.Game?.SeasonPassBox.UpdateSeasonPassInfo(p.SeasonPass, p.UserProgress);
+        }
+
+        private static void Process(S.HeroPathInfo p)
+        {
+            GameScene.Game?.HeroPathBox.UpdateInfo(p);
+        }
+
+        private static void Process(S.ParagonInfo p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.User.ParagonLevel = p.ParagonLevel;
+            GameScene.Game.User.ParagonSpentStats = p.SpentStats ?? new Stats();
+            GameScene.Game.ParagonBox.Refresh();
+        }
+
+        private static void Process(S.AchievementProgressInfo p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.AchievementProgress = p.Progress;
+            GameScene.Game.UserMonsters = p.Monsters;
+            GameScene.Game.AchievementBox.UpdateCells();
+        }
+
+        private static void Process(S.MilestoneList p)
+        {
+            GameScene.Game?.MilestoneBox.Tab.Update(p.Milestones);
+        }
+
+        private static void Process(S.MilestoneAchieved p)
+        {
+            GameScene.Game?.MilestoneAchievedBox.Show(p.Info);
+        }
+
+        private static void Process(S.HuntLogInfo p)
+        {
+            GameScene.Game?.HuntLogBox.UpdateHuntLogInfo(p.HuntLogs);
         }
 
         #region Mouse

@@ -8,10 +8,25 @@ namespace Client.Envir
         DragonRepairC,
     }
 
+    public enum ImageType
+    {
+        Image,
+    }
+
     /// <summary>
-    /// An art library. The art files are not shipped, so <see cref="CEnvir.LibraryList"/> holds none and images are drawn as blank placeholders.
+    /// An art library. The art files are not shipped: <see cref="CEnvir.LibraryList"/> holds one empty library a file, which
+    /// has no image, and image controls are drawn as blank placeholders.
     /// </summary>
     public sealed class MirLibrary
     {
+        public MirImage CreateImage(int index, ImageType type) => null;
+    }
+
+    /// <summary>One image of an art library.</summary>
+    public sealed class MirImage
+    {
+        public object Image { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
     }
 }

@@ -9,5 +9,8 @@ namespace Client.Models
         public long Gold { get; set; }
         public long HuntGold { get; set; }
         public long GameGold { get; set; }
+        public int ParagonLevel { get; set; }
+        /// <summary>The paragon points spent on each stat; Count is all the points spent.</summary>
+        public Stats ParagonSpentStats { get; set; } = new Stats();
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using Client.Controls;
 using Client.Envir;
@@ -41,12 +42,24 @@ namespace Client.Scenes
         public DailyLoginDialog DailyLoginBox;
         public WeeklyChallengeDialog WeeklyChallengeBox;
         public SeasonPassDialog SeasonPassBox;
+        public HeroPathDialog HeroPathBox;
+        public ParagonDialog ParagonBox;
+        public AchievementDialog AchievementBox;
+        public MilestoneDialog MilestoneBox;
+        public MilestoneAchievedDialog MilestoneAchievedBox;
+        public HuntLogDialog HuntLogBox;
+
+        /// <summary>The character's achievement progress and kill counts, as the server last sent them.</summary>
+        public IEnumerable<ClientAchievementProgress> AchievementProgress;
+        public IEnumerable<ClientUserMonster> UserMonsters;
 
         /// <summary>The character's items by slot, as the server last sent them.</summary>
         public ClientUserItem[] Inventory = new ClientUserItem[Globals.InventorySize];
 
         public GameScene()
         {
+            // Windows built below read the scene through Game.
+            Game = this;
             Size = Config.GameSize;
             BackColour = Color.FromArgb(24, 28, 24);
 
@@ -68,6 +81,14 @@ namespace Client.Scenes
             RequestWhenOpened(DailyLoginBox, () => new C.DailyLoginRequestInfo());
             RequestWhenOpened(WeeklyChallengeBox, () => new C.WeeklyChallengeRequestInfo());
             RequestWhenOpened(SeasonPassBox, () => new C.SeasonPassRequestInfo());
+            HeroPathBox = new HeroPathDialog { Parent = this, Visible = false, Location = new Point(60, 60) };
+            ParagonBox = new ParagonDialog { Parent = this, Visible = false, Location = new Point(300, 120) };
+            AchievementBox = new AchievementDialog { Parent = this, Visible = false, Location = new Point(250, 60) };
+            MilestoneBox = new MilestoneDialog { Parent = this, Visible = false, Location = new Point(150, 80) };
+            MilestoneAchievedBox = new MilestoneAchievedDialog { Parent = this, Visible = false };
+            MilestoneAchievedBox.Location = new Point((Size.Width - MilestoneAchievedBox.Size.Width) / 2, 200);
+            HuntLogBox = new HuntLogDialog { Parent = this, Visible = false, Location = new Point(10, 10) };
+            RequestWhenOpened(HuntLogBox, () => new C.HuntLogRequestInfo());
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -84,6 +105,11 @@ namespace Client.Scenes
             MenuBox.AddButton("Daily Login", DailyLoginBox);
             MenuBox.AddButton("Weekly Challenges", WeeklyChallengeBox);
             MenuBox.AddButton("Season Pass", SeasonPassBox);
+            MenuBox.AddButton("Hero Path", HeroPathBox);
+            MenuBox.AddButton("Paragon", ParagonBox);
+            MenuBox.AddButton("Achievements", AchievementBox);
+            MenuBox.AddButton("Milestones", MilestoneBox);
+            MenuBox.AddButton("Hunt Log", HuntLogBox);
             MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 90);
 
             WorldEventTrackerBox = new WorldEventTrackerDialog { Parent = this, Visible = false };

@@ -32,5 +32,18 @@ namespace Server
         public int SeasonExperience = 3500;
         public bool SeasonPremium;
         public List<ClientSeasonPassClaim> SeasonClaims = new List<ClientSeasonPassClaim>();
+
+        /// <summary>Kills by monster name.</summary>
+        public Dictionary<string, long> Kills = new Dictionary<string, long>(System.StringComparer.OrdinalIgnoreCase) { ["Oma Warrior"] = 50, ["Deer"] = 12, ["Hen"] = 3 };
+        public int ParagonLevel = 4;
+        public Stats ParagonSpentStats = new Stats();
+        public int HeroCoins = 120;
+        public HashSet<int> HeroPathClaims = new HashSet<int>();
+        /// <summary>Hero path shop items bought, by shop index.</summary>
+        public Dictionary<int, int> HeroShopBought = new Dictionary<int, int>();
+        /// <summary>When each milestone earned was earned, by milestone index.</summary>
+        public Dictionary<int, System.DateTime> MilestonesEarned = new Dictionary<int, System.DateTime>();
+        public HashSet<int> MilestonesClaimed = new HashSet<int>();
+        public int ActiveMilestone;
     }
 }

@@ -70,6 +70,13 @@ namespace Server
             }
         }
 
+        private void GiveGold(long gold)
+        {
+            if (gold <= 0) return;
+            Character.Gold += gold;
+            SendBalances();
+        }
+
         private static string CurrencyName(Currency currency) => currency == Currency.GameGold ? "Game Gold" : currency == Currency.HuntGold ? "Hunt Gold" : "Gold";
 
         /// <summary>Whether the balance holds the price; when it does not, says so in the chat.</summary>
@@ -262,11 +269,7 @@ namespace Server
             else
             {
                 Character.SeasonClaims.Add(new ClientSeasonPassClaim { Tier = p.Tier, IsPremium = p.IsPremium });
-                if (gold > 0)
-                {
-                    Character.Gold += gold;
-                    SendBalances();
-                }
+                GiveGold(gold);
                 Chat($"Tier {p.Tier} reward claimed.");
             }
             Send(SeasonPassInfo());

@@ -30,6 +30,7 @@ namespace Server
         public StandInServer(int port)
         {
             Globals.Load(Globals.DataFile);
+            EarnMilestones(false);
 
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
@@ -83,6 +84,9 @@ namespace Server
                     connection.Enqueue(InventoryInfo());
                     connection.Enqueue(new S.GameStoreFavourites { Favourites = Character.StoreFavourites.ToList() });
                     connection.Enqueue(TopItems());
+                    connection.Enqueue(ParagonInfo());
+                    connection.Enqueue(AchievementProgressInfo());
+                    connection.Enqueue(MilestoneList());
                 }
                 Console.WriteLine("A client connected.");
             }
@@ -172,14 +176,27 @@ namespace Server
             lock (this)
                 Character.Level++;
             Send(new S.LevelUpAnnouncement { Name = Character.Name, Level = Character.Level, FaceIndex = (int)Character.Class });
+            Send(AchievementProgressInfo());
             return $"{Character.Name} is now level {Character.Level}.";
         }
 
-        /// <summary>The character kills one of the named monster: each running world event that still needs it counts the kill, and every client gets the events again.</summary>
+        /// <summary>
+        /// The character kills one of the named monster: its kill count goes up (achievements, milestones, hunt logs), each
+        /// running world event that still needs it counts the kill, and every client gets what changed.
+        /// </summary>
         public string Kill(string monsterName)
         {
             int counted = 0;
             lock (this)
+            {
+                if (!Globals.MonsterInfoList.Binding.Any(x => string.Equals(x.MonsterName, monsterName, StringComparison.OrdinalIgnoreCase)))
+                    return $"There is no monster named {monsterName}.";
+
+                Character.Kills[monsterName] = Kills(monsterName) + 1;
+                Send(AchievementProgressInfo());
+                EarnMilestones(true);
+                Send(MilestoneList());
+
                 foreach (ClientWorldEventInfo worldEvent in RunningWorldEvents())
                     foreach (ClientWorldEventMonster monster in worldEvent.Monsters ?? new List<ClientWorldEventMonster>())
                         if (string.Equals(monster.MonsterName, monsterName, StringComparison.OrdinalIgnoreCase) && monster.CurrentKills < monster.RequiredKills)
@@ -187,11 +204,10 @@ namespace Server
                             monster.CurrentKills++;
                             counted++;
                         }
+                if (counted > 0) Send(WorldEvents());
+            }
 
-            if (counted == 0) return $"No running world event needs {monsterName}.";
-
-            Send(WorldEvents());
-            return $"{monsterName} killed: {counted} world event objective(s) counted it.";
+            return $"{monsterName} killed ({Kills(monsterName)} in all); {counted} world event objective(s) counted it.";
         }
     }
 }

@@ -6,7 +6,7 @@ using Library;
 using Client.Envir;
 using Client.UserModels;
 using Library.SystemModels;
-using C = Library.ClientPackets;
+using C = Library.Network.ClientPackets;
 using SD = System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
