@@ -23,6 +23,7 @@ namespace Library
         public static DBCollection<ClientHeroPathQuest> HeroPathQuestList = new DBCollection<ClientHeroPathQuest>();
         public static DBCollection<ClientHeroPathMilestone> HeroPathMilestoneList = new DBCollection<ClientHeroPathMilestone>();
         public static DBCollection<ClientHeroPathShopItem> HeroPathShopList = new DBCollection<ClientHeroPathShopItem>();
+        public static DBCollection<ClientTripleTriadCard> TripleTriadCardList = new DBCollection<ClientTripleTriadCard>();
 
         /// <summary>The slots of a character's inventory.</summary>
         public const int InventorySize = 40;
@@ -48,6 +49,7 @@ namespace Library
             HeroPathQuestList = session.GetCollection<ClientHeroPathQuest>();
             HeroPathMilestoneList = session.GetCollection<ClientHeroPathMilestone>();
             HeroPathShopList = session.GetCollection<ClientHeroPathShopItem>();
+            TripleTriadCardList = session.GetCollection<ClientTripleTriadCard>();
         }
     }
 }

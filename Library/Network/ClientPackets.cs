@@ -104,3 +104,55 @@ namespace Library.Network.ClientPackets
     {
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    public sealed class TripleTriadRequestDeck : Packet
+    {
+    }
+
+    public sealed class TripleTriadRequestCardList : Packet
+    {
+    }
+
+    /// <summary>The deck: up to five card indices.</summary>
+    public sealed class TripleTriadUpdateDeck : Packet
+    {
+        public System.Collections.Generic.List<int> CardIndices { get; set; }
+    }
+
+    public sealed class TripleTriadGameInvite : Packet
+    {
+        public string PlayerName { get; set; }
+    }
+
+    public sealed class TripleTriadGameInviteResponse : Packet
+    {
+        public uint ChallengerObjectID { get; set; }
+        public bool Accepted { get; set; }
+    }
+
+    /// <summary>Whether other players may invite the character.</summary>
+    public sealed class TripleTriadToggleInvites : Packet
+    {
+        public bool Enabled { get; set; }
+    }
+
+    /// <summary>Plays the card at CardIndex in the hand onto the board cell.</summary>
+    public sealed class TripleTriadPlaceCard : Packet
+    {
+        public int CardIndex { get; set; }
+        public int GridX { get; set; }
+        public int GridY { get; set; }
+    }
+
+    public sealed class TripleTriadForfeit : Packet
+    {
+    }
+
+    public sealed class CardCollectionLeaderboardRequest : Packet
+    {
+        public CardCollectionLeaderboardType Type { get; set; }
+        public int StartIndex { get; set; }
+    }
+}

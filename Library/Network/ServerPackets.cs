@@ -165,3 +165,55 @@ namespace Library.Network.ServerPackets
         public System.Collections.Generic.List<ClientUserHuntLog> HuntLogs { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>
+    /// A Triple Triad game: GameState 0 waiting, 1 player 1 to move, 2 player 2 to move, 3 ended. Hands and board cards
+    /// carry the cards' image indices.
+    /// </summary>
+    public sealed class TripleTriadGameState : Packet
+    {
+        public byte GameState { get; set; }
+        public string Player1Name { get; set; }
+        public string Player2Name { get; set; }
+        public System.Collections.Generic.List<ClientTripleTriadGridCard> Grid { get; set; } = new System.Collections.Generic.List<ClientTripleTriadGridCard>();
+        public System.Collections.Generic.List<int> Player1Hand { get; set; }
+        public System.Collections.Generic.List<int> Player2Hand { get; set; }
+        public int Player1Score { get; set; }
+        public int Player2Score { get; set; }
+    }
+
+    /// <summary>Every card, with how many the character owns.</summary>
+    public sealed class TripleTriadCardList : Packet
+    {
+        public System.Collections.Generic.List<ClientTripleTriadCard> Cards { get; set; }
+    }
+
+    public sealed class TripleTriadDeck : Packet
+    {
+        public System.Collections.Generic.List<int> CardIndices { get; set; }
+    }
+
+    /// <summary>Another player challenges the character.</summary>
+    public sealed class TripleTriadInvite : Packet
+    {
+        public string PlayerName { get; set; }
+        public uint ChallengerObjectID { get; set; }
+    }
+
+    /// <summary>The end of the character's game, from its side.</summary>
+    public sealed class TripleTriadGameEnd : Packet
+    {
+        public TripleTriadGameResult Result { get; set; }
+        public string Message { get; set; }
+    }
+
+    public sealed class CardCollectionLeaderboard : Packet
+    {
+        public int Total { get; set; }
+        public CardCollectionLeaderboardType Type { get; set; }
+        public int StartIndex { get; set; }
+        public System.Collections.Generic.List<CardCollectionLeaderboardEntry> Entries { get; set; }
+    }
+}

@@ -6,6 +6,12 @@ namespace Client.Controls
     public enum DXMessageBoxButtons
     {
         YesNo,
+        OK,
+    }
+
+    public enum DialogAction
+    {
+        None,
     }
 
     /// <summary>A question in the middle of the scene; it shows itself, and closes after Yes or No.</summary>
@@ -27,12 +33,21 @@ namespace Client.Controls
 
             YesButton = new DXButton { Parent = this, Label = { Text = "Yes" }, Location = new Point(Size.Width / 2 - 85, ClientArea.Bottom - 28) };
             NoButton = new DXButton { Parent = this, Label = { Text = "No" }, Location = new Point(Size.Width / 2 + 5, ClientArea.Bottom - 28) };
+            if (buttons == DXMessageBoxButtons.OK)
+            {
+                YesButton.Label.Text = "OK";
+                YesButton.Location = new Point((Size.Width - YesButton.Size.Width) / 2, YesButton.Location.Y);
+                NoButton.Visible = false;
+            }
             YesButton.MouseClick += (o, e) => Dispose();
             NoButton.MouseClick += (o, e) => Dispose();
             CloseButton.MouseClick += (o, e) => Dispose();
 
             Centre(this);
         }
+
+        /// <summary>Tells the player something, with an OK button.</summary>
+        public static DXMessageBox Show(string message, string caption, DialogAction action) => new DXMessageBox(message, caption, DXMessageBoxButtons.OK);
 
         /// <summary>Places a window in the middle of its scene, in front.</summary>
         public static void Centre(DXWindow window)

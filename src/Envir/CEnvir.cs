@@ -245,6 +245,39 @@ namespace Client.Envir
             GameScene.Game?.HuntLogBox.UpdateHuntLogInfo(p.HuntLogs);
         }
 
+        private static void Process(S.TripleTriadCardList p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.TripleTriadBox.UpdateCardInfo(p.Cards);
+            GameScene.Game.CardCollectionBox.UpdateCardCollection(p.Cards);
+        }
+
+        private static void Process(S.TripleTriadDeck p)
+        {
+            GameScene.Game?.TripleTriadBox.UpdateDeck(p.CardIndices);
+        }
+
+        private static void Process(S.TripleTriadGameState p)
+        {
+            GameScene.Game?.TripleTriadBox.UpdateGameState(p);
+        }
+
+        private static void Process(S.TripleTriadGameEnd p)
+        {
+            GameScene.Game?.TripleTriadBox.OnGameEnd(p.Result, p.Message);
+        }
+
+        private static void Process(S.TripleTriadInvite p)
+        {
+            GameScene.Game?.TripleTriadBox.ShowInvite(p.PlayerName, p.ChallengerObjectID);
+        }
+
+        private static void Process(S.CardCollectionLeaderboard p)
+        {
+            GameScene.Game?.CardCollectionLeaderboardBox?.Update(p);
+        }
+
         #region Mouse
 
         // The main form's mouse, in form coordinates, routed to the top-most control under it that takes the mouse.

@@ -48,6 +48,10 @@ namespace Client.Scenes
         public MilestoneDialog MilestoneBox;
         public MilestoneAchievedDialog MilestoneAchievedBox;
         public HuntLogDialog HuntLogBox;
+        public TripleTriadDialog TripleTriadBox;
+        public CardCollectionDialog CardCollectionBox;
+        /// <summary>Made by the card collection when its leaderboard is first opened.</summary>
+        public CardCollectionLeaderboardDialog CardCollectionLeaderboardBox { get; set; }
 
         /// <summary>The character's achievement progress and kill counts, as the server last sent them.</summary>
         public IEnumerable<ClientAchievementProgress> AchievementProgress;
@@ -89,6 +93,8 @@ namespace Client.Scenes
             MilestoneAchievedBox.Location = new Point((Size.Width - MilestoneAchievedBox.Size.Width) / 2, 200);
             HuntLogBox = new HuntLogDialog { Parent = this, Visible = false, Location = new Point(10, 10) };
             RequestWhenOpened(HuntLogBox, () => new C.HuntLogRequestInfo());
+            TripleTriadBox = new TripleTriadDialog { Parent = this };
+            CardCollectionBox = new CardCollectionDialog { Parent = this };
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -110,6 +116,8 @@ namespace Client.Scenes
             MenuBox.AddButton("Achievements", AchievementBox);
             MenuBox.AddButton("Milestones", MilestoneBox);
             MenuBox.AddButton("Hunt Log", HuntLogBox);
+            MenuBox.AddButton("Triple Triad", TripleTriadBox);
+            MenuBox.AddButton("Card Collection", CardCollectionBox);
             MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 90);
 
             WorldEventTrackerBox = new WorldEventTrackerDialog { Parent = this, Visible = false };

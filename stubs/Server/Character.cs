@@ -45,5 +45,10 @@ namespace Server
         public Dictionary<int, System.DateTime> MilestonesEarned = new Dictionary<int, System.DateTime>();
         public HashSet<int> MilestonesClaimed = new HashSet<int>();
         public int ActiveMilestone;
+
+        /// <summary>The Triple Triad deck: up to five card indices.</summary>
+        public List<int> Deck = new List<int> { 1, 2, 3, 4, 5 };
+        public bool TripleTriadInvites = true;
+        public int TripleTriadWins;
     }
 }

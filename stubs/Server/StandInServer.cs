@@ -158,6 +158,8 @@ namespace Server
                     return LevelUp();
                 case "kill":
                     return Kill(words.Length > 1 ? words[1] : string.Empty);
+                case "invite":
+                    return TripleTriadInvite();
                 default:
                     return $"Unknown command: {words[0]}";
             }

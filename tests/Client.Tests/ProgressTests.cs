@@ -94,9 +94,9 @@ namespace Client.Tests
 
                 session.Server.Kill("Oma King");
                 session.Server.Kill("Oma Warrior");
-                GameSession.PumpUntil(() => Progress(achievements, "King Slayer") == "Complete");
+                GameSession.PumpUntil(() => Progress(achievements, "Orc Bane") == "51/200");
                 Assert.Equal("Complete", Progress(achievements, "Orc Slayer"));
-                Assert.Equal("51/200", Progress(achievements, "Orc Bane"));
+                Assert.Equal("Complete", Progress(achievements, "King Slayer"));
 
                 for (int i = 0; i < 3; i++) session.Server.LevelUp();
                 GameSession.PumpUntil(() => achievements.Achievements.Any(c => c.NameLabel.Text == "Veteran"));

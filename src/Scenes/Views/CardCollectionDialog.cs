@@ -95,7 +95,7 @@ namespace Client.Scenes.Views
                 // Request leaderboard data
                 Envir.CEnvir.Enqueue(new CardCollectionLeaderboardRequest 
                 { 
-                    Type = CardCollectionLeaderboardType.Total,
+                    Type = CardCollectionLeaderboardType.TotalCards,
                     StartIndex = 0 
                 });
             };
@@ -316,8 +316,8 @@ namespace Client.Scenes.Views
                 IsControl = false
             };
 
-            // Placed from the size at construction time, before the dialog sets the 100x140 cell
-            // size.
+            // Placed at the bottom of the cell; OnSizeChanged keeps it there once the dialog sets
+            // the 100x140 cell size.
             _quantityLabel = new DXLabel
             {
                 Parent = this,
@@ -398,6 +398,12 @@ namespace Client.Scenes.Views
                 IsControl = false,
                 Visible = false
             };
+        }
+
+        public override void OnSizeChanged(Size oValue, Size nValue)
+        {
+            base.OnSizeChanged(oValue, nValue);
+            if (_quantityLabel != null) _quantityLabel.Location = new Point(5, nValue.Height - 20);
         }
 
         private void UpdateCard()

@@ -66,7 +66,7 @@ namespace Client.Scenes.Views
             new DXListBoxItem {Parent = _typeComboBox.ListBox, Label = { Text = "Total Cards" }, Item = CardCollectionLeaderboardType.TotalCards};
             new DXListBoxItem {Parent = _typeComboBox.ListBox, Label = { Text = "Unique Cards" }, Item = CardCollectionLeaderboardType.UniqueCards};
             new DXListBoxItem {Parent = _typeComboBox.ListBox, Label = { Text = "Player Wins" }, Item = CardCollectionLeaderboardType.PlayerWins};
-            _typeComboBox.ListBox.SelectItem(0);
+            _typeComboBox.ListBox.SelectItem(CardCollectionLeaderboardType.TotalCards);
 
             // Changing the measure restarts at the top, since a start index from one ranking means
             // nothing in another.

@@ -7,7 +7,6 @@ using Client.Scenes;
 using Library;
 using Library.Network.ClientPackets;
 using Library.Network.ServerPackets;
-using SlimDX.DirectInput;
 
 namespace Client.Scenes.Views
 {
@@ -45,8 +44,8 @@ namespace Client.Scenes.Views
                 Visible = false
             };
 
-            // The remove button is placed from the control's width as it is at construction time;
-            // it is only shown while the slot holds a card.
+            // The remove button sits in the top-right corner (OnSizeChanged keeps it there once the
+            // dialog sets the slot's size); it is only shown while the slot holds a card.
             _removeButton = new DXButton
             {
                 Parent = this,
@@ -129,6 +128,12 @@ namespace Client.Scenes.Views
                 IsControl = false,
                 Visible = false
             };
+        }
+
+        public override void OnSizeChanged(Size oValue, Size nValue)
+        {
+            base.OnSizeChanged(oValue, nValue);
+            if (_removeButton != null) _removeButton.Location = new Point(nValue.Width - 20, 0);
         }
 
         /// <summary>

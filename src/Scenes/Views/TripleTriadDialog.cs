@@ -131,14 +131,14 @@ namespace Client.Scenes.Views
             _timerLabel = new DXLabel { Parent = this, Location = new Point(ClientArea.X + 450, ClientArea.Y + 160), ForeColour = Color.Cyan, Font = new Font(Config.FontName, 10F, FontStyle.Bold), Text = "Time: 00:00" };
             
             int buttonY = ClientArea.Y + 190;
-            _invitePlayerTextBox = new DXTextBox { Parent = this, Location = new Point(ClientArea.X + 450, buttonY), Size = new Size(120, 20), Border = true, BorderColour = Color.Gray, Visible = true, IsControl = true, IsEnabled = true };
+            _invitePlayerTextBox = new DXTextBox { Parent = this, Location = new Point(ClientArea.X + 450, buttonY), Size = new Size(120, 20), Border = true, BorderColour = Color.Gray, Visible = true, IsControl = true, Enabled = true };
             _invitePlayerTextBox.TextBox.TextChanged += (o, e) => { };
             int inviteButtonY = buttonY + 25;
-            _inviteButton = new DXButton { Parent = this, Label = { Text = "Invite Player" }, Location = new Point(ClientArea.X + 450, inviteButtonY), Size = new Size(90, 25), Visible = true, IsControl = true, IsEnabled = true };
+            _inviteButton = new DXButton { Parent = this, Label = { Text = "Invite Player" }, Location = new Point(ClientArea.X + 450, inviteButtonY), Size = new Size(90, 25), Visible = true, IsControl = true, Enabled = true };
             _inviteButton.MouseClick += (o, e) => OnInvitePlayerClick();
 
             int toggleButtonY = inviteButtonY + 30;
-            _toggleInvitesButton = new DXButton { Parent = this, Label = { Text = "Invites: ON" }, Location = new Point(ClientArea.X + 450, toggleButtonY), Size = new Size(90, 25), Visible = true, IsControl = true, IsEnabled = true };
+            _toggleInvitesButton = new DXButton { Parent = this, Label = { Text = "Invites: ON" }, Location = new Point(ClientArea.X + 450, toggleButtonY), Size = new Size(90, 25), Visible = true, IsControl = true, Enabled = true };
             _toggleInvitesButton.MouseClick += (o, e) => OnToggleInvitesClick();
 
             _giveUpButton = new DXButton { Parent = this, Label = { Text = "Give Up" }, Location = new Point(ClientArea.X + 350, inviteButtonY), Size = new Size(70, 25), Visible = false };
