@@ -66,6 +66,9 @@ namespace Library
     {
         None,
         Gold,
+        SpeedTonic,
+        FortuneTonic,
+        StrengthTonic,
     }
 
     public enum Currency
@@ -87,6 +90,35 @@ namespace Library
     {
         Kill,
         Level,
+    }
+
+    public enum HeroManagementAction
+    {
+        Create,
+        Summon,
+        Despawn,
+        Dismiss,
+    }
+
+    public enum MonsterImage
+    {
+        None,
+        OmaWarrior,
+        OmaKing,
+        Deer,
+        Hen,
+        Sheep,
+    }
+
+    public enum EquipmentSlot
+    {
+        Weapon,
+        Armour,
+        Necklace,
+        BraceletL,
+        BraceletR,
+        RingL,
+        RingR,
     }
 
     public enum MilestoneGrade

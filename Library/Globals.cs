@@ -24,6 +24,7 @@ namespace Library
         public static DBCollection<ClientHeroPathMilestone> HeroPathMilestoneList = new DBCollection<ClientHeroPathMilestone>();
         public static DBCollection<ClientHeroPathShopItem> HeroPathShopList = new DBCollection<ClientHeroPathShopItem>();
         public static DBCollection<ClientTripleTriadCard> TripleTriadCardList = new DBCollection<ClientTripleTriadCard>();
+        public static DBCollection<ClientDispatchMap> DispatchMapList = new DBCollection<ClientDispatchMap>();
 
         /// <summary>The slots of a character's inventory.</summary>
         public const int InventorySize = 40;
@@ -50,6 +51,7 @@ namespace Library
             HeroPathMilestoneList = session.GetCollection<ClientHeroPathMilestone>();
             HeroPathShopList = session.GetCollection<ClientHeroPathShopItem>();
             TripleTriadCardList = session.GetCollection<ClientTripleTriadCard>();
+            DispatchMapList = session.GetCollection<ClientDispatchMap>();
         }
     }
 }

@@ -20,6 +20,18 @@ namespace Library
         MinimumAC,
         [Description("AC")]
         MaximumAC,
+        [Description("MC")]
+        MinimumMC,
+        [Description("MC")]
+        MaximumMC,
+        [Description("SC")]
+        MinimumSC,
+        [Description("SC")]
+        MaximumSC,
+        [Description("MR")]
+        MinimumMR,
+        [Description("MR")]
+        MaximumMR,
     }
 
     /// <summary>An amount for each of some stats; a stat it does not hold reads 0.</summary>

@@ -156,3 +156,86 @@ namespace Library.Network.ClientPackets
         public int StartIndex { get; set; }
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    public sealed class CompanionDispatchRequestInfo : Packet
+    {
+    }
+
+    /// <summary>Sends the companions to the map.</summary>
+    public sealed class CompanionDispatchStart : Packet
+    {
+        public int MapIndex { get; set; }
+        public System.Collections.Generic.List<int> CompanionIndexes { get; set; }
+    }
+
+    public sealed class CompanionDispatchClaim : Packet
+    {
+    }
+
+    /// <summary>Uses the stat pot at Link on the companion.</summary>
+    public sealed class UseCompanionStatPot : Packet
+    {
+        public CellLinkInfo Link { get; set; }
+        public int CompanionIndex { get; set; }
+    }
+
+    public sealed class PetBattleSubmitTeam : Packet
+    {
+        public int BattleId { get; set; }
+        public System.Collections.Generic.List<int> CompanionIndices { get; set; }
+    }
+
+    /// <summary>One turn: the active pet's ability Index, or (IsSwitch) a switch to the team's pet Index.</summary>
+    public sealed class PetBattleTurn : Packet
+    {
+        public int BattleId { get; set; }
+        public bool IsSwitch { get; set; }
+        public int Index { get; set; }
+    }
+
+    public sealed class PetBattleForfeit : Packet
+    {
+        public int BattleId { get; set; }
+    }
+
+    public sealed class HeroManagement : Packet
+    {
+        public HeroManagementAction Action { get; set; }
+        public MirClass Class { get; set; }
+    }
+
+    public sealed class BeastmasterSummonPet : Packet
+    {
+        public int MonsterIndex { get; set; }
+    }
+
+    /// <summary>An admin sets the portrait shown for a monster (0: its own image).</summary>
+    public sealed class SetBeastmasterPortrait : Packet
+    {
+        public int MonsterIndex { get; set; }
+        public int PortraitIndex { get; set; }
+    }
+
+    public sealed class WardrobeRequestInfo : Packet
+    {
+    }
+
+    /// <summary>Saves what the character wears as the outfit in Slot.</summary>
+    public sealed class WardrobeSave : Packet
+    {
+        public int Slot { get; set; }
+        public string Name { get; set; }
+    }
+
+    public sealed class WardrobeWear : Packet
+    {
+        public int Slot { get; set; }
+    }
+
+    public sealed class WardrobeClear : Packet
+    {
+        public int Slot { get; set; }
+    }
+}

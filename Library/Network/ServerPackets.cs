@@ -217,3 +217,115 @@ namespace Library.Network.ServerPackets
         public System.Collections.Generic.List<CardCollectionLeaderboardEntry> Entries { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>The character's companions and the active one; sent at start and after one changes.</summary>
+    public sealed class UserCompanions : Packet
+    {
+        public System.Collections.Generic.List<ClientUserCompanion> Companions { get; set; }
+        public int ActiveIndex { get; set; }
+    }
+
+    /// <summary>The dispatch: Status 0 idle, 1 out (Remaining of Duration left), 2 back with the pending rewards.</summary>
+    public sealed class CompanionDispatchInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientDispatchMap> Maps { get; set; }
+        public System.Collections.Generic.List<ClientDispatchCompanion> Companions { get; set; }
+        public System.Collections.Generic.List<int> SelectedCompanions { get; set; }
+        public System.Collections.Generic.List<ClientDispatchItem> PendingItems { get; set; }
+        public int Status { get; set; }
+        public System.TimeSpan Remaining { get; set; }
+        public System.TimeSpan Duration { get; set; }
+        public int Level { get; set; }
+        public long Experience { get; set; }
+        public long RequiredExperience { get; set; }
+        public string MapName { get; set; }
+        public bool Success { get; set; }
+        public long PendingGold { get; set; }
+        public int PendingCompanionExperience { get; set; }
+        public int PendingDispatchExperience { get; set; }
+    }
+
+    /// <summary>A pet in a pet battle.</summary>
+    public sealed class ClientPetBattlePet
+    {
+        public string Name { get; set; }
+        public int CurrentHP { get; set; }
+        public int MaxHP { get; set; }
+        public System.Collections.Generic.List<string> AbilityNames { get; set; }
+    }
+
+    /// <summary>A pet battle is offered: the character picks its team.</summary>
+    public sealed class PetBattleTeamSelect : Packet
+    {
+        public int BattleId { get; set; }
+    }
+
+    public sealed class PetBattleBegin : Packet
+    {
+        public int BattleId { get; set; }
+        public string OpponentName { get; set; }
+        public System.Collections.Generic.List<ClientPetBattlePet> YourTeam { get; set; }
+        public System.Collections.Generic.List<ClientPetBattlePet> TheirTeam { get; set; }
+        public int ActiveA { get; set; }
+        public int ActiveB { get; set; }
+        public int Round { get; set; }
+    }
+
+    public sealed class PetBattleTurnResult : Packet
+    {
+        public System.Collections.Generic.List<int> YourTeamHP { get; set; }
+        public System.Collections.Generic.List<int> TheirTeamHP { get; set; }
+        public int ActiveA { get; set; }
+        public int ActiveB { get; set; }
+        public string Message { get; set; }
+    }
+
+    public sealed class PetBattleTurnStart : Packet
+    {
+        public int Round { get; set; }
+    }
+
+    public sealed class HeroInfo : Packet
+    {
+        public long Gold { get; set; }
+        public bool HasHero { get; set; }
+        public MirClass HeroClass { get; set; }
+        public bool Summoned { get; set; }
+    }
+
+    /// <summary>What the character knows of each beast, and the portrait set for each monster.</summary>
+    public sealed class BeastmasterInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientBeastmasterProgress> Progress { get; set; }
+        public System.Collections.Generic.Dictionary<int, int> Portraits { get; set; }
+    }
+
+    /// <summary>Whether the character may use the admin tools.</summary>
+    public sealed class AdminTools : Packet
+    {
+        public bool CanUseAdminTools { get; set; }
+    }
+
+    public sealed class WardrobeInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientWardrobeSet> Sets { get; set; }
+    }
+
+    /// <summary>A saved outfit.</summary>
+    public sealed class ClientWardrobeSet
+    {
+        public int Slot { get; set; }
+        public string Name { get; set; }
+        public System.Collections.Generic.List<ClientWardrobeItem> Items { get; set; }
+    }
+
+    /// <summary>An item of an outfit, by its (int) EquipmentSlot: its user item index, and the item while the character still has it.</summary>
+    public sealed class ClientWardrobeItem
+    {
+        public int EquipmentSlot { get; set; }
+        public int ItemIndex { get; set; }
+        public ClientUserItem Item { get; set; }
+    }
+}

@@ -30,6 +30,8 @@ namespace Library.SystemModels
     public sealed class MonsterInfo : DBObject
     {
         public string MonsterName { get; set; }
+        public bool CanTame { get; set; }
+        public MonsterImage Image { get; set; }
     }
 
     /// <summary>

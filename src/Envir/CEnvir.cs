@@ -278,6 +278,71 @@ namespace Client.Envir
             GameScene.Game?.CardCollectionLeaderboardBox?.Update(p);
         }
 
+        private static void Process(S.UserCompanions p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.NPCCompanionStorageBox.Companions = p.Companions;
+            GameScene.Game.Companion = p.Companions.FirstOrDefault(x => x.Index == p.ActiveIndex);
+            GameScene.Game.CompanionStatsBox.RefreshStats();
+        }
+
+        private static void Process(S.CompanionDispatchInfo p)
+        {
+            GameScene.Game?.CompanionDispatchBox.UpdateInfo(p);
+        }
+
+        private static void Process(S.PetBattleTeamSelect p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.PetBattleTeamSelectBox.SetBattle(p.BattleId);
+            GameScene.Game.PetBattleTeamSelectBox.Visible = true;
+        }
+
+        private static void Process(S.PetBattleBegin p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.PetBattleBox.SetBattleBegin(p.BattleId, p.OpponentName, p.YourTeam, p.TheirTeam, p.ActiveA, p.ActiveB, p.Round);
+            GameScene.Game.PetBattleBox.Visible = true;
+        }
+
+        private static void Process(S.PetBattleTurnResult p)
+        {
+            GameScene.Game?.PetBattleBox.SetTurnResult(p.YourTeamHP, p.TheirTeamHP, p.ActiveA, p.ActiveB, p.Message);
+        }
+
+        private static void Process(S.PetBattleTurnStart p)
+        {
+            GameScene.Game?.PetBattleBox.SetTurnStart(p.Round);
+        }
+
+        private static void Process(S.HeroInfo p)
+        {
+            GameScene.Game?.HeroManagementBox.UpdateHeroInfo(p.Gold, p.HasHero, p.HeroClass, p.Summoned);
+        }
+
+        private static void Process(S.BeastmasterInfo p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.BeastmasterProgress = p.Progress;
+            GameScene.Game.BeastmasterPortraits = p.Portraits;
+            GameScene.Game.BeastmasterPetBox.RefreshPortraitRows();
+            GameScene.Game.BeastmasterPortraitAdminBox.RefreshFromServer();
+        }
+
+        private static void Process(S.AdminTools p)
+        {
+            if (GameScene.Game != null) GameScene.Game.User.CanUseAdminTools = p.CanUseAdminTools;
+        }
+
+        private static void Process(S.WardrobeInfo p)
+        {
+            GameScene.Game?.WardrobeBox.UpdateInfo(p);
+        }
+
         #region Mouse
 
         // The main form's mouse, in form coordinates, routed to the top-most control under it that takes the mouse.

@@ -20,6 +20,10 @@ namespace Client.Envir
     public sealed class MirLibrary
     {
         public MirImage CreateImage(int index, ImageType type) => null;
+
+        public System.Drawing.Size GetSize(int index) => System.Drawing.Size.Empty;
+
+        public void Draw(int index, int x, int y, System.Drawing.Color colour, bool useOffset, float opacity, ImageType type) { }
     }
 
     /// <summary>One image of an art library.</summary>

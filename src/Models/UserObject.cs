@@ -12,5 +12,6 @@ namespace Client.Models
         public int ParagonLevel { get; set; }
         /// <summary>The paragon points spent on each stat; Count is all the points spent.</summary>
         public Stats ParagonSpentStats { get; set; } = new Stats();
+        public bool CanUseAdminTools { get; set; }
     }
 }

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using Client.Controls;
 using Client.Envir;
 using Client.Models;
 using Client.Scenes.Views;
 using Library;
+using Library.SystemModels;
 using Library.Network;
 using C = Library.Network.ClientPackets;
 
@@ -52,6 +54,22 @@ namespace Client.Scenes
         public CardCollectionDialog CardCollectionBox;
         /// <summary>Made by the card collection when its leaderboard is first opened.</summary>
         public CardCollectionLeaderboardDialog CardCollectionLeaderboardBox { get; set; }
+        public NPCCompanionStorageDialog NPCCompanionStorageBox;
+        public CompanionDispatchDialog CompanionDispatchBox;
+        public CompanionStatsDialog CompanionStatsBox;
+        public CompanionStatPotSelectDialog CompanionStatPotSelectBox;
+        public PetBattleTeamSelectDialog PetBattleTeamSelectBox;
+        public PetBattleDialog PetBattleBox;
+        public HeroManagementDialog HeroManagementBox;
+        public BeastmasterPetDialog BeastmasterPetBox;
+        public BeastmasterPortraitAdminDialog BeastmasterPortraitAdminBox;
+        public WardrobeDialog WardrobeBox;
+
+        /// <summary>The character's active companion.</summary>
+        public ClientUserCompanion Companion;
+        /// <summary>What the character knows of each beast, and the portrait set for each monster, as the server last sent them.</summary>
+        public List<ClientBeastmasterProgress> BeastmasterProgress = new List<ClientBeastmasterProgress>();
+        public Dictionary<int, int> BeastmasterPortraits = new Dictionary<int, int>();
 
         /// <summary>The character's achievement progress and kill counts, as the server last sent them.</summary>
         public IEnumerable<ClientAchievementProgress> AchievementProgress;
@@ -95,6 +113,16 @@ namespace Client.Scenes
             RequestWhenOpened(HuntLogBox, () => new C.HuntLogRequestInfo());
             TripleTriadBox = new TripleTriadDialog { Parent = this };
             CardCollectionBox = new CardCollectionDialog { Parent = this };
+            NPCCompanionStorageBox = new NPCCompanionStorageDialog { Parent = this, Visible = false };
+            CompanionDispatchBox = new CompanionDispatchDialog { Parent = this, Visible = false, Location = new Point(40, 60) };
+            CompanionStatsBox = new CompanionStatsDialog { Parent = this, Visible = false, Location = new Point(660, 300) };
+            CompanionStatPotSelectBox = new CompanionStatPotSelectDialog { Parent = this, Visible = false, Location = new Point(300, 200) };
+            PetBattleTeamSelectBox = new PetBattleTeamSelectDialog { Parent = this, Visible = false, Location = new Point(200, 120) };
+            PetBattleBox = new PetBattleDialog { Parent = this, Visible = false, Location = new Point(300, 150) };
+            HeroManagementBox = new HeroManagementDialog { Parent = this, Visible = false, Location = new Point(250, 150) };
+            BeastmasterPetBox = new BeastmasterPetDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
+            BeastmasterPortraitAdminBox = new BeastmasterPortraitAdminDialog { Parent = this, Visible = false, Location = new Point(250, 450) };
+            WardrobeBox = new WardrobeDialog { Parent = this, Visible = false, Location = new Point(220, 60) };
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -118,12 +146,23 @@ namespace Client.Scenes
             MenuBox.AddButton("Hunt Log", HuntLogBox);
             MenuBox.AddButton("Triple Triad", TripleTriadBox);
             MenuBox.AddButton("Card Collection", CardCollectionBox);
+            MenuBox.AddButton("Companion Dispatch", CompanionDispatchBox);
+            MenuBox.AddButton("Companion Battle Stats", CompanionStatsBox);
+            MenuBox.AddButton("Hero", HeroManagementBox);
+            MenuBox.AddButton("Beastmaster", BeastmasterPetBox);
+            MenuBox.AddButton("Beast Portraits", BeastmasterPortraitAdminBox);
+            MenuBox.AddButton("Wardrobe", WardrobeBox);
             MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 90);
 
             WorldEventTrackerBox = new WorldEventTrackerDialog { Parent = this, Visible = false };
             WorldEventTrackerBox.Location = new Point(Size.Width - WorldEventTrackerBox.Size.Width - 10, MenuBox.Location.Y + MenuBox.Size.Height + 10);
             WorldEventTrackerBox.LoadSettings();
         }
+
+        public ClientBeastmasterProgress GetBeastmasterProgress(MonsterInfo monster) => BeastmasterProgress.FirstOrDefault(x => x.MonsterIndex == monster?.Index);
+
+        /// <summary>The portrait set for the monster, or 0 for its own image.</summary>
+        public int GetBeastmasterPortraitIndex(MonsterInfo monster) => monster != null && BeastmasterPortraits.TryGetValue(monster.Index, out int portrait) ? portrait : 0;
 
         /// <summary>Asks the server for the window's contents each time it is opened.</summary>
         private static void RequestWhenOpened(DXWindow window, System.Func<Packet> request)

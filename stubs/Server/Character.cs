@@ -8,9 +8,9 @@ namespace Server
     public sealed class Character
     {
         public string Name = "Rowan";
-        public MirClass Class = MirClass.Warrior;
+        public MirClass Class = MirClass.Beastmaster;
         public int Level = 12;
-        public long Gold = 25000;
+        public long Gold = 1250000;
         public long HuntGold = 1500;
         /// <summary>Premium currency, bought with money: none, so purchases that need it are refused as unpaid.</summary>
         public long GameGold;
@@ -25,6 +25,19 @@ namespace Server
             new ClientUserItem { Index = 1, InfoIndex = 2, Count = 20, Slot = 0 },
             new ClientUserItem { Index = 2, InfoIndex = 4, Count = 5, Slot = 1 },
             new ClientUserItem { Index = 3, InfoIndex = 6, Count = 1, Slot = 2 },
+            new ClientUserItem { Index = 4, InfoIndex = 14, Count = 3, Slot = 3 },
+            new ClientUserItem { Index = 5, InfoIndex = 16, Count = 2, Slot = 4 },
+        };
+        /// <summary>The items worn.</summary>
+        public Dictionary<EquipmentSlot, ClientUserItem> Equipment = new Dictionary<EquipmentSlot, ClientUserItem>
+        {
+            [EquipmentSlot.Weapon] = new ClientUserItem { Index = 10, InfoIndex = 5, Count = 1 },
+            [EquipmentSlot.RingL] = new ClientUserItem { Index = 11, InfoIndex = 7, Count = 1 },
+        };
+        /// <summary>Saved outfits by wardrobe slot: a name, and the user item index worn in each equipment slot.</summary>
+        public Dictionary<int, (string Name, Dictionary<EquipmentSlot, int> Items)> Wardrobe = new Dictionary<int, (string, Dictionary<EquipmentSlot, int>)>
+        {
+            [1] = ("Traveller", new Dictionary<EquipmentSlot, int> { [EquipmentSlot.Armour] = 3, [EquipmentSlot.Necklace] = 99 }),
         };
         public HashSet<int> StoreFavourites = new HashSet<int>();
         public HashSet<WeeklyChallengeType> WeeklyClaims = new HashSet<WeeklyChallengeType>();
@@ -50,5 +63,36 @@ namespace Server
         public List<int> Deck = new List<int> { 1, 2, 3, 4, 5 };
         public bool TripleTriadInvites = true;
         public int TripleTriadWins;
+
+        public List<ClientUserCompanion> Companions = new List<ClientUserCompanion>
+        {
+            new ClientUserCompanion { Index = 1, Name = "Biscuit", Level = 12, DispatchSpeed = 5, DispatchFortune = 3, DispatchStrength = 2, PotStats = new Stats(),
+                Level3 = new Stats { Values = { [Stat.HP] = 100, [Stat.MinimumDC] = 3, [Stat.MaximumDC] = 8 } }, Level5 = new Stats { Values = { [Stat.MP] = 40, [Stat.MinimumAC] = 2, [Stat.MaximumAC] = 5 } } },
+            new ClientUserCompanion { Index = 2, Name = "Pepper", Level = 8, DispatchSpeed = 10, DispatchFortune = 1, DispatchStrength = 4, PotStats = new Stats(),
+                Level3 = new Stats { Values = { [Stat.HP] = 80, [Stat.MinimumDC] = 2, [Stat.MaximumDC] = 6 } } },
+            new ClientUserCompanion { Index = 3, Name = "Hazel", Level = 15, DispatchSpeed = 2, DispatchFortune = 8, DispatchStrength = 6, PotStats = new Stats(),
+                Level3 = new Stats { Values = { [Stat.HP] = 150, [Stat.MinimumDC] = 5, [Stat.MaximumDC] = 12, [Stat.MinimumMC] = 2, [Stat.MaximumMC] = 4 } }, Level7 = new Stats { Values = { [Stat.MinimumMR] = 1, [Stat.MaximumMR] = 3 } } },
+            new ClientUserCompanion { Index = 4, Name = "Clover", Level = 5, DispatchSpeed = 1, DispatchFortune = 1, DispatchStrength = 1, PotStats = new Stats(),
+                Level3 = new Stats { Values = { [Stat.HP] = 60, [Stat.MinimumDC] = 1, [Stat.MaximumDC] = 4 } } },
+        };
+        public int ActiveCompanion = 1;
+
+        public int DispatchLevel = 1;
+        public long DispatchExperience = 40;
+        /// <summary>The dispatch out or back: its map, companions, when it returns and what it brings.</summary>
+        public int DispatchMap;
+        public List<int> DispatchCompanions = new List<int>();
+        public System.DateTime DispatchStart, DispatchReturn;
+        public bool DispatchSuccess, DispatchAnnounced;
+        public long DispatchGold;
+        public int DispatchCompanionExperience, DispatchExperienceGain;
+
+        public bool HasHero, HeroSummoned;
+        public MirClass HeroClass;
+
+        public HashSet<int> LearnedBeasts = new HashSet<int> { 1, 3 };
+        /// <summary>Portraits set by an admin, by monster index.</summary>
+        public Dictionary<int, int> BeastPortraits = new Dictionary<int, int>();
+        public bool IsAdmin;
     }
 }

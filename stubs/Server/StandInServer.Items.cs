@@ -26,7 +26,11 @@ namespace Server
             Items = _storeSales.OrderByDescending(x => x.Value).ThenBy(x => x.Key).Select(x => x.Key).ToList(),
         };
 
-        private void SendBalances() => Send(new S.GoldChanged { Gold = Character.Gold, HuntGold = Character.HuntGold, GameGold = Character.GameGold });
+        private void SendBalances()
+        {
+            Send(new S.GoldChanged { Gold = Character.Gold, HuntGold = Character.HuntGold, GameGold = Character.GameGold });
+            Send(HeroInfo());
+        }
 
         /// <summary>Puts items in the inventory, topping up stacks of the same item first; false, with nothing added, when they do not fit.</summary>
         private bool GiveItem(ItemInfo info, long count)

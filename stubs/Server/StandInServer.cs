@@ -87,6 +87,9 @@ namespace Server
                     connection.Enqueue(ParagonInfo());
                     connection.Enqueue(AchievementProgressInfo());
                     connection.Enqueue(MilestoneList());
+                    connection.Enqueue(UserCompanions());
+                    connection.Enqueue(HeroInfo());
+                    connection.Enqueue(BeastmasterInfo());
                 }
                 Console.WriteLine("A client connected.");
             }
@@ -98,6 +101,7 @@ namespace Server
             {
                 lock (this)
                 {
+                    ReturnDispatch();
                     _connections.RemoveAll(connection => !connection.Connected && connection.ReceiveList.IsEmpty);
                     foreach (Connection connection in _connections)
                         while (connection.ReceiveList.TryDequeue(out Packet packet))
@@ -160,6 +164,10 @@ namespace Server
                     return Kill(words.Length > 1 ? words[1] : string.Empty);
                 case "invite":
                     return TripleTriadInvite();
+                case "petbattle":
+                    return PetBattle();
+                case "admin":
+                    return Admin();
                 default:
                     return $"Unknown command: {words[0]}";
             }
@@ -195,6 +203,7 @@ namespace Server
                     return $"There is no monster named {monsterName}.";
 
                 Character.Kills[monsterName] = Kills(monsterName) + 1;
+                LearnBeast(monsterName);
                 Send(AchievementProgressInfo());
                 EarnMilestones(true);
                 Send(MilestoneList());

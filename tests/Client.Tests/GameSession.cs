@@ -41,6 +41,9 @@ namespace Client.Tests
 
         public static void Click(DXControl control) => control.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
 
+        /// <summary>Every control of the type under the control.</summary>
+        public static IEnumerable<T> All<T>(DXControl control) => control.Controls.SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(All<T>(c)));
+
         /// <summary>The text of every label under the control.</summary>
         public static List<string> Texts(DXControl control) =>
             control.Controls.SelectMany(c => (c is DXLabel label ? new[] { label.Text } : new string[0]).Concat(Texts(c))).ToList();

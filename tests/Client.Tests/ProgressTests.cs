@@ -26,7 +26,7 @@ namespace Client.Tests
                 GameSession.Click(Marker(hero, 2));
                 GameSession.PumpUntil(() => !Marker(hero, 2).Enabled);
                 Assert.Equal(25, GameSession.Held("Health Potion"));
-                Assert.Equal(25500, session.Server.Character.Gold);
+                Assert.Equal(1250500, session.Server.Character.Gold);
                 Assert.Equal("Hero path reward for 2 completions claimed.", GameSession.Chat.Split('\n').Last());
                 Assert.True(Marker(hero, 3).Enabled);
 

@@ -63,7 +63,7 @@ namespace Client.Scenes.Views
                 Parent = this,
                 Location = new Point(ClientArea.Right - 70, Size.Height - 38),
                 Size = new Size(60, 24),
-                ButtonType = Controls.ButtonType.SmallButton,
+                ButtonType = Client.Controls.ButtonType.SmallButton,
                 Label = { Text = "Cancel" }
             };
             cancelButton.MouseClick += (o, e) => { Visible = false; };
@@ -130,8 +130,8 @@ namespace Client.Scenes.Views
 
             int visibleRows = 7;
             // Seven rows fit in the 180-pixel panel at 24 pixels each. Example: 10 companions
-            // allow scroll values 0 to 3; 7 or fewer leave the maximum at 0.
-            _scrollBar.MaxValue = Math.Max(0, companions.Count - visibleRows);
+            // allow scroll values 0 to 3; 7 or fewer leave the value at 0.
+            _scrollBar.MaxValue = companions.Count;
             _scrollBar.VisibleSize = visibleRows;
         }
     }

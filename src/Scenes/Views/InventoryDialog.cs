@@ -27,6 +27,17 @@ namespace Client.Scenes.Views
             };
             SetClientSize(new Size(Grid.Size.Width + 10, Grid.Size.Height + 10));
             Grid.Location = new Point(ClientArea.X + 5, ClientArea.Y + 5);
+
+            foreach (DXItemCell cell in Grid.Grid)
+                cell.MouseClick += (o, e) => UseItem(cell);
+        }
+
+        /// <summary>A click uses the item: a companion tonic asks which companion takes it.</summary>
+        private static void UseItem(DXItemCell cell)
+        {
+            ItemEffect effect = cell.Item?.Info?.Effect ?? ItemEffect.None;
+            if (effect == ItemEffect.SpeedTonic || effect == ItemEffect.FortuneTonic || effect == ItemEffect.StrengthTonic)
+                GameScene.Game.CompanionStatPotSelectBox.SetLinkAndShow(new CellLinkInfo { GridType = cell.GridType, Slot = cell.Slot, Count = 1 });
         }
     }
 }

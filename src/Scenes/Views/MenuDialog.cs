@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using Client.Controls;
 using Client.UserModels;
@@ -5,11 +6,11 @@ using Client.UserModels;
 namespace Client.Scenes.Views
 {
     /// <summary>
-    /// The game scene's menu: one button per window the player opens; a button shows or hides its window.
+    /// The game scene's menu: one button per window the player opens, in columns; a button shows or hides its window.
     /// </summary>
     public sealed class MenuDialog : DXWindow
     {
-        private const int ButtonHeight = 22, ButtonGap = 4;
+        private const int ButtonWidth = 140, ButtonHeight = 22, ButtonGap = 4, MaxRows = 12;
 
         public override WindowType Type => WindowType.None;
         public override bool CustomSize => false;
@@ -23,7 +24,7 @@ namespace Client.Scenes.Views
             CloseButton.Visible = false;
             HasFooter = false;
             Movable = true;
-            SetClientSize(new Size(140, 0));
+            SetClientSize(new Size(ButtonWidth, 0));
         }
 
         public DXButton AddButton(string text, DXWindow window)
@@ -36,10 +37,12 @@ namespace Client.Scenes.Views
             };
             button.MouseClick += (o, e) => window.Visible = !window.Visible;
 
+            // Buttons fill a column of MaxRows, then the next column to its right.
+            int column = _rows / MaxRows, row = _rows % MaxRows;
             _rows++;
-            SetClientSize(new Size(ClientArea.Width, _rows * (ButtonHeight + ButtonGap)));
-            button.Location = new Point(ClientArea.X, ClientArea.Bottom - ButtonHeight - ButtonGap / 2);
-            button.Size = new Size(ClientArea.Width, ButtonHeight);
+            SetClientSize(new Size((column + 1) * (ButtonWidth + ButtonGap) - ButtonGap, Math.Min(_rows, MaxRows) * (ButtonHeight + ButtonGap)));
+            button.Location = new Point(ClientArea.X + column * (ButtonWidth + ButtonGap), ClientArea.Y + row * (ButtonHeight + ButtonGap) + ButtonGap / 2);
+            button.Size = new Size(ButtonWidth, ButtonHeight);
             return button;
         }
     }

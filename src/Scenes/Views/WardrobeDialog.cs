@@ -5,7 +5,6 @@ using Client.Controls;
 using Client.Envir;
 using Client.UserModels;
 using Library;
-using SlimDX;
 using Network = Library.Network;
 
 namespace Client.Scenes.Views
