@@ -14,7 +14,7 @@ namespace Client.Tests
         {
             GameSession.Click(GameSession.MenuButton("Triple Triad"));
             TripleTriadDialog dialog = GameScene.Game.TripleTriadBox;
-            GameSession.PumpUntil(() => Deck(dialog).Count(x => x.HasCard) == 5);
+            GameSession.PumpUntil(() => Deck(dialog).Count(x => x.HasCard) == 5 && GameSession.Texts(Deck(dialog)[4])[1] != "");
             return dialog;
         }
 
