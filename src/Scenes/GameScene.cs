@@ -94,7 +94,7 @@ namespace Client.Scenes
             ServerUpdatesBox = new ServerUpdatesDialog { Parent = this, Visible = false, Location = new Point(170, 100) };
             WorldEventBox = new WorldEventDialog { Parent = this, Visible = false, Location = new Point(50, 40) };
             CalendarBox = new CalendarDialog { Parent = this, Visible = false, Location = new Point(110, 60) };
-            InventoryBox = new InventoryDialog { Parent = this, Visible = false, Location = new Point(520, 300) };
+            InventoryBox = new InventoryDialog { Parent = this, Visible = false, Location = new Point(450, 470) };
             InventoryBox.Grid.ItemGrid = Inventory;
             GameStoreBox = new GameStoreDialog { Parent = this, Visible = false, Location = new Point(20, 40) };
             DailyLoginBox = new DailyLoginDialog { Parent = this, Visible = false, Location = new Point(150, 80) };
