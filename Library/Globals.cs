@@ -25,6 +25,8 @@ namespace Library
         public static DBCollection<ClientHeroPathShopItem> HeroPathShopList = new DBCollection<ClientHeroPathShopItem>();
         public static DBCollection<ClientTripleTriadCard> TripleTriadCardList = new DBCollection<ClientTripleTriadCard>();
         public static DBCollection<ClientDispatchMap> DispatchMapList = new DBCollection<ClientDispatchMap>();
+        public static DBCollection<CompanyRewardEntry> CompanyRewardList = new DBCollection<CompanyRewardEntry>();
+        public static DBCollection<BeastTribeRewardEntry> BeastTribeRewardList = new DBCollection<BeastTribeRewardEntry>();
 
         /// <summary>The slots of a character's inventory.</summary>
         public const int InventorySize = 40;
@@ -52,6 +54,8 @@ namespace Library
             HeroPathShopList = session.GetCollection<ClientHeroPathShopItem>();
             TripleTriadCardList = session.GetCollection<ClientTripleTriadCard>();
             DispatchMapList = session.GetCollection<ClientDispatchMap>();
+            CompanyRewardList = session.GetCollection<CompanyRewardEntry>();
+            BeastTribeRewardList = session.GetCollection<BeastTribeRewardEntry>();
         }
     }
 }

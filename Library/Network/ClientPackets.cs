@@ -239,3 +239,63 @@ namespace Library.Network.ClientPackets
         public int Slot { get; set; }
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    /// <summary>A chat line; lines that start with @ are commands to the server.</summary>
+    public sealed class Chat : Packet
+    {
+        public string Text { get; set; }
+    }
+
+    /// <summary>The character talks to the NPC of that name: its buttons (NPCButton) go to it.</summary>
+    public sealed class NPCCall : Packet
+    {
+        public string NPCName { get; set; }
+    }
+
+    /// <summary>A button of the NPC the character talks to.</summary>
+    public sealed class NPCButton : Packet
+    {
+        public int ButtonID { get; set; }
+        public string StringParam { get; set; }
+    }
+
+    public sealed class RequestCompanyRewards : Packet
+    {
+    }
+
+    public sealed class RequestBeastTribeRewards : Packet
+    {
+    }
+
+    public sealed class RequestBeastTribeStatus : Packet
+    {
+    }
+
+    public sealed class SetBeastTribe : Packet
+    {
+        public BeastTribe Tribe { get; set; }
+    }
+
+    public sealed class CompanyRewardPurchase : Packet
+    {
+        public int Index { get; set; }
+    }
+
+    public sealed class BeastTribeRewardPurchase : Packet
+    {
+        public int Index { get; set; }
+    }
+
+    public sealed class DiceDuelChallenge : Packet
+    {
+        public string TargetName { get; set; }
+        public int BetAmount { get; set; }
+    }
+
+    public sealed class DiceDuelRoll : Packet
+    {
+        public int DuelId { get; set; }
+    }
+}

@@ -329,3 +329,93 @@ namespace Library.Network.ServerPackets
         public ClientUserItem Item { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    public sealed class CastleTaxInfo : Packet
+    {
+        public string CastleName { get; set; }
+        public long TaxAmount { get; set; }
+    }
+
+    /// <summary>The character's class, after it changes.</summary>
+    public sealed class ClassChanged : Packet
+    {
+        public MirClass Class { get; set; }
+    }
+
+    /// <summary>The dice table: the last roll, the bet and its target, what it won, and a message.</summary>
+    public sealed class DiceInfo : Packet
+    {
+        public int Dice1 { get; set; }
+        public int Dice2 { get; set; }
+        public int Dice3 { get; set; }
+        public long BetAmount { get; set; }
+        public long WinAmount { get; set; }
+        public DiceBetType BetType { get; set; }
+        public int TargetNumber { get; set; }
+        public bool IsActive { get; set; }
+        public string Message { get; set; }
+    }
+
+    /// <summary>The higher-or-lower table: the number to beat, the stake and the last win.</summary>
+    public sealed class GamblingInfo : Packet
+    {
+        public int CurrentNumber { get; set; }
+        public long BetAmount { get; set; }
+        public long WinAmount { get; set; }
+    }
+
+    public sealed class GuildInfo : Packet
+    {
+        public ClientGuildInfo Info { get; set; }
+    }
+
+    /// <summary>The character's grand company, rank and seals.</summary>
+    public sealed class CompanyInfo : Packet
+    {
+        public GrandCompany GrandCompany { get; set; }
+        public int CompanyRank { get; set; }
+        public long Company { get; set; }
+    }
+
+    public sealed class CompanyRewards : Packet
+    {
+        public System.Collections.Generic.List<CompanyRewardEntry> Entries { get; set; }
+    }
+
+    public sealed class BeastTribeRewards : Packet
+    {
+        public System.Collections.Generic.List<BeastTribeRewardEntry> Entries { get; set; }
+    }
+
+    /// <summary>The character's beast tribe, its rank and reputation there, and today's tribe quests.</summary>
+    public sealed class BeastTribeStatus : Packet
+    {
+        public BeastTribe Tribe { get; set; }
+        public BeastTribeRank Rank { get; set; }
+        public long Reputation { get; set; }
+        public int DailyCompleted { get; set; }
+        public int DailyLimit { get; set; }
+    }
+
+    public sealed class DiceDuelStart : Packet
+    {
+        public int DuelId { get; set; }
+        public string OpponentName { get; set; }
+        public int BetAmount { get; set; }
+    }
+
+    public sealed class DiceDuelResult : Packet
+    {
+        public int YourTotal { get; set; }
+        public int TheirTotal { get; set; }
+        public string WinnerName { get; set; }
+        public int GoldChange { get; set; }
+        public bool YouWon { get; set; }
+    }
+
+    public sealed class DiceDuelCancelled : Packet
+    {
+    }
+}

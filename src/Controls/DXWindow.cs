@@ -58,6 +58,14 @@ namespace Client.Controls
             CloseButton.MouseClick += (o, e) => Visible = false;
         }
 
+        /// <summary>Moves the children a window placed from its own corner into its client area, under the title.</summary>
+        protected void OffsetToClientArea()
+        {
+            foreach (DXControl control in Controls)
+                if (control != TitleLabel && control != CloseButton)
+                    control.Location = new Point(control.Location.X + ClientArea.X, control.Location.Y + ClientArea.Y);
+        }
+
         public void SetClientSize(Size clientSize)
         {
             Size = new Size(clientSize.Width + Edge * 2, clientSize.Height + Top + Bottom);

@@ -343,6 +343,77 @@ namespace Client.Envir
             GameScene.Game?.WardrobeBox.UpdateInfo(p);
         }
 
+        private static void Process(S.CastleTaxInfo p)
+        {
+            GameScene.Game?.NPCCastleTaxBox.UpdateTaxInfo(p.CastleName, p.TaxAmount);
+        }
+
+        private static void Process(S.ClassChanged p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.User.Class = p.Class;
+            GameScene.Game.NPCClassChangeBox.UpdateCurrentClass();
+        }
+
+        private static void Process(S.DiceInfo p)
+        {
+            GameScene.Game?.NPCDiceRollingBox.UpdateDiceInfo(p.Dice1, p.Dice2, p.Dice3, p.BetAmount, p.WinAmount, p.BetType, p.TargetNumber, p.IsActive, p.Message);
+        }
+
+        private static void Process(S.GamblingInfo p)
+        {
+            GameScene.Game?.NPCGamblingBox.UpdateCurrentNumber(p.CurrentNumber, p.BetAmount, p.WinAmount);
+        }
+
+        private static void Process(S.GuildInfo p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.GuildBox.GuildInfo = p.Info;
+            GameScene.Game.NPCGuildPanelBox.UpdateInfo();
+            GameScene.Game.NPCGuildTerritoryBox.UpdateInfo();
+        }
+
+        private static void Process(S.CompanyInfo p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.User.GrandCompany = p.GrandCompany;
+            GameScene.Game.User.CompanyRank = p.CompanyRank;
+            GameScene.Game.User.Company = p.Company;
+        }
+
+        private static void Process(S.CompanyRewards p)
+        {
+            GameScene.Game?.NPCCompanyBox.SetRewards(p.Entries);
+        }
+
+        private static void Process(S.BeastTribeRewards p)
+        {
+            GameScene.Game?.NPCCompanyBox.SetBeastTribeRewards(p.Entries);
+        }
+
+        private static void Process(S.BeastTribeStatus p)
+        {
+            GameScene.Game?.NPCCompanyBox.SetBeastTribeStatus(p);
+        }
+
+        private static void Process(S.DiceDuelStart p)
+        {
+            GameScene.Game?.DiceDuelBox.SetDuel(p.DuelId, p.OpponentName, p.BetAmount);
+        }
+
+        private static void Process(S.DiceDuelResult p)
+        {
+            GameScene.Game?.DiceDuelBox.SetResult(p.YourTotal, p.TheirTotal, p.WinnerName, p.GoldChange, p.YouWon);
+        }
+
+        private static void Process(S.DiceDuelCancelled p)
+        {
+            GameScene.Game?.DiceDuelBox.SetCancelled();
+        }
+
         #region Mouse
 
         // The main form's mouse, in form coordinates, routed to the top-most control under it that takes the mouse.

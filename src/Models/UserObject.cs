@@ -13,5 +13,9 @@ namespace Client.Models
         /// <summary>The paragon points spent on each stat; Count is all the points spent.</summary>
         public Stats ParagonSpentStats { get; set; } = new Stats();
         public bool CanUseAdminTools { get; set; }
+        public GrandCompany GrandCompany { get; set; }
+        public int CompanyRank { get; set; }
+        /// <summary>Company seals.</summary>
+        public long Company { get; set; }
     }
 }

@@ -64,6 +64,15 @@ namespace Client.Scenes
         public BeastmasterPetDialog BeastmasterPetBox;
         public BeastmasterPortraitAdminDialog BeastmasterPortraitAdminBox;
         public WardrobeDialog WardrobeBox;
+        public GuildDialog GuildBox;
+        public DiceDuelDialog DiceDuelBox;
+        public NPCCastleTaxDialog NPCCastleTaxBox;
+        public NPCClassChangeDialog NPCClassChangeBox;
+        public NPCCompanyDialog NPCCompanyBox;
+        public NPCDiceRollingDialog NPCDiceRollingBox;
+        public NPCGamblingDialog NPCGamblingBox;
+        public NPCGuildPanelDialog NPCGuildPanelBox;
+        public NPCGuildTerritoryDialog NPCGuildTerritoryBox;
 
         /// <summary>The character's active companion.</summary>
         public ClientUserCompanion Companion;
@@ -123,6 +132,15 @@ namespace Client.Scenes
             BeastmasterPetBox = new BeastmasterPetDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
             BeastmasterPortraitAdminBox = new BeastmasterPortraitAdminDialog { Parent = this, Visible = false, Location = new Point(250, 450) };
             WardrobeBox = new WardrobeDialog { Parent = this, Visible = false, Location = new Point(220, 60) };
+            GuildBox = new GuildDialog { Parent = this, Visible = false };
+            DiceDuelBox = new DiceDuelDialog { Parent = this, Visible = false, Location = new Point(300, 200) };
+            NPCCastleTaxBox = new NPCCastleTaxDialog { Parent = this, Visible = false, Location = new Point(200, 120) };
+            NPCClassChangeBox = new NPCClassChangeDialog { Parent = this, Visible = false, Location = new Point(220, 120) };
+            NPCCompanyBox = new NPCCompanyDialog { Parent = this, Visible = false };
+            NPCDiceRollingBox = new NPCDiceRollingDialog { Parent = this, Visible = false, Location = new Point(200, 80) };
+            NPCGamblingBox = new NPCGamblingDialog { Parent = this, Visible = false, Location = new Point(240, 120) };
+            NPCGuildPanelBox = new NPCGuildPanelDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
+            NPCGuildTerritoryBox = new NPCGuildTerritoryDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -152,6 +170,15 @@ namespace Client.Scenes
             MenuBox.AddButton("Beastmaster", BeastmasterPetBox);
             MenuBox.AddButton("Beast Portraits", BeastmasterPortraitAdminBox);
             MenuBox.AddButton("Wardrobe", WardrobeBox);
+            MenuBox.AddButton("Dice Duel", DiceDuelBox);
+            MenuBox.AddHeading("NPCs");
+            MenuBox.AddButton("Castle Tax", () => TalkTo("Castle Tax", NPCCastleTaxBox.Show));
+            MenuBox.AddButton("Class Change Master", () => TalkTo("Class Change Master", NPCClassChangeBox.Show));
+            MenuBox.AddButton("Grand Company", () => TalkTo("Grand Company", NPCCompanyBox.Show));
+            MenuBox.AddButton("Dice Rolling Master", () => TalkTo("Dice Rolling Master", NPCDiceRollingBox.Show));
+            MenuBox.AddButton("Gambling Master", () => TalkTo("Gambling Master", NPCGamblingBox.Show));
+            MenuBox.AddButton("Guild Panel", () => TalkTo("Guild Panel", NPCGuildPanelBox.Show));
+            MenuBox.AddButton("Guild Territory", () => TalkTo("Guild Territory", NPCGuildTerritoryBox.Show));
             MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 90);
 
             WorldEventTrackerBox = new WorldEventTrackerDialog { Parent = this, Visible = false };
@@ -164,6 +191,13 @@ namespace Client.Scenes
         /// <summary>The portrait set for the monster, or 0 for its own image.</summary>
         public int GetBeastmasterPortraitIndex(MonsterInfo monster) => monster != null && BeastmasterPortraits.TryGetValue(monster.Index, out int portrait) ? portrait : 0;
 
+        /// <summary>Talks to the NPC (so that its buttons reach it) and opens its window; the map has no NPC to click.</summary>
+        private static void TalkTo(string npcName, System.Action show)
+        {
+            CEnvir.Enqueue(new C.NPCCall { NPCName = npcName });
+            show();
+        }
+
         /// <summary>Asks the server for the window's contents each time it is opened.</summary>
         private static void RequestWhenOpened(DXWindow window, System.Func<Packet> request)
         {
@@ -173,7 +207,7 @@ namespace Client.Scenes
             };
         }
 
-        public void ReceiveChat(string message, MessageType type)
+        public void ReceiveChat(string message, MessageType type, List<ClientUserItem> items = null)
         {
             ChatBox.ReceiveChat(message, type);
         }

@@ -17,7 +17,12 @@ namespace Server
         public int MapIndex = 1;
         public Point Location = new Point(20, 20);
         /// <summary>Company seals, the weekly challenges' reward.</summary>
-        public long Company;
+        public long Company = 5000;
+        public GrandCompany GrandCompany = GrandCompany.OrderOfTheFlame;
+        public int CompanyRank = 3;
+        public BeastTribe Tribe;
+        public BeastTribeRank TribeRank;
+        public long TribeReputation;
 
         /// <summary>The items held, each at its slot (Globals.InventorySize slots).</summary>
         public List<ClientUserItem> Inventory = new List<ClientUserItem>
@@ -94,5 +99,21 @@ namespace Server
         /// <summary>Portraits set by an admin, by monster index.</summary>
         public Dictionary<int, int> BeastPortraits = new Dictionary<int, int>();
         public bool IsAdmin;
+
+        public string CastleName = "Bichon Castle";
+        public long CastleTax = 12345;
+
+        public ClientGuildInfo Guild = new ClientGuildInfo
+        {
+            GuildName = "Lantern Guild",
+            Permission = GuildPermission.All,
+            GuildFunds = 8000000,
+            Members =
+            {
+                new ClientGuildMemberInfo { Name = "Rowan", ObjectID = 1 },
+                new ClientGuildMemberInfo { Name = "Mira", ObjectID = 2 },
+                new ClientGuildMemberInfo { Name = "Kestrel" },
+            },
+        };
     }
 }

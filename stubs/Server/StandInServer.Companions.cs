@@ -15,7 +15,8 @@ namespace Server
         public const long HeroCost = 1000000;
         /// <summary>The chance, in percent, that a kill teaches a tameable beast.</summary>
         public const int BeastmasterLearnChancePercent = 20;
-        private static readonly Random Random = new Random();
+        /// <summary>The stand-in's source of chance (dispatch success, learning beasts, dice, draws).</summary>
+        public Random Random { get; set; } = new Random();
 
         private S.UserCompanions UserCompanions() => new S.UserCompanions { Companions = Character.Companions, ActiveIndex = Character.ActiveCompanion };
 

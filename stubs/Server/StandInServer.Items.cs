@@ -200,6 +200,7 @@ namespace Server
             {
                 Character.WeeklyClaims.Add(p.Type);
                 Character.Company += entry.RewardCompanySeals;
+                Send(CompanyInfo());
                 Chat($"{entry.Name}: you received {entry.RewardCompanySeals:N0} company seals.");
             }
             Send(WeeklyChallengeInfo());

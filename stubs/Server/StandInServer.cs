@@ -90,6 +90,8 @@ namespace Server
                     connection.Enqueue(UserCompanions());
                     connection.Enqueue(HeroInfo());
                     connection.Enqueue(BeastmasterInfo());
+                    connection.Enqueue(CompanyInfo());
+                    connection.Enqueue(new S.GuildInfo { Info = Character.Guild });
                 }
                 Console.WriteLine("A client connected.");
             }

@@ -16,7 +16,6 @@ namespace Client.Tests
     {
         private static DXListBoxItem Row(DXListBox list, string start) => list.Controls.OfType<DXListBoxItem>().Single(x => x.Label.Text.StartsWith(start));
 
-        private static DXButton Button(DXControl control, string text) => GameSession.All<DXButton>(control).Single(b => b.Label.Text == text);
 
         [Fact]
         public void ADispatchGoesOutForItsTimeAndIsClaimedOnlyOnceBack()
@@ -100,7 +99,7 @@ namespace Client.Tests
                 session.Server.PetBattle();
                 GameSession.PumpUntil(() => select.Visible);
                 DXLabel Pet(string name) => GameSession.All<DXLabel>(select).Single(l => l.Text.StartsWith(name));
-                DXButton confirm = Button(select, "Confirm");
+                DXButton confirm = GameSession.Button(select, "Confirm");
 
                 GameSession.Click(Pet("Biscuit"));
                 Assert.False(confirm.Enabled);
@@ -116,14 +115,14 @@ namespace Client.Tests
                 Assert.Equal(new[] { "Pepper", "Hazel", "Clover" }, battle.YourTeam.Select(x => x.Name));
                 Assert.Contains("Fox", GameSession.Texts(battle));
 
-                GameSession.Click(Button(battle, "Hazel"));
+                GameSession.Click(GameSession.Button(battle, "Hazel"));
                 GameSession.PumpUntil(() => battle.InputEnabled);
                 Assert.Equal(1, battle.ActivePetA);
                 Assert.Equal(new[] { 80, 143, 60 }, battle.YourTeam.Select(x => x.CurrentHP));
 
                 while (battle.BattleId != 0 && !GameSession.Texts(battle).Any(t => t.Contains("pet battle")))
                 {
-                    GameSession.Click(Button(battle, "Pounce"));
+                    GameSession.Click(GameSession.Button(battle, "Pounce"));
                     GameSession.PumpUntil(() => battle.InputEnabled || GameSession.Texts(battle).Any(t => t.Contains("pet battle")));
                 }
                 Assert.Contains(GameSession.Texts(battle), t => t.EndsWith("You win the pet battle!"));
@@ -195,13 +194,13 @@ namespace Client.Tests
                 GameSession.All<DXComboBox>(admin).Single().SelectedItem = sheep;
                 GameSession.All<DXNumberBox>(admin).Single().Value = 7;
 
-                GameSession.Click(Button(admin, "Apply"));
+                GameSession.Click(GameSession.Button(admin, "Apply"));
                 for (int i = 0; i < 20; i++) GameSession.PumpUntil(() => true);
                 Assert.Empty(session.Server.Character.BeastPortraits);
 
                 session.Server.Admin();
                 GameSession.PumpUntil(() => GameScene.Game.User.CanUseAdminTools);
-                GameSession.Click(Button(admin, "Apply"));
+                GameSession.Click(GameSession.Button(admin, "Apply"));
                 GameSession.PumpUntil(() => GameScene.Game.GetBeastmasterPortraitIndex(sheep) == 7);
 
                 GameSession.Click(GameSession.MenuButton("Beastmaster"));

@@ -44,6 +44,9 @@ namespace Client.Tests
         /// <summary>Every control of the type under the control.</summary>
         public static IEnumerable<T> All<T>(DXControl control) => control.Controls.SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(All<T>(c)));
 
+        /// <summary>The one button under the control that reads the text.</summary>
+        public static DXButton Button(DXControl control, string text) => All<DXButton>(control).Single(b => b.Label.Text == text);
+
         /// <summary>The text of every label under the control.</summary>
         public static List<string> Texts(DXControl control) =>
             control.Controls.SelectMany(c => (c is DXLabel label ? new[] { label.Text } : new string[0]).Concat(Texts(c))).ToList();

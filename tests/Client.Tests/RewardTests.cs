@@ -51,7 +51,7 @@ namespace Client.Tests
                 GameSession.PumpUntil(() => claims[0].Label.Text == "Claimed");
                 Assert.False(claims[0].Enabled);
                 Assert.True(claims[2].Enabled);
-                Assert.Equal(50, session.Server.Character.Company);
+                Assert.Equal(5050, session.Server.Character.Company);
                 Assert.Contains("Slay 500 monsters: you received 50 company seals.", GameSession.Chat);
             }
         }

@@ -21,13 +21,12 @@ namespace Client.Tests
         private static List<TripleTriadDeckCard> Deck(TripleTriadDialog dialog) => dialog.Controls.OfType<TripleTriadDeckCard>().ToList();
         private static List<TripleTriadHandCard> Hand(TripleTriadDialog dialog) => dialog.Controls.OfType<TripleTriadHandCard>().ToList();
         private static TripleTriadGridCell Cell(TripleTriadDialog dialog, int x, int y) => dialog.Controls.OfType<TripleTriadGridCell>().Single(c => c.GridX == x && c.GridY == y);
-        private static DXButton Button(DXControl dialog, string text) => dialog.Controls.OfType<DXButton>().Single(b => b.Label.Text == text);
         private static bool MyTurn(TripleTriadDialog dialog) => GameSession.Texts(dialog).Contains("Your Turn");
 
         private static void Invite(TripleTriadDialog dialog, string name)
         {
             dialog.Controls.OfType<DXTextBox>().Single().TextBox.Text = name;
-            GameSession.Click(Button(dialog, "Invite Player"));
+            GameSession.Click(GameSession.Button(dialog, "Invite Player"));
         }
 
         private static void Play(TripleTriadDialog dialog, int hand, int x, int y)
@@ -135,13 +134,13 @@ namespace Client.Tests
                 Assert.Contains("Mira", GameSession.Texts(dialog));
                 Assert.Single(dialog.Controls.OfType<TripleTriadGridCell>(), c => c.HasCard);
 
-                GameSession.Click(Button(dialog, "Give Up"));
+                GameSession.Click(GameSession.Button(dialog, "Give Up"));
                 GameSession.Click(GameScene.Game.Controls.OfType<DXMessageBox>().Single().YesButton);
                 GameSession.PumpUntil(() => GameSession.Chat.Contains("You gave up against Mira."));
                 Assert.Contains("You Lose!", GameSession.Texts(dialog));
 
-                GameSession.Click(Button(dialog, "Invites: ON"));
-                Assert.Equal("Invites: OFF", Button(dialog, "Invites: OFF").Label.Text);
+                GameSession.Click(GameSession.Button(dialog, "Invites: ON"));
+                Assert.Equal("Invites: OFF", GameSession.Button(dialog, "Invites: OFF").Label.Text);
                 GameSession.PumpUntil(() => !session.Server.Character.TripleTriadInvites);
                 Assert.Equal("Rowan takes no invites.", session.Server.TripleTriadInvite());
             }
@@ -153,7 +152,7 @@ namespace Client.Tests
             using (new GameSession())
             {
                 GameSession.Click(GameSession.MenuButton("Card Collection"));
-                GameSession.Click(Button(GameScene.Game.CardCollectionBox, "Leaderboard"));
+                GameSession.Click(GameSession.Button(GameScene.Game.CardCollectionBox, "Leaderboard"));
                 CardCollectionLeaderboardDialog board = GameScene.Game.CardCollectionLeaderboardBox;
                 List<CardCollectionLeaderboardEntry> Rows() => board.Controls.OfType<CardCollectionLeaderboardRow>().Where(r => !r.Header && r.Entry != null).Select(r => r.Entry).ToList();
 

@@ -82,7 +82,7 @@ namespace Client.Scenes.Views
                 Parent = _challengePanel,
                 Location = new Point(60, 58),
                 Size = new Size(100, 26),
-                ButtonType = Controls.ButtonType.SmallButton,
+                ButtonType = Client.Controls.ButtonType.SmallButton,
                 Label = { Text = "Challenge" }
             };
             _challengeButton.MouseClick += (o, e) =>
@@ -119,7 +119,7 @@ namespace Client.Scenes.Views
                 Parent = _duelPanel,
                 Location = new Point(62, 55),
                 Size = new Size(100, 26),
-                ButtonType = Controls.ButtonType.SmallButton,
+                ButtonType = Client.Controls.ButtonType.SmallButton,
                 Label = { Text = "Roll!" }
             };
             _rollButton.MouseClick += (o, e) =>

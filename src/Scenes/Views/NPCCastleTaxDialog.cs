@@ -110,6 +110,9 @@ namespace Client.Scenes.Views
                 Label = { Text = "Withdraw All" }
             };
             WithdrawAllButton.MouseClick += (o, e) => WithdrawAllTax();
+
+            // The controls above are placed from the window's corner; they belong under the title.
+            OffsetToClientArea();
         }
 
         /// <summary>

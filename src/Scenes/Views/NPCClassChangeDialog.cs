@@ -126,6 +126,9 @@ namespace Client.Scenes.Views
                 Label = { Text = "Change to BeastMaster" }
             };
             BeastMasterButton.MouseClick += (o, e) => ChangeClass(6);
+
+            // The controls above are placed from the window's corner; they belong under the title.
+            OffsetToClientArea();
         }
 
         /// <summary>
@@ -156,7 +159,7 @@ namespace Client.Scenes.Views
                 TaoistButton.Enabled = GameScene.Game.User.Class != MirClass.Taoist;
                 AssassinButton.Enabled = GameScene.Game.User.Class != MirClass.Assassin;
                 BlueMageButton.Enabled = GameScene.Game.User.Class != MirClass.BlueMage;
-                BeastMasterButton.Enabled = GameScene.Game.User.Class != MirClass.BeastMaster;
+                BeastMasterButton.Enabled = GameScene.Game.User.Class != MirClass.Beastmaster;
             }
         }
 

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Client.Controls;
 using Client.Envir;
 using Client.UserModels;
+using Library;
 using Library.SystemModels;
 using Library.Network.ClientPackets;
 using C = Library.Network.ClientPackets;
@@ -232,6 +233,9 @@ namespace Client.Scenes.Views
             // Rolling sends no bet type or stake; it relies on the bet type already chosen with a
             // previous "@DICE BET" command.
             RollButton.MouseClick += (o, e) => RollDice();
+
+            // The controls above are placed from the window's corner; they belong under the title.
+            OffsetToClientArea();
         }
 
         /// <summary>

@@ -91,6 +91,9 @@ namespace Client.Scenes.Views
                 Text = "Win Amount: 0 gold",
                 ForeColour = Color.White
             };
+
+            // The controls above are placed from the window's corner; they belong under the title.
+            OffsetToClientArea();
         }
 
         /// <summary>

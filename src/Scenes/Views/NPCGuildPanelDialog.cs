@@ -128,6 +128,9 @@ namespace Client.Scenes.Views
                 Enabled = false
             };
             RecallAllButton.MouseClick += (o, e) => RecallAllGuildMembers();
+
+            // The controls above are placed from the window's corner; they belong under the title.
+            OffsetToClientArea();
         }
 
         /// <summary>

@@ -190,6 +190,9 @@ namespace Client.Scenes.Views
                 Enabled = false
             };
             StrategistButton.MouseClick += (o, e) => UseStrategistTraining();
+
+            // The controls above are placed from the window's corner; they belong under the title.
+            OffsetToClientArea();
         }
 
         /// <summary>
