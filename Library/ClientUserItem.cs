@@ -29,6 +29,12 @@ namespace Library
 
         public ClientUserItem() { }
 
+        /// <summary>Takes the item's info from the game data again, by its InfoIndex.</summary>
+        public void Complete()
+        {
+            _info = null;
+        }
+
         public ClientUserItem(ItemInfo info, long count)
         {
             Info = info;

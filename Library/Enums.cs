@@ -52,6 +52,37 @@ namespace Library
         EffectToken,
         WingToken,
         Costume,
+        Amulet,
+    }
+
+    /// <summary>An item's grade, lowest first.</summary>
+    public enum Rarity
+    {
+        Common,
+        Superior,
+        Elite,
+        Legendary,
+    }
+
+    public enum RequiredClass
+    {
+        All,
+        Warrior,
+        Wizard,
+        Taoist,
+        Assassin,
+    }
+
+    public enum RequiredGender
+    {
+        None,
+        Male,
+        Female,
+    }
+
+    public enum RequiredType
+    {
+        Level,
     }
 
     [System.Flags]
@@ -60,6 +91,7 @@ namespace Library
         None = 0,
         Locked = 1,
         Expirable = 2,
+        Worthless = 4,
     }
 
     public enum ItemEffect
@@ -69,6 +101,8 @@ namespace Library
         SpeedTonic,
         FortuneTonic,
         StrengthTonic,
+        BrimetixSpirit,
+        BrimetixSteel,
     }
 
     public enum Currency
@@ -84,6 +118,10 @@ namespace Library
         Inventory,
         Inspect,
         HeroPathShop,
+        BrimetixDismantle,
+        BrimetixPromoteEquipment,
+        BrimetixPromoteSpirit,
+        BrimetixPromoteSteel,
     }
 
     public enum AchievementType

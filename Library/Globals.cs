@@ -27,6 +27,7 @@ namespace Library
         public static DBCollection<ClientDispatchMap> DispatchMapList = new DBCollection<ClientDispatchMap>();
         public static DBCollection<CompanyRewardEntry> CompanyRewardList = new DBCollection<CompanyRewardEntry>();
         public static DBCollection<BeastTribeRewardEntry> BeastTribeRewardList = new DBCollection<BeastTribeRewardEntry>();
+        public static DBCollection<BrimetixForgeRecipeInfo> BrimetixForgeRecipeInfoList = new DBCollection<BrimetixForgeRecipeInfo>();
 
         /// <summary>The slots of a character's inventory.</summary>
         public const int InventorySize = 40;
@@ -56,6 +57,7 @@ namespace Library
             DispatchMapList = session.GetCollection<ClientDispatchMap>();
             CompanyRewardList = session.GetCollection<CompanyRewardEntry>();
             BeastTribeRewardList = session.GetCollection<BeastTribeRewardEntry>();
+            BrimetixForgeRecipeInfoList = session.GetCollection<BrimetixForgeRecipeInfo>();
         }
     }
 }

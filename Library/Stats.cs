@@ -39,6 +39,13 @@ namespace Library
     {
         public Dictionary<Stat, int> Values { get; set; } = new Dictionary<Stat, int>();
 
+        public Stats() { }
+
+        public Stats(Stats copy)
+        {
+            Values = new Dictionary<Stat, int>(copy.Values);
+        }
+
         public int this[Stat stat]
         {
             get => Values.TryGetValue(stat, out int value) ? value : 0;

@@ -299,3 +299,27 @@ namespace Library.Network.ClientPackets
         public int DuelId { get; set; }
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    /// <summary>Dismantles the linked items of equipment into Brimetix spirit.</summary>
+    public sealed class NPCBrimetixDismantle : Packet
+    {
+        public System.Collections.Generic.List<CellLinkInfo> Links { get; set; }
+    }
+
+    /// <summary>Promotes the equipment one grade, with spirit and steel.</summary>
+    public sealed class NPCBrimetixPromote : Packet
+    {
+        public CellLinkInfo Equipment { get; set; }
+        public CellLinkInfo SpiritMaterial { get; set; }
+        public CellLinkInfo SteelMaterial { get; set; }
+    }
+
+    public sealed class NPCBrimetixCraft : Packet
+    {
+        public int RecipeIndex { get; set; }
+        public CellLinkInfo Material1 { get; set; }
+        public CellLinkInfo Material2 { get; set; }
+    }
+}

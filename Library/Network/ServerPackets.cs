@@ -419,3 +419,56 @@ namespace Library.Network.ServerPackets
     {
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    public sealed class NPCBrimetixDismantle : Packet
+    {
+        public System.Collections.Generic.List<CellLinkInfo> Links { get; set; }
+        public bool Success { get; set; }
+    }
+
+    /// <summary>
+    /// A promote: Processed unless it was refused; then Success (the equipment, UpdatedEquipment, is of the next grade,
+    /// described by PromotedSnapshot), a failure (UpdatedEquipment unchanged) or EquipmentDestroyed.
+    /// </summary>
+    public sealed class NPCBrimetixPromote : Packet
+    {
+        public bool Processed { get; set; }
+        public bool Success { get; set; }
+        public bool EquipmentDestroyed { get; set; }
+        public CellLinkInfo Equipment { get; set; }
+        public CellLinkInfo SpiritMaterial { get; set; }
+        public CellLinkInfo SteelMaterial { get; set; }
+        public ClientUserItem UpdatedEquipment { get; set; }
+        public BrimetixPromotedItemSnapshot PromotedSnapshot { get; set; }
+    }
+
+    public sealed class NPCBrimetixCraft : Packet
+    {
+        public bool Success { get; set; }
+    }
+
+    /// <summary>The item info of a promoted item, which the game data does not hold.</summary>
+    public sealed class BrimetixPromotedItemSnapshot
+    {
+        public int InfoIndex { get; set; }
+        public string ItemName { get; set; }
+        public Rarity Rarity { get; set; }
+        public int Image { get; set; }
+        public ItemType ItemType { get; set; }
+        public int RequiredAmount { get; set; }
+        public RequiredClass RequiredClass { get; set; }
+        public RequiredGender RequiredGender { get; set; }
+        public Stats BaseStats { get; set; }
+    }
+}
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>The infos of the promoted items the character holds; sent at start, before the inventory.</summary>
+    public sealed class BrimetixSnapshots : Packet
+    {
+        public System.Collections.Generic.List<BrimetixPromotedItemSnapshot> Snapshots { get; set; }
+    }
+}

@@ -12,6 +12,45 @@ namespace Library.SystemModels
         public ItemType ItemType { get; set; }
         public int StackSize { get; set; } = 1;
         public ItemEffect Effect { get; set; }
+        public Rarity Rarity { get; set; }
+        /// <summary>The level the item needs.</summary>
+        public int RequiredAmount { get; set; }
+        public RequiredClass RequiredClass { get; set; }
+        public RequiredGender RequiredGender { get; set; }
+        public RequiredType RequiredType { get; set; }
+        /// <summary>For Brimetix steel, its promote points (0: those of its grade).</summary>
+        public int Shape { get; set; }
+        public int Image { get; set; }
+        public int Durability { get; set; }
+        public int Weight { get; set; }
+        public int Price { get; set; }
+        public bool CanRepair { get; set; }
+        public bool CanSell { get; set; }
+        public bool CanStore { get; set; }
+        public bool CanTrade { get; set; }
+        public bool CanDrop { get; set; }
+        public Stats Stats { get; set; } = new Stats();
+        /// <summary>Made on the client for an item the game data does not hold (a promoted one).</summary>
+        [JsonIgnore]
+        public bool IsTemporary { get; set; }
+    }
+
+    /// <summary>A recipe of Brimetix's forge: the result, from up to two materials and gold.</summary>
+    public sealed class BrimetixForgeRecipeInfo : DBObject
+    {
+        public int ResultIndex { get; set; }
+        public int Material1Index { get; set; }
+        public int Material1Amount { get; set; }
+        public int Material2Index { get; set; }
+        public int Material2Amount { get; set; }
+        public long GoldCost { get; set; }
+
+        [JsonIgnore]
+        public ItemInfo Result => Globals.ItemInfoList.Binding.FirstOrDefault(x => x.Index == ResultIndex);
+        [JsonIgnore]
+        public ItemInfo Material1 => Globals.ItemInfoList.Binding.FirstOrDefault(x => x.Index == Material1Index);
+        [JsonIgnore]
+        public ItemInfo Material2 => Globals.ItemInfoList.Binding.FirstOrDefault(x => x.Index == Material2Index);
     }
 
     /// <summary>An entry of the game store: the item (by its index in the game data), its prices, its comma-separated tags, and the seconds it lasts (0: for ever).</summary>

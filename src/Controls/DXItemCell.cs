@@ -1,6 +1,10 @@
+using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Client.Envir;
+using Client.Scenes;
+using Client.Scenes.Views;
 using Library;
 
 namespace Client.Controls
@@ -30,6 +34,50 @@ namespace Client.Controls
                 RefreshItem();
             }
         }
+
+        /// <summary>The cell picked in the inventory, to be linked into a linked cell with the next click.</summary>
+        public static DXItemCell SelectedCell { get; private set; }
+
+        /// <summary>A cell of a linked grid (Brimetix's forge) shows the inventory cell linked into it.</summary>
+        public bool Linked { get; set; }
+
+        private DXItemCell _link;
+        public DXItemCell Link
+        {
+            get => _link;
+            set
+            {
+                if (_link == value) return;
+                _link = value;
+                LinkedCount = value?.Item?.Count ?? 0;
+                LinkChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private long _linkedCount;
+        public long LinkedCount
+        {
+            get => _linkedCount;
+            set
+            {
+                _linkedCount = value;
+                RefreshItem();
+            }
+        }
+
+        /// <summary>An item sent to the server in a request, until the answer comes.</summary>
+        private bool _locked;
+        public bool Locked
+        {
+            get => _locked;
+            set
+            {
+                _locked = value;
+                RefreshItem();
+            }
+        }
+
+        public event EventHandler LinkChanged;
 
         public ClientUserItem Item
         {
@@ -67,14 +115,62 @@ namespace Client.Controls
             _countLabel.Location = new Point(1, 1);
         }
 
-        /// <summary>Shows the grid's item in this slot again.</summary>
+        /// <summary>Shows the grid's item in this slot (or the linked one, with the count linked) again.</summary>
         public void RefreshItem()
         {
             if (_nameLabel == null) return;
-            ClientUserItem item = Item;
+            ClientUserItem item = Item ?? Link?.Item;
+            long count = Link != null ? LinkedCount : item?.Count ?? 0;
             _nameLabel.Text = item?.Info?.ItemName ?? string.Empty;
-            _countLabel.Text = item != null && ShowCountLabel && item.Count > 1 ? item.Count.ToString() : string.Empty;
-            Hint = item?.Info == null ? null : $"{item.Info.ItemName} x{item.Count}";
+            _nameLabel.ForeColour = Locked ? Color.Gray : Color.White;
+            _countLabel.Text = item != null && ShowCountLabel && count > 1 ? count.ToString() : string.Empty;
+            Hint = item?.Info == null ? null : $"{item.Info.ItemName} x{count}";
+        }
+
+        /// <summary>
+        /// A click on an item of the inventory picks it while Brimetix's forge is open; a click on a cell of the forge then
+        /// links the picked item into it, if the forge takes it there, or else takes out what is linked.
+        /// </summary>
+        public override void OnMouseClick(MouseEventArgs e)
+        {
+            base.OnMouseClick(e);
+            if (!Enabled) return;
+
+            NPCBrimetixForgeDialog forge = GameScene.Game?.NPCBrimetixForgeBox;
+            if (Linked)
+            {
+                DXItemCell source = SelectedCell;
+                Select(null);
+                if (source == null) Link = null;
+                else if (forge != null && CanLink(forge, source.Item) && !Parent.Controls.OfType<DXItemCell>().Any(x => x.Link == source)) Link = source;
+            }
+            else if (GridType == GridType.Inventory && !ReadOnly && Item != null && !Locked && forge?.IsVisible == true)
+                Select(SelectedCell == this ? null : this);
+        }
+
+        private bool CanLink(NPCBrimetixForgeDialog forge, ClientUserItem item)
+        {
+            switch (GridType)
+            {
+                case GridType.BrimetixDismantle: return forge.CanLinkToDismantle(item);
+                case GridType.BrimetixPromoteEquipment: return forge.CanLinkToPromoteEquipment(item);
+                case GridType.BrimetixPromoteSpirit: return forge.CanLinkToPromoteSpirit(item);
+                case GridType.BrimetixPromoteSteel: return forge.CanLinkToPromoteSteel(item);
+                default: return false;
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && SelectedCell == this) Select(null);
+            base.Dispose(disposing);
+        }
+
+        private static void Select(DXItemCell cell)
+        {
+            if (SelectedCell != null) SelectedCell.BorderColour = Color.FromArgb(198, 166, 99);
+            SelectedCell = cell;
+            if (cell != null) cell.BorderColour = Color.Lime;
         }
     }
 
@@ -100,6 +196,7 @@ namespace Client.Controls
                         Slot = i,
                         GridType = GridType,
                         ReadOnly = ReadOnly,
+                        Linked = Linked,
                         ItemGrid = ItemGrid,
                         Border = true,
                         Location = new Point(i % value.Width * (DXItemCell.CellWidth + 1), i / value.Width * (DXItemCell.CellHeight + 1)),
@@ -129,6 +226,23 @@ namespace Client.Controls
                 _readOnly = value;
                 foreach (DXItemCell cell in Grid) cell.ReadOnly = value;
             }
+        }
+
+        private bool _linked;
+        /// <summary>The cells take links to inventory cells (Brimetix's forge) instead of items of their own.</summary>
+        public bool Linked
+        {
+            get => _linked;
+            set
+            {
+                _linked = value;
+                foreach (DXItemCell cell in Grid) cell.Linked = value;
+            }
+        }
+
+        public void ClearLinks()
+        {
+            foreach (DXItemCell cell in Grid) cell.Link = null;
         }
 
         private ClientUserItem[] _itemGrid;

@@ -106,6 +106,7 @@ namespace Client.Envir
         private static void Process(S.StartInformation p)
         {
             GameScene.Game?.Dispose();
+            BrimetixItemInfoCache.Clear();
 
             MapObject.User = new UserObject
             {
@@ -161,6 +162,7 @@ namespace Client.Envir
         {
             if (GameScene.Game == null) return;
 
+            BrimetixItemInfoCache.ApplySnapshotsToItems(p.Items);
             Array.Clear(GameScene.Game.Inventory, 0, GameScene.Game.Inventory.Length);
             foreach (ClientUserItem item in p.Items)
                 GameScene.Game.Inventory[item.Slot] = item;
@@ -412,6 +414,26 @@ namespace Client.Envir
         private static void Process(S.DiceDuelCancelled p)
         {
             GameScene.Game?.DiceDuelBox.SetCancelled();
+        }
+
+        private static void Process(S.BrimetixSnapshots p)
+        {
+            BrimetixItemInfoCache.RegisterSnapshots(p.Snapshots);
+        }
+
+        private static void Process(S.NPCBrimetixDismantle p)
+        {
+            GameScene.Game?.NPCBrimetixForgeBox.ProcessResult(p);
+        }
+
+        private static void Process(S.NPCBrimetixPromote p)
+        {
+            GameScene.Game?.NPCBrimetixForgeBox.ProcessResult(p);
+        }
+
+        private static void Process(S.NPCBrimetixCraft p)
+        {
+            GameScene.Game?.NPCBrimetixForgeBox.ProcessCraftResult(p);
         }
 
         #region Mouse

@@ -73,6 +73,7 @@ namespace Client.Scenes
         public NPCGamblingDialog NPCGamblingBox;
         public NPCGuildPanelDialog NPCGuildPanelBox;
         public NPCGuildTerritoryDialog NPCGuildTerritoryBox;
+        public NPCBrimetixForgeDialog NPCBrimetixForgeBox;
 
         /// <summary>The character's active companion.</summary>
         public ClientUserCompanion Companion;
@@ -141,6 +142,7 @@ namespace Client.Scenes
             NPCGamblingBox = new NPCGamblingDialog { Parent = this, Visible = false, Location = new Point(240, 120) };
             NPCGuildPanelBox = new NPCGuildPanelDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
             NPCGuildTerritoryBox = new NPCGuildTerritoryDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
+            NPCBrimetixForgeBox = new NPCBrimetixForgeDialog { Parent = this, Visible = false, Location = new Point(130, 60) };
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -179,6 +181,7 @@ namespace Client.Scenes
             MenuBox.AddButton("Gambling Master", () => TalkTo("Gambling Master", NPCGamblingBox.Show));
             MenuBox.AddButton("Guild Panel", () => TalkTo("Guild Panel", NPCGuildPanelBox.Show));
             MenuBox.AddButton("Guild Territory", () => TalkTo("Guild Territory", NPCGuildTerritoryBox.Show));
+            MenuBox.AddButton("Brimetix's Forge", () => TalkTo("Brimetix's Forge", () => NPCBrimetixForgeBox.Visible = true));
             MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 90);
 
             WorldEventTrackerBox = new WorldEventTrackerDialog { Parent = this, Visible = false };

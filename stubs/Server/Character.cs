@@ -32,7 +32,16 @@ namespace Server
             new ClientUserItem { Index = 3, InfoIndex = 6, Count = 1, Slot = 2 },
             new ClientUserItem { Index = 4, InfoIndex = 14, Count = 3, Slot = 3 },
             new ClientUserItem { Index = 5, InfoIndex = 16, Count = 2, Slot = 4 },
+            new ClientUserItem { Index = 6, InfoIndex = 17, Count = 1, Slot = 5 },
+            new ClientUserItem { Index = 7, InfoIndex = 18, Count = 1, Slot = 6 },
+            new ClientUserItem { Index = 8, InfoIndex = 19, Count = 1, Slot = 7 },
+            new ClientUserItem { Index = 9, InfoIndex = 20, Count = 25, Slot = 8 },
+            new ClientUserItem { Index = 12, InfoIndex = 21, Count = 2, Slot = 9 },
+            new ClientUserItem { Index = 13, InfoIndex = 25, Count = 20, Slot = 10 },
+            new ClientUserItem { Index = 14, InfoIndex = 26, Count = 8, Slot = 11 },
         };
+        /// <summary>The infos of the items promoted at Brimetix's forge, which the game data does not hold.</summary>
+        public List<Library.Network.ServerPackets.BrimetixPromotedItemSnapshot> PromotedItems = new List<Library.Network.ServerPackets.BrimetixPromotedItemSnapshot>();
         /// <summary>The items worn.</summary>
         public Dictionary<EquipmentSlot, ClientUserItem> Equipment = new Dictionary<EquipmentSlot, ClientUserItem>
         {

@@ -81,6 +81,7 @@ namespace Server
                         Location = Character.Location,
                     });
                     connection.Enqueue(WorldEvents());
+                    connection.Enqueue(new S.BrimetixSnapshots { Snapshots = Character.PromotedItems });
                     connection.Enqueue(InventoryInfo());
                     connection.Enqueue(new S.GameStoreFavourites { Favourites = Character.StoreFavourites.ToList() });
                     connection.Enqueue(TopItems());

@@ -64,4 +64,13 @@ namespace Client.Tests
             Server.Stop();
         }
     }
+
+    /// <summary>A source of chance for the stand-in, scripted by a test: each draw gives the next value.</summary>
+    public sealed class ScriptedRandom : Random
+    {
+        private readonly Queue<int> _values;
+        public ScriptedRandom(params int[] values) => _values = new Queue<int>(values);
+        public override int Next(int maxValue) => _values.Dequeue();
+        public override int Next(int minValue, int maxValue) => _values.Dequeue();
+    }
 }

@@ -13,14 +13,6 @@ namespace Client.Tests
 {
     public class NPCTests
     {
-        /// <summary>The stand-in's chance, scripted: each draw gives the next value.</summary>
-        private sealed class ScriptedRandom : Random
-        {
-            private readonly Queue<int> _values;
-            public ScriptedRandom(params int[] values) => _values = new Queue<int>(values);
-            public override int Next(int minValue, int maxValue) => _values.Dequeue();
-        }
-
         private static DXLabel Label(DXControl control, string start) => GameSession.All<DXLabel>(control).Single(l => l.Text.StartsWith(start));
 
         [Fact]
