@@ -28,6 +28,8 @@ namespace Library
         public static DBCollection<CompanyRewardEntry> CompanyRewardList = new DBCollection<CompanyRewardEntry>();
         public static DBCollection<BeastTribeRewardEntry> BeastTribeRewardList = new DBCollection<BeastTribeRewardEntry>();
         public static DBCollection<BrimetixForgeRecipeInfo> BrimetixForgeRecipeInfoList = new DBCollection<BrimetixForgeRecipeInfo>();
+        public static DBCollection<MapInfo> MapInfoList = new DBCollection<MapInfo>();
+        public static DBCollection<ClientInstanceInfo> InstanceInfoList = new DBCollection<ClientInstanceInfo>();
 
         /// <summary>The slots of a character's inventory.</summary>
         public const int InventorySize = 40;
@@ -58,6 +60,8 @@ namespace Library
             CompanyRewardList = session.GetCollection<CompanyRewardEntry>();
             BeastTribeRewardList = session.GetCollection<BeastTribeRewardEntry>();
             BrimetixForgeRecipeInfoList = session.GetCollection<BrimetixForgeRecipeInfo>();
+            MapInfoList = session.GetCollection<MapInfo>();
+            InstanceInfoList = session.GetCollection<ClientInstanceInfo>();
         }
     }
 }

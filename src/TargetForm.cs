@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Client.Controls;
 using Client.Envir;
+using Client.Scenes;
 
 namespace Client
 {
@@ -24,6 +25,7 @@ namespace Client
             MouseMove += (o, e) => CEnvir.MouseMove(e);
             MouseClick += (o, e) => CEnvir.MouseClick(e);
             MouseWheel += (o, e) => CEnvir.MouseWheel(e);
+            KeyDown += (o, e) => GameScene.Game?.OnKeyDown(e);
         }
 
         protected override void OnPaint(PaintEventArgs e)

@@ -323,3 +323,107 @@ namespace Library.Network.ClientPackets
         public CellLinkInfo Material2 { get; set; }
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    public sealed class RequestInstanceList : Packet
+    {
+    }
+
+    public sealed class TeleportToInstance : Packet
+    {
+        public int InstanceId { get; set; }
+    }
+
+    public sealed class LeaveInstance : Packet
+    {
+    }
+
+    public sealed class RequestPartyFinderList : Packet
+    {
+    }
+
+    public sealed class CreatePartyFinderEntry : Packet
+    {
+        public int InstanceId { get; set; }
+        public string Comment { get; set; }
+    }
+
+    /// <summary>Takes down the character's own party finder entry.</summary>
+    public sealed class RemovePartyFinderEntry : Packet
+    {
+    }
+
+    public sealed class PartyFinderApply : Packet
+    {
+        public string LeaderName { get; set; }
+    }
+
+    public sealed class RequestVortexList : Packet
+    {
+    }
+
+    public sealed class VortexTeleport : Packet
+    {
+        public int VortexIndex { get; set; }
+    }
+
+    public sealed class VortexRemove : Packet
+    {
+        public int VortexIndex { get; set; }
+    }
+
+    public sealed class MoBaArenaQueueRequest : Packet
+    {
+    }
+
+    public sealed class MoBaArenaQueueJoin : Packet
+    {
+    }
+
+    public sealed class MoBaArenaQueueLeave : Packet
+    {
+    }
+
+    public sealed class ChocoboRaceQueueRequest : Packet
+    {
+    }
+
+    public sealed class ChocoboRaceQueueJoin : Packet
+    {
+    }
+
+    public sealed class ChocoboRaceQueueLeave : Packet
+    {
+    }
+
+    public sealed class ChocoboRacePracticeStart : Packet
+    {
+    }
+
+    public sealed class HorseRaceAbility : Packet
+    {
+        public HorseRaceAbilityType Ability { get; set; }
+    }
+
+    public sealed class RequestLFGList : Packet
+    {
+    }
+
+    public sealed class CreateLFGEntry : Packet
+    {
+        public int RequiredLevel { get; set; }
+        public byte ActivityType { get; set; }
+        public string Comment { get; set; }
+    }
+
+    /// <summary>Takes down the character's own group entry.</summary>
+    public sealed class RemoveLFGEntry : Packet
+    {
+    }
+
+    public sealed class LFGApply : Packet
+    {
+        public string LeaderName { get; set; }
+    }
+}

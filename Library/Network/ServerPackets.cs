@@ -472,3 +472,121 @@ namespace Library.Network.ServerPackets
         public System.Collections.Generic.List<BrimetixPromotedItemSnapshot> Snapshots { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    public sealed class InstanceList : Packet
+    {
+        public System.Collections.Generic.List<ClientInstanceInfo> Instances { get; set; }
+    }
+
+    public sealed class PartyFinderList : Packet
+    {
+        public System.Collections.Generic.List<PartyFinderEntryInfo> Entries { get; set; }
+    }
+
+    public sealed class TeleportResult : Packet
+    {
+        public bool Success { get; set; }
+        public string Message { get; set; }
+    }
+
+    /// <summary>The character is on another map, or another place of its map.</summary>
+    public sealed class MapChanged : Packet
+    {
+        public int MapIndex { get; set; }
+        public System.Drawing.Point Location { get; set; }
+    }
+
+    /// <summary>A place the character can return to through the vortex.</summary>
+    public sealed class ClientVortexPoint
+    {
+        public int Index { get; set; }
+        public string Name { get; set; }
+        public System.Drawing.Point Location { get; set; }
+    }
+
+    public sealed class VortexList : Packet
+    {
+        public System.Collections.Generic.List<ClientVortexPoint> Points { get; set; }
+    }
+
+    /// <summary>The rift under way: Progress in percent.</summary>
+    public sealed class RiftProgressUpdate : Packet
+    {
+        public float Progress { get; set; }
+        public int RiftLevel { get; set; }
+        public System.TimeSpan? TimeRemaining { get; set; }
+        public bool GuardianSpawned { get; set; }
+    }
+
+    public sealed class RiftGuardianSpawned : Packet
+    {
+        public string GuardianName { get; set; }
+    }
+
+    public sealed class RiftCompleted : Packet
+    {
+        public bool Success { get; set; }
+        public System.TimeSpan CompletionTime { get; set; }
+    }
+
+    public sealed class MoBaArenaQueueUpdate : Packet
+    {
+        public bool ArenaConfigured { get; set; }
+        public bool YouAreQueued { get; set; }
+        public int QueueCount { get; set; }
+        public int RequiredCount { get; set; }
+        public int MaxPlayersPerTeam { get; set; }
+        public bool MatchInProgress { get; set; }
+    }
+
+    public sealed class ChocoboRaceQueueUpdate : Packet
+    {
+        public bool RaceConfigured { get; set; }
+        public bool YouAreQueued { get; set; }
+        public bool RaceInProgress { get; set; }
+        public int QueueCount { get; set; }
+        public int MaxPlayers { get; set; }
+        public int RequiredCount { get; set; }
+        public int Laps { get; set; }
+        public int CheckpointCount { get; set; }
+    }
+
+    /// <summary>The character's race as it runs.</summary>
+    public sealed class ChocoboRaceState : Packet
+    {
+        public bool Active { get; set; }
+        public bool MovementLocked { get; set; }
+        public bool AbilitiesEnabled { get; set; }
+        public bool IsPractice { get; set; }
+        public System.TimeSpan DashBoostRemaining { get; set; }
+        public System.TimeSpan DashCooldownRemaining { get; set; }
+        public System.TimeSpan SlowBombCooldownRemaining { get; set; }
+        public int Lap { get; set; }
+        public int TotalLaps { get; set; }
+        public int NextCheckpoint { get; set; }
+        public int CheckpointCount { get; set; }
+        public int Place { get; set; }
+        public int RacersRemaining { get; set; }
+        public System.TimeSpan TimeRemaining { get; set; }
+    }
+
+    public sealed class ChocoboRaceResult
+    {
+        public bool DidNotFinish { get; set; }
+        public string Name { get; set; }
+        public int Place { get; set; }
+        public System.TimeSpan FinishTime { get; set; }
+    }
+
+    public sealed class ChocoboRaceResults : Packet
+    {
+        public System.Collections.Generic.List<ChocoboRaceResult> Results { get; set; }
+    }
+
+    public sealed class LFGList : Packet
+    {
+        public System.Collections.Generic.List<LFGEntryInfo> Entries { get; set; }
+    }
+}

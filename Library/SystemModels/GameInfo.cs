@@ -66,6 +66,13 @@ namespace Library.SystemModels
         public int Duration { get; set; }
     }
 
+    /// <summary>A map: its file under Data/Map, and its name.</summary>
+    public sealed class MapInfo : DBObject
+    {
+        public string FileName { get; set; }
+        public string Description { get; set; }
+    }
+
     public sealed class MonsterInfo : DBObject
     {
         public string MonsterName { get; set; }

@@ -118,7 +118,7 @@ namespace Client.Envir
                 GameGold = p.GameGold,
                 CurrentLocation = p.Location,
             };
-            DXControl.ActiveScene = GameScene.Game = new GameScene();
+            DXControl.ActiveScene = GameScene.Game = new GameScene(p.MapIndex);
             GameScene.Game.ReceiveChat($"{p.Name}, level {p.Level} {p.Class}, has entered the game.", MessageType.System);
         }
 
@@ -434,6 +434,75 @@ namespace Client.Envir
         private static void Process(S.NPCBrimetixCraft p)
         {
             GameScene.Game?.NPCBrimetixForgeBox.ProcessCraftResult(p);
+        }
+
+        private static void Process(S.MapChanged p)
+        {
+            if (GameScene.Game == null) return;
+
+            GameScene.Game.MapControl.MapInfo = Globals.MapInfoList.Binding.FirstOrDefault(x => x.Index == p.MapIndex);
+            GameScene.Game.User.CurrentLocation = p.Location;
+            GameScene.Game.InstanceBrowserBox.UpdateButtonStates();
+        }
+
+        private static void Process(S.InstanceList p)
+        {
+            GameScene.Game?.InstanceBrowserBox.UpdateInstanceList(p.Instances);
+        }
+
+        private static void Process(S.PartyFinderList p)
+        {
+            GameScene.Game?.InstanceBrowserBox.UpdatePartyFinderList(p.Entries);
+        }
+
+        private static void Process(S.TeleportResult p)
+        {
+            GameScene.Game?.InstanceBrowserBox.ShowTeleportResult(p.Success, p.Message);
+        }
+
+        private static void Process(S.VortexList p)
+        {
+            GameScene.Game?.VortexBox.UpdateVortexList(p.Points);
+        }
+
+        private static void Process(S.RiftProgressUpdate p)
+        {
+            GameScene.Game?.RiftProgressBox.UpdateProgress(p);
+        }
+
+        private static void Process(S.RiftGuardianSpawned p)
+        {
+            GameScene.Game?.RiftProgressBox.OnGuardianSpawned(p);
+        }
+
+        private static void Process(S.RiftCompleted p)
+        {
+            GameScene.Game?.RiftProgressBox.OnRiftCompleted(p);
+        }
+
+        private static void Process(S.MoBaArenaQueueUpdate p)
+        {
+            GameScene.Game?.MoBaArenaQueueBox.ApplyUpdate(p);
+        }
+
+        private static void Process(S.ChocoboRaceQueueUpdate p)
+        {
+            GameScene.Game?.ChocoboRaceBox.ApplyQueueUpdate(p);
+        }
+
+        private static void Process(S.ChocoboRaceState p)
+        {
+            GameScene.Game?.ChocoboRaceBox.ApplyRaceState(p);
+        }
+
+        private static void Process(S.ChocoboRaceResults p)
+        {
+            GameScene.Game?.ChocoboRaceBox.ApplyResults(p);
+        }
+
+        private static void Process(S.LFGList p)
+        {
+            GameScene.Game?.LFGBox.UpdateLFGList(p.Entries);
         }
 
         #region Mouse

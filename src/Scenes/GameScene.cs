@@ -74,6 +74,14 @@ namespace Client.Scenes
         public NPCGuildPanelDialog NPCGuildPanelBox;
         public NPCGuildTerritoryDialog NPCGuildTerritoryBox;
         public NPCBrimetixForgeDialog NPCBrimetixForgeBox;
+        public MapControl MapControl;
+        public GroupDialog GroupBox;
+        public InstanceBrowserDialog InstanceBrowserBox;
+        public VortexDialog VortexBox;
+        public RiftProgressDialog RiftProgressBox;
+        public MoBaArenaQueueDialog MoBaArenaQueueBox;
+        public ChocoboRaceDialog ChocoboRaceBox;
+        public LFGDialog LFGBox;
 
         /// <summary>The character's active companion.</summary>
         public ClientUserCompanion Companion;
@@ -88,7 +96,7 @@ namespace Client.Scenes
         /// <summary>The character's items by slot, as the server last sent them.</summary>
         public ClientUserItem[] Inventory = new ClientUserItem[Globals.InventorySize];
 
-        public GameScene()
+        public GameScene(int mapIndex = 0)
         {
             // Windows built below read the scene through Game.
             Game = this;
@@ -143,6 +151,14 @@ namespace Client.Scenes
             NPCGuildPanelBox = new NPCGuildPanelDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
             NPCGuildTerritoryBox = new NPCGuildTerritoryDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
             NPCBrimetixForgeBox = new NPCBrimetixForgeDialog { Parent = this, Visible = false, Location = new Point(130, 60) };
+            MapControl = new MapControl { Parent = this, IsControl = false, MapInfo = Globals.MapInfoList.Binding.FirstOrDefault(x => x.Index == mapIndex) };
+            GroupBox = new GroupDialog { Parent = this, Visible = false };
+            InstanceBrowserBox = new InstanceBrowserDialog { Parent = this, Visible = false, Location = new Point(100, 80) };
+            VortexBox = new VortexDialog { Parent = this, Visible = false, Location = new Point(140, 100) };
+            RiftProgressBox = new RiftProgressDialog { Parent = this, Visible = false };
+            MoBaArenaQueueBox = new MoBaArenaQueueDialog { Parent = this, Visible = false, Location = new Point(200, 120) };
+            ChocoboRaceBox = new ChocoboRaceDialog { Parent = this, Visible = false, Location = new Point(200, 140) };
+            LFGBox = new LFGDialog { Parent = this, Visible = false, Location = new Point(120, 90) };
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -173,6 +189,10 @@ namespace Client.Scenes
             MenuBox.AddButton("Beast Portraits", BeastmasterPortraitAdminBox);
             MenuBox.AddButton("Wardrobe", WardrobeBox);
             MenuBox.AddButton("Dice Duel", DiceDuelBox);
+            MenuBox.AddButton("Instances", InstanceBrowserBox);
+            MenuBox.AddButton("Vortex", VortexBox);
+            MenuBox.AddButton("MOBA Arena", MoBaArenaQueueBox);
+            MenuBox.AddButton("Looking For Group", LFGBox);
             MenuBox.AddHeading("NPCs");
             MenuBox.AddButton("Castle Tax", () => TalkTo("Castle Tax", NPCCastleTaxBox.Show));
             MenuBox.AddButton("Class Change Master", () => TalkTo("Class Change Master", NPCClassChangeBox.Show));
@@ -182,6 +202,7 @@ namespace Client.Scenes
             MenuBox.AddButton("Guild Panel", () => TalkTo("Guild Panel", NPCGuildPanelBox.Show));
             MenuBox.AddButton("Guild Territory", () => TalkTo("Guild Territory", NPCGuildTerritoryBox.Show));
             MenuBox.AddButton("Brimetix's Forge", () => TalkTo("Brimetix's Forge", () => NPCBrimetixForgeBox.Visible = true));
+            MenuBox.AddButton("Race Registrar", () => TalkTo("Race Registrar", ChocoboRaceBox.Show));
             MenuBox.Location = new Point(Size.Width - MenuBox.Size.Width - 10, 90);
 
             WorldEventTrackerBox = new WorldEventTrackerDialog { Parent = this, Visible = false };
@@ -199,6 +220,13 @@ namespace Client.Scenes
         {
             CEnvir.Enqueue(new C.NPCCall { NPCName = npcName });
             show();
+        }
+
+        /// <summary>The scene's keys: during a horse race, Q dashes and E throws a slow bomb.</summary>
+        public void OnKeyDown(System.Windows.Forms.KeyEventArgs e)
+        {
+            if (e.KeyCode == System.Windows.Forms.Keys.Q) e.Handled = ChocoboRaceBox.TryUseAbility(HorseRaceAbilityType.Dash);
+            else if (e.KeyCode == System.Windows.Forms.Keys.E) e.Handled = ChocoboRaceBox.TryUseAbility(HorseRaceAbilityType.SlowBomb);
         }
 
         /// <summary>Asks the server for the window's contents each time it is opened.</summary>

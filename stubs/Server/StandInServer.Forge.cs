@@ -146,7 +146,7 @@ namespace Server
                 Chat("The materials are missing.");
             else if (Character.Gold < recipe.GoldCost)
                 Chat($"Crafting costs {recipe.GoldCost:N0} gold.");
-            else if (!GiveItem(recipe.Result, 1))
+            else if (!GiveItem(recipe.Result, 1, false))
                 Chat("There is no room for that in the inventory.");
             else
             {

@@ -32,8 +32,8 @@ namespace Server
             Send(HeroInfo());
         }
 
-        /// <summary>Puts items in the inventory, topping up stacks of the same item first; false, with nothing added, when they do not fit.</summary>
-        private bool GiveItem(ItemInfo info, long count)
+        /// <summary>Puts items in the inventory, topping up stacks of the same item first, and (with send) tells the client; false, with nothing added, when they do not fit.</summary>
+        private bool GiveItem(ItemInfo info, long count, bool send = true)
         {
             List<ClientUserItem> added = new List<ClientUserItem>();
             Dictionary<ClientUserItem, long> toppedUp = new Dictionary<ClientUserItem, long>();
@@ -59,7 +59,7 @@ namespace Server
 
             foreach (KeyValuePair<ClientUserItem, long> pair in toppedUp) pair.Key.Count += pair.Value;
             Character.Inventory.AddRange(added);
-            Send(InventoryInfo());
+            if (send) Send(InventoryInfo());
             return true;
         }
 

@@ -105,6 +105,7 @@ namespace Server
                 lock (this)
                 {
                     ReturnDispatch();
+                    RunRace();
                     _connections.RemoveAll(connection => !connection.Connected && connection.ReceiveList.IsEmpty);
                     foreach (Connection connection in _connections)
                         while (connection.ReceiveList.TryDequeue(out Packet packet))
@@ -171,6 +172,8 @@ namespace Server
                     return PetBattle();
                 case "admin":
                     return Admin();
+                case "rift":
+                    return Rift();
                 default:
                     return $"Unknown command: {words[0]}";
             }
@@ -207,6 +210,7 @@ namespace Server
 
                 Character.Kills[monsterName] = Kills(monsterName) + 1;
                 LearnBeast(monsterName);
+                RiftKill(monsterName);
                 Send(AchievementProgressInfo());
                 EarnMilestones(true);
                 Send(MilestoneList());

@@ -167,7 +167,7 @@ namespace Client.Scenes.Views
             var listItem2 = new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Leveling" }, Item = (byte)1 };
             var listItem3 = new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Dungeon" }, Item = (byte)2 };
             var listItem4 = new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Other" }, Item = (byte)3 };
-            _activityComboBox.ListBox.SelectItem(0);
+            _activityComboBox.ListBox.SelectItem((byte)0);
 
             // Bottom row
             int bottomRow2 = Size.Height - 40;
