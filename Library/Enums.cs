@@ -116,6 +116,7 @@ namespace Library
     {
         None,
         Inventory,
+        ConsumableInventory,
         Inspect,
         HeroPathShop,
         BrimetixDismantle,

@@ -30,6 +30,10 @@ namespace Library
         public static DBCollection<BrimetixForgeRecipeInfo> BrimetixForgeRecipeInfoList = new DBCollection<BrimetixForgeRecipeInfo>();
         public static DBCollection<MapInfo> MapInfoList = new DBCollection<MapInfo>();
         public static DBCollection<ClientInstanceInfo> InstanceInfoList = new DBCollection<ClientInstanceInfo>();
+        public static DBCollection<CraftingRecipeInfo> CraftingRecipeInfoList = new DBCollection<CraftingRecipeInfo>();
+        public static DBCollection<CraftingLevelInfo> CraftingLevelInfoList = new DBCollection<CraftingLevelInfo>();
+        public static DBCollection<ClientUserRecipe> ProfessionRecipeList = new DBCollection<ClientUserRecipe>();
+        public static DBCollection<ClientUserCodex> CodexList = new DBCollection<ClientUserCodex>();
 
         /// <summary>The slots of a character's inventory.</summary>
         public const int InventorySize = 40;
@@ -62,6 +66,10 @@ namespace Library
             BrimetixForgeRecipeInfoList = session.GetCollection<BrimetixForgeRecipeInfo>();
             MapInfoList = session.GetCollection<MapInfo>();
             InstanceInfoList = session.GetCollection<ClientInstanceInfo>();
+            CraftingRecipeInfoList = session.GetCollection<CraftingRecipeInfo>();
+            CraftingLevelInfoList = session.GetCollection<CraftingLevelInfo>();
+            ProfessionRecipeList = session.GetCollection<ClientUserRecipe>();
+            CodexList = session.GetCollection<ClientUserCodex>();
         }
     }
 }

@@ -427,3 +427,47 @@ namespace Library.Network.ClientPackets
         public string LeaderName { get; set; }
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    /// <summary>Starts crafting the recipe with the ingredients of its Design (1 to 3).</summary>
+    public sealed class CraftingStart : Packet
+    {
+        public int RecipeIndex { get; set; }
+        public int Design { get; set; }
+    }
+
+    public sealed class CraftingCancel : Packet
+    {
+    }
+
+    public sealed class CraftingSetFavourite : Packet
+    {
+        public int RecipeIndex { get; set; }
+    }
+
+    public sealed class ProfessionRequestInfo : Packet
+    {
+    }
+
+    public sealed class LearnRecipe : Packet
+    {
+        public int RecipeIndex { get; set; }
+    }
+
+    public sealed class CraftItem : Packet
+    {
+        public int RecipeIndex { get; set; }
+        public int Amount { get; set; }
+    }
+
+    public sealed class CodexRequestInfo : Packet
+    {
+    }
+
+    /// <summary>Registers the inventory item (its user item index) in the codex.</summary>
+    public sealed class CodexRegisterItem : Packet
+    {
+        public int ItemIndex { get; set; }
+    }
+}

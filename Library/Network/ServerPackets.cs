@@ -590,3 +590,49 @@ namespace Library.Network.ServerPackets
         public System.Collections.Generic.List<LFGEntryInfo> Entries { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>Items the character keeps in storage.</summary>
+    public sealed class StorageInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientUserItem> Items { get; set; }
+    }
+
+    public sealed class CraftingState : Packet
+    {
+        public int Level { get; set; }
+        public long Experience { get; set; }
+        public int FavouriteRecipeIndex { get; set; }
+    }
+
+    public sealed class CraftingStarted : Packet
+    {
+        public System.TimeSpan Duration { get; set; }
+    }
+
+    public sealed class CraftingEnded : Packet
+    {
+        public int Level { get; set; }
+        public long Experience { get; set; }
+        public CraftingResult Result { get; set; }
+        public bool Interrupted { get; set; }
+    }
+
+    public sealed class ProfessionInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientUserProfession> Professions { get; set; }
+        public System.Collections.Generic.List<ClientUserRecipe> Recipes { get; set; }
+    }
+
+    public sealed class RecipeLearned : Packet
+    {
+        public int RecipeIndex { get; set; }
+        public string RecipeName { get; set; }
+    }
+
+    public sealed class CodexInfo : Packet
+    {
+        public System.Collections.Generic.List<ClientUserCodex> Codexes { get; set; }
+    }
+}

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using MirDB;
@@ -64,6 +65,39 @@ namespace Library.SystemModels
         public string Filter { get; set; }
         public bool Available { get; set; }
         public int Duration { get; set; }
+    }
+
+    /// <summary>A crafting recipe: its result, gold, chance, time and level, and up to three designs of ingredients.</summary>
+    public sealed class CraftingRecipeInfo : DBObject
+    {
+        public int ItemIndex { get; set; }
+        [JsonIgnore]
+        public ItemInfo Item => Globals.ItemInfoList.Binding.FirstOrDefault(x => x.Index == ItemIndex);
+        public int Amount { get; set; }
+        public long RequiredGold { get; set; }
+        public int SuccessRate { get; set; }
+        public TimeSpan Duration { get; set; }
+        public int RequiredLevel { get; set; }
+        public string Description { get; set; }
+        public CraftingCategory Category { get; set; }
+        public List<CraftingIngredientInfo> Design1Ingredients { get; set; } = new List<CraftingIngredientInfo>();
+        public List<CraftingIngredientInfo> Design2Ingredients { get; set; } = new List<CraftingIngredientInfo>();
+        public List<CraftingIngredientInfo> Design3Ingredients { get; set; } = new List<CraftingIngredientInfo>();
+    }
+
+    public sealed class CraftingIngredientInfo
+    {
+        public int ItemIndex { get; set; }
+        [JsonIgnore]
+        public ItemInfo Item => Globals.ItemInfoList.Binding.FirstOrDefault(x => x.Index == ItemIndex);
+        public int Amount { get; set; }
+    }
+
+    /// <summary>The experience a crafting level needs to reach the next.</summary>
+    public sealed class CraftingLevelInfo : DBObject
+    {
+        public int Level { get; set; }
+        public long RequiredExperience { get; set; }
     }
 
     /// <summary>A map: its file under Data/Map, and its name.</summary>

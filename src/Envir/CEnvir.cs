@@ -27,6 +27,9 @@ namespace Client.Envir
         /// <summary>The client's own saved settings (window places and sizes), in Settings.json beside the program.</summary>
         public static Session Session = new Session(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.json"));
 
+        /// <summary>The items the character keeps in storage, as the server last sent them.</summary>
+        public static ClientUserItem[] Storage;
+
         public static bool TestServer;
         public static string BuyAddress = string.Empty;
 
@@ -167,6 +170,43 @@ namespace Client.Envir
             foreach (ClientUserItem item in p.Items)
                 GameScene.Game.Inventory[item.Slot] = item;
             GameScene.Game.InventoryBox.Grid.ItemGrid = GameScene.Game.Inventory;
+            GameScene.Game.CraftingBox.RefreshMaterials();
+        }
+
+        private static void Process(S.StorageInfo p)
+        {
+            Storage = p.Items.ToArray();
+            GameScene.Game?.CraftingBox.RefreshMaterials();
+        }
+
+        private static void Process(S.CraftingState p)
+        {
+            GameScene.Game?.CraftingBox.UpdateState(p);
+        }
+
+        private static void Process(S.CraftingStarted p)
+        {
+            GameScene.Game?.CraftingBox.CraftStarted(p);
+        }
+
+        private static void Process(S.CraftingEnded p)
+        {
+            GameScene.Game?.CraftingBox.CraftEnded(p);
+        }
+
+        private static void Process(S.ProfessionInfo p)
+        {
+            GameScene.Game?.ProfessionBox.UpdateProfessionInfo(p.Professions, p.Recipes);
+        }
+
+        private static void Process(S.RecipeLearned p)
+        {
+            GameScene.Game?.ProfessionBox.OnRecipeLearned(p.RecipeIndex, p.RecipeName);
+        }
+
+        private static void Process(S.CodexInfo p)
+        {
+            GameScene.Game?.CodexBox.UpdateCodexInfo(p.Codexes);
         }
 
         private static void Process(S.GoldChanged p)

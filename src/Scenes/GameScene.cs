@@ -82,6 +82,9 @@ namespace Client.Scenes
         public MoBaArenaQueueDialog MoBaArenaQueueBox;
         public ChocoboRaceDialog ChocoboRaceBox;
         public LFGDialog LFGBox;
+        public CraftingDialog CraftingBox;
+        public ProfessionDialog ProfessionBox;
+        public CodexDialog CodexBox;
 
         /// <summary>The character's active companion.</summary>
         public ClientUserCompanion Companion;
@@ -159,6 +162,9 @@ namespace Client.Scenes
             MoBaArenaQueueBox = new MoBaArenaQueueDialog { Parent = this, Visible = false, Location = new Point(200, 120) };
             ChocoboRaceBox = new ChocoboRaceDialog { Parent = this, Visible = false, Location = new Point(200, 140) };
             LFGBox = new LFGDialog { Parent = this, Visible = false, Location = new Point(120, 90) };
+            CraftingBox = new CraftingDialog { Parent = this, Visible = false, Location = new Point(40, 50) };
+            ProfessionBox = new ProfessionDialog { Parent = this, Visible = false, Location = new Point(20, 20) };
+            CodexBox = new CodexDialog { Parent = this, Visible = false, Location = new Point(10, 30) };
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -193,6 +199,9 @@ namespace Client.Scenes
             MenuBox.AddButton("Vortex", VortexBox);
             MenuBox.AddButton("MOBA Arena", MoBaArenaQueueBox);
             MenuBox.AddButton("Looking For Group", LFGBox);
+            MenuBox.AddButton("Crafting", CraftingBox);
+            MenuBox.AddButton("Professions", ProfessionBox);
+            MenuBox.AddButton("Codex", CodexBox);
             MenuBox.AddHeading("NPCs");
             MenuBox.AddButton("Castle Tax", () => TalkTo("Castle Tax", NPCCastleTaxBox.Show));
             MenuBox.AddButton("Class Change Master", () => TalkTo("Class Change Master", NPCClassChangeBox.Show));

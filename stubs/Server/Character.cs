@@ -39,7 +39,32 @@ namespace Server
             new ClientUserItem { Index = 12, InfoIndex = 21, Count = 2, Slot = 9 },
             new ClientUserItem { Index = 13, InfoIndex = 25, Count = 20, Slot = 10 },
             new ClientUserItem { Index = 14, InfoIndex = 26, Count = 8, Slot = 11 },
+            new ClientUserItem { Index = 15, InfoIndex = 27, Count = 4, Slot = 12 },
+            new ClientUserItem { Index = 16, InfoIndex = 29, Count = 3, Slot = 13 },
         };
+        /// <summary>The items kept in storage (slots of their own).</summary>
+        public List<ClientUserItem> Storage = new List<ClientUserItem>
+        {
+            new ClientUserItem { Index = 20, InfoIndex = 27, Count = 5, Slot = 0 },
+            new ClientUserItem { Index = 21, InfoIndex = 28, Count = 10, Slot = 1 },
+            new ClientUserItem { Index = 22, InfoIndex = 25, Count = 10, Slot = 2 },
+        };
+
+        public int CraftingLevel = 1;
+        public long CraftingExperience;
+        public int FavouriteRecipe;
+
+        /// <summary>The character's professions: level and experience toward the next, by profession index.</summary>
+        public List<ClientUserProfession> Professions = new List<ClientUserProfession>
+        {
+            new ClientUserProfession { ProfessionIndex = 1, ProfessionName = "Cooking", Level = 2, Experience = 40, MaxExperience = 200 },
+            new ClientUserProfession { ProfessionIndex = 2, ProfessionName = "Mining", Level = 1, MaxExperience = 100 },
+            new ClientUserProfession { ProfessionIndex = 3, ProfessionName = "Jewelcrafting", Level = 1, MaxExperience = 100 },
+        };
+        /// <summary>When each recipe was learned, by recipe index.</summary>
+        public Dictionary<int, System.DateTime> LearnedRecipes = new Dictionary<int, System.DateTime> { [1] = new System.DateTime(2026, 11, 1) };
+        /// <summary>The item indexes registered in each codex entry, by codex index.</summary>
+        public Dictionary<int, List<int>> CodexRegistered = new Dictionary<int, List<int>>();
         /// <summary>The infos of the items promoted at Brimetix's forge, which the game data does not hold.</summary>
         public List<Library.Network.ServerPackets.BrimetixPromotedItemSnapshot> PromotedItems = new List<Library.Network.ServerPackets.BrimetixPromotedItemSnapshot>();
         /// <summary>The items worn.</summary>

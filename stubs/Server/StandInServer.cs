@@ -83,6 +83,8 @@ namespace Server
                     connection.Enqueue(WorldEvents());
                     connection.Enqueue(new S.BrimetixSnapshots { Snapshots = Character.PromotedItems });
                     connection.Enqueue(InventoryInfo());
+                    connection.Enqueue(new S.StorageInfo { Items = Character.Storage.ToList() });
+                    connection.Enqueue(CraftingState());
                     connection.Enqueue(new S.GameStoreFavourites { Favourites = Character.StoreFavourites.ToList() });
                     connection.Enqueue(TopItems());
                     connection.Enqueue(ParagonInfo());
@@ -106,6 +108,7 @@ namespace Server
                 {
                     ReturnDispatch();
                     RunRace();
+                    EndCrafting();
                     _connections.RemoveAll(connection => !connection.Connected && connection.ReceiveList.IsEmpty);
                     foreach (Connection connection in _connections)
                         while (connection.ReceiveList.TryDequeue(out Packet packet))

@@ -241,16 +241,16 @@ namespace Client.Scenes.Views
         {
             if (RecipeList == null)
                 return;
+            // The previous selection is remembered by recipe Index before the rows are rebuilt, so
+            // it can be reselected on a new row object. Index 0 means nothing to restore.
+            int selectedIndex = Selected?.Index ?? 0;
+
             // Only list rows are disposed; any other child controls of the list box are kept.
             // ToList copies the collection because disposing removes items from it during the
             // loop.
             foreach (var child in RecipeList.Controls.ToList())
                 if (child is DXListBoxItem)
                     child.Dispose();
-
-            // The previous selection is remembered by recipe Index before the rows are rebuilt, so
-            // it can be reselected on a new row object. Index 0 means nothing to restore.
-            int selectedIndex = Selected?.Index ?? 0;
             if (Globals.CraftingRecipeInfoList?.Binding == null)
                 return;
 

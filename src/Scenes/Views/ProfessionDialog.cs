@@ -373,10 +373,9 @@ namespace Client.Scenes.Views
             // 11 rows.
             int visibleCount = (ClientArea.Height - 60) / (itemHeight + itemSpacing);
 
-            // The last scroll position still fills the view. With 15 professions and 11 visible
-            // rows, MaxValue is 4. With fewer professions than rows, it is 0.
-            int maxScroll = Math.Max(0, Professions.Count - visibleCount);
-            ProfessionScrollBar.MaxValue = maxScroll;
+            // The scroll range is the whole list with VisibleSize rows in view, so the last
+            // position still fills the view: 15 professions and 11 rows scroll to 4.
+            ProfessionScrollBar.MaxValue = Professions.Count;
             ProfessionScrollBar.VisibleSize = visibleCount;
 
             int scrollIndex = ProfessionScrollBar.Value;
@@ -471,8 +470,7 @@ namespace Client.Scenes.Views
             // 33 = 15 rows.
             int visibleCount = (ClientArea.Height - 60) / (itemHeight + itemSpacing);
 
-            int maxScroll = Math.Max(0, CurrentProfessionRecipes.Count - visibleCount);
-            RecipeScrollBar.MaxValue = maxScroll;
+            RecipeScrollBar.MaxValue = CurrentProfessionRecipes.Count;
             RecipeScrollBar.VisibleSize = visibleCount;
 
             // The scroll Value is not reset when the profession changes. Math.Min below keeps
