@@ -471,3 +471,38 @@ namespace Library.Network.ClientPackets
         public int ItemIndex { get; set; }
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    public sealed class ContractBoardRequestInfo : Packet
+    {
+    }
+
+    /// <summary>Posts a kill contract; the reward is held in escrow until it is done, or refunded when the post is deleted.</summary>
+    public sealed class ContractBoardCreate : Packet
+    {
+        public int MonsterIndex { get; set; }
+        public int RequiredCount { get; set; }
+        public long RewardGold { get; set; }
+        public int DurationHours { get; set; }
+        public ContractType ContractType { get; set; }
+        public bool AssistQuestProgress { get; set; }
+    }
+
+    public sealed class ContractBoardSuggestReward : Packet
+    {
+        public int MonsterIndex { get; set; }
+        public int RequiredCount { get; set; }
+        public ContractType ContractType { get; set; }
+    }
+
+    public sealed class ContractBoardAccept : Packet
+    {
+        public int ContractIndex { get; set; }
+    }
+
+    public sealed class ContractBoardDelete : Packet
+    {
+        public int ContractIndex { get; set; }
+    }
+}

@@ -636,3 +636,18 @@ namespace Library.Network.ServerPackets
         public System.Collections.Generic.List<ClientUserCodex> Codexes { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    public sealed class ContractBoardList : Packet
+    {
+        public System.Collections.Generic.List<ContractBoardEntry> Entries { get; set; }
+    }
+
+    public sealed class ContractBoardSuggestedReward : Packet
+    {
+        public long SuggestedReward { get; set; }
+        public long MinSuggestedReward { get; set; }
+        public long MaxSuggestedReward { get; set; }
+    }
+}

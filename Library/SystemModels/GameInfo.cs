@@ -110,6 +110,8 @@ namespace Library.SystemModels
     public sealed class MonsterInfo : DBObject
     {
         public string MonsterName { get; set; }
+        public int Level { get; set; }
+        public bool IsBoss { get; set; }
         public bool CanTame { get; set; }
         public MonsterImage Image { get; set; }
     }

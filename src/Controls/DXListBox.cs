@@ -68,10 +68,10 @@ namespace Client.Controls
             base.OnMouseClick(e);
         }
 
-        /// <summary>A selected row that goes leaves its list with no selection.</summary>
+        /// <summary>A selected row that goes leaves its list with no selection, unless the whole list goes with it.</summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && Parent is DXListBox list && list.SelectedItem == this) list.SelectedItem = null;
+            if (disposing && Parent is DXListBox list && !list.IsDisposed && list.SelectedItem == this) list.SelectedItem = null;
             base.Dispose(disposing);
         }
     }

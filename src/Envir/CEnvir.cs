@@ -545,6 +545,16 @@ namespace Client.Envir
             GameScene.Game?.LFGBox.UpdateLFGList(p.Entries);
         }
 
+        private static void Process(S.ContractBoardList p)
+        {
+            GameScene.Game?.ContractBoardBox.UpdateContracts(p.Entries);
+        }
+
+        private static void Process(S.ContractBoardSuggestedReward p)
+        {
+            GameScene.Game?.ContractBoardBox.ApplySuggestedReward(p.SuggestedReward, p.MinSuggestedReward, p.MaxSuggestedReward);
+        }
+
         #region Mouse
 
         // The main form's mouse, in form coordinates, routed to the top-most control under it that takes the mouse.

@@ -85,6 +85,7 @@ namespace Client.Scenes
         public CraftingDialog CraftingBox;
         public ProfessionDialog ProfessionBox;
         public CodexDialog CodexBox;
+        public ContractBoardDialog ContractBoardBox;
 
         /// <summary>The character's active companion.</summary>
         public ClientUserCompanion Companion;
@@ -165,6 +166,9 @@ namespace Client.Scenes
             CraftingBox = new CraftingDialog { Parent = this, Visible = false, Location = new Point(40, 50) };
             ProfessionBox = new ProfessionDialog { Parent = this, Visible = false, Location = new Point(20, 20) };
             CodexBox = new CodexDialog { Parent = this, Visible = false, Location = new Point(10, 30) };
+            ContractBoardBox = new ContractBoardDialog { Parent = this, Visible = false, Location = new Point(40, 40) };
+            ContractBoardBox.LoadSettings();
+            RequestWhenOpened(ContractBoardBox, () => new C.ContractBoardRequestInfo());
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -202,6 +206,7 @@ namespace Client.Scenes
             MenuBox.AddButton("Crafting", CraftingBox);
             MenuBox.AddButton("Professions", ProfessionBox);
             MenuBox.AddButton("Codex", CodexBox);
+            MenuBox.AddButton("Contract Board", ContractBoardBox);
             MenuBox.AddHeading("NPCs");
             MenuBox.AddButton("Castle Tax", () => TalkTo("Castle Tax", NPCCastleTaxBox.Show));
             MenuBox.AddButton("Class Change Master", () => TalkTo("Class Change Master", NPCClassChangeBox.Show));
@@ -252,10 +257,14 @@ namespace Client.Scenes
             ChatBox.ReceiveChat(message, type);
         }
 
+        /// <summary>Leaving the game keeps the windows' settings (places, sizes and remembered choices) in the client's settings file.</summary>
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            if (disposing && Game == this) Game = null;
+            if (!disposing || Game != this) return;
+
+            Game = null;
+            CEnvir.Session.Save(true);
         }
     }
 }

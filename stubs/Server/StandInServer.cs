@@ -214,6 +214,7 @@ namespace Server
                 Character.Kills[monsterName] = Kills(monsterName) + 1;
                 LearnBeast(monsterName);
                 RiftKill(monsterName);
+                ContractKill(monsterName);
                 Send(AchievementProgressInfo());
                 EarnMilestones(true);
                 Send(MilestoneList());

@@ -508,25 +508,23 @@ namespace Client.Scenes.Views
         {
             if (_autoSuggestBox == null) return;
 
-            // Read this first, because later SelectItem calls fire handlers that save settings and
-            // could overwrite the packed value before it is read.
+            // Every saved value is read first, because the changes below fire handlers that save
+            // settings and would overwrite the packed values before they are read.
             var autoSuggestEnabled = GetSavedAutoSuggestEnabled();
+            var savedType = GetSavedContractType();
+            var savedFilter = GetSavedFilterKey();
+            var bossIndex = Settings?.Extra ?? 0;
+            var savedKills = GetSavedKills();
+            var savedHours = GetSavedHours();
             _autoSuggestBox.Checked = autoSuggestEnabled;
 
-            if (_contractTypeCombo?.ListBox != null) _contractTypeCombo.ListBox.SelectItem(GetSavedContractType());
-            if (_filterCombo?.ListBox != null) _filterCombo.ListBox.SelectItem(GetSavedFilterKey());
-            if (_bossCombo?.ListBox != null)
-            {
-                var bossIndex = Settings?.Extra ?? 0;
-                if (bossIndex > 0 && IsBossMonster(bossIndex)) _bossCombo.ListBox.SelectItem(bossIndex);
-            }
-
-            // Kills and hours are read after the type and filter selections are applied. The
-            // earlier selection handlers save settings, which re-packs the kill and hour fields
-            // from the text boxes, so this order keeps the saved values only when the current box
-            // text round-trips.
-            if (_countBox?.TextBox != null) _countBox.TextBox.Text = GetSavedKills().ToString();
-            if (_durationBox?.TextBox != null) _durationBox.TextBox.Text = GetSavedHours().ToString();
+            // The boss goes first: choosing one switches the type to Boss, and the saved type is
+            // applied after it.
+            if (_bossCombo?.ListBox != null && bossIndex > 0 && IsBossMonster(bossIndex)) _bossCombo.ListBox.SelectItem(bossIndex);
+            if (_contractTypeCombo?.ListBox != null) _contractTypeCombo.ListBox.SelectItem(savedType);
+            if (_filterCombo?.ListBox != null) _filterCombo.ListBox.SelectItem(savedFilter);
+            if (_countBox?.TextBox != null) _countBox.TextBox.Text = savedKills.ToString();
+            if (_durationBox?.TextBox != null) _durationBox.TextBox.Text = savedHours.ToString();
 
             // Called after the count is restored, so a Boss type forces kills back to 1.
             UpdateBossControlsForType();
