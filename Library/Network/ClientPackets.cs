@@ -506,3 +506,30 @@ namespace Library.Network.ClientPackets
         public int ContractIndex { get; set; }
     }
 }
+
+namespace Library.Network.ClientPackets
+{
+    public sealed class RequestIslandSanctuaryStatus : Packet { }
+    public sealed class EnterIslandSanctuary : Packet { }
+    public sealed class LeaveIslandSanctuary : Packet { }
+    public sealed class IslandSanctuaryGather : Packet { }
+    public sealed class IslandSanctuaryPlantCrop : Packet { }
+    public sealed class IslandSanctuaryHarvestCrop : Packet { }
+    public sealed class IslandSanctuaryPastureFeed : Packet { }
+    public sealed class IslandSanctuaryPastureCollect : Packet { }
+
+    public sealed class IslandSanctuaryWorkshopCraft : Packet
+    {
+        public int RecipeIndex { get; set; }
+    }
+
+    public sealed class IslandSanctuaryClaimDaily : Packet
+    {
+        public int TaskIndex { get; set; }
+    }
+
+    public sealed class IslandSanctuaryInviteVisitor : Packet
+    {
+        public string CharacterName { get; set; }
+    }
+}

@@ -651,3 +651,37 @@ namespace Library.Network.ServerPackets
         public long MaxSuggestedReward { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>The character's island: rank and experience, where they are, and the state of each zone, plot, task and recipe.</summary>
+    public sealed class IslandSanctuaryStatus : Packet
+    {
+        public bool Configured { get; set; }
+        public bool OnIsland { get; set; }
+        public IslandSanctuaryRank Rank { get; set; }
+        public long Exp { get; set; }
+        public long ExpToNext { get; set; }
+        public bool PersonalInstance { get; set; }
+        public bool IsVisitor { get; set; }
+        public System.Collections.Generic.List<IslandSanctuaryNodeStatus> Nodes { get; set; }
+        public System.Collections.Generic.List<IslandSanctuaryCropPlotStatus> CropPlots { get; set; }
+        public IslandSanctuaryPastureStatus Pasture { get; set; }
+        public System.Collections.Generic.List<IslandSanctuaryDailyTaskStatus> DailyTasks { get; set; }
+        public System.Collections.Generic.List<IslandSanctuaryWorkshopRecipeStatus> WorkshopRecipes { get; set; }
+        public int MaxVisitors { get; set; }
+        public int VisitorCount { get; set; }
+    }
+
+    public sealed class IslandSanctuaryGatherResult : Packet
+    {
+        public bool Success { get; set; }
+        public string Message { get; set; }
+    }
+
+    public sealed class IslandSanctuaryActionResult : Packet
+    {
+        public bool Success { get; set; }
+        public string Message { get; set; }
+    }
+}

@@ -48,6 +48,7 @@ namespace Client.Controls
             TextBox = new TextBox
             {
                 BorderStyle = BorderStyle.FixedSingle,
+                TabStop = false,
                 BackColor = Color.FromArgb(16, 16, 16),
                 ForeColor = ForeColour,
                 Font = new Font(Config.FontName, CEnvir.FontSize(8F)),

@@ -555,6 +555,21 @@ namespace Client.Envir
             GameScene.Game?.ContractBoardBox.ApplySuggestedReward(p.SuggestedReward, p.MinSuggestedReward, p.MaxSuggestedReward);
         }
 
+        private static void Process(S.IslandSanctuaryStatus p)
+        {
+            GameScene.Game?.IslandSanctuaryBox.ApplyStatus(p);
+        }
+
+        private static void Process(S.IslandSanctuaryGatherResult p)
+        {
+            GameScene.Game?.IslandSanctuaryBox.ApplyGatherResult(p);
+        }
+
+        private static void Process(S.IslandSanctuaryActionResult p)
+        {
+            GameScene.Game?.IslandSanctuaryBox.ApplyActionResult(p);
+        }
+
         #region Mouse
 
         // The main form's mouse, in form coordinates, routed to the top-most control under it that takes the mouse.

@@ -86,6 +86,11 @@ namespace Client.Scenes
         public ProfessionDialog ProfessionBox;
         public CodexDialog CodexBox;
         public ContractBoardDialog ContractBoardBox;
+        public IslandSanctuaryDialog IslandSanctuaryBox;
+
+        /// <summary>While on the island: the button that brings back its hidden window, and the hint that a zone can be gathered.</summary>
+        public DXButton IslandReopenButton;
+        public DXLabel IslandOverlayLabel;
 
         /// <summary>The character's active companion.</summary>
         public ClientUserCompanion Companion;
@@ -169,6 +174,10 @@ namespace Client.Scenes
             ContractBoardBox = new ContractBoardDialog { Parent = this, Visible = false, Location = new Point(40, 40) };
             ContractBoardBox.LoadSettings();
             RequestWhenOpened(ContractBoardBox, () => new C.ContractBoardRequestInfo());
+            IslandSanctuaryBox = new IslandSanctuaryDialog { Parent = this, Visible = false, Location = new Point(100, 60) };
+            IslandReopenButton = new DXButton { Parent = this, Visible = false, Location = new Point((Size.Width - 110) / 2, 8), Size = new Size(110, 22), ButtonType = ButtonType.SmallButton, Label = { Text = "Island Sanctuary" } };
+            IslandReopenButton.MouseClick += (o, e) => IslandSanctuaryBox.ShowPanel();
+            IslandOverlayLabel = new DXLabel { Parent = this, Visible = false, IsControl = false, Location = new Point((Size.Width - 220) / 2, 34), Text = "Press G to gather here.", ForeColour = Color.LightGreen };
 
             ScrollingMessageBox = new ScrollingMessageDialog { Parent = this };
             LevelUpAnnouncementBox = new LevelUpAnnouncementDialog { Parent = this };
@@ -207,6 +216,7 @@ namespace Client.Scenes
             MenuBox.AddButton("Professions", ProfessionBox);
             MenuBox.AddButton("Codex", CodexBox);
             MenuBox.AddButton("Contract Board", ContractBoardBox);
+            MenuBox.AddButton("Island Sanctuary", () => IslandSanctuaryBox.Show());
             MenuBox.AddHeading("NPCs");
             MenuBox.AddButton("Castle Tax", () => TalkTo("Castle Tax", NPCCastleTaxBox.Show));
             MenuBox.AddButton("Class Change Master", () => TalkTo("Class Change Master", NPCClassChangeBox.Show));
@@ -236,11 +246,24 @@ namespace Client.Scenes
             show();
         }
 
-        /// <summary>The scene's keys: during a horse race, Q dashes and E throws a slow bomb.</summary>
+        /// <summary>The scene's keys: during a horse race, Q dashes and E throws a slow bomb; on the island, G gathers.</summary>
         public void OnKeyDown(System.Windows.Forms.KeyEventArgs e)
         {
             if (e.KeyCode == System.Windows.Forms.Keys.Q) e.Handled = ChocoboRaceBox.TryUseAbility(HorseRaceAbilityType.Dash);
             else if (e.KeyCode == System.Windows.Forms.Keys.E) e.Handled = ChocoboRaceBox.TryUseAbility(HorseRaceAbilityType.SlowBomb);
+            else if (e.KeyCode == System.Windows.Forms.Keys.G && IslandSanctuaryBox.OnIsland && IslandSanctuaryBox.CanGather) e.Handled = IslandSanctuaryBox.TryGather();
+        }
+
+        /// <summary>Shows or hides the island window's reopen button; the gather hint follows the island's latest status.</summary>
+        public void UpdateIslandReopenButton(bool visible)
+        {
+            IslandReopenButton.Visible = visible;
+            IslandOverlayLabel.Visible = IslandSanctuaryBox.OnIsland && IslandSanctuaryBox.CanGather;
+        }
+
+        public void ClearIslandSanctuaryOverlay()
+        {
+            IslandOverlayLabel.Visible = false;
         }
 
         /// <summary>Asks the server for the window's contents each time it is opened.</summary>
