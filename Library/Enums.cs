@@ -186,4 +186,40 @@ namespace Library
         CompleteQuests,
         EarnHuntGold,
     }
+
+    public enum ObjectType
+    {
+        None,
+        Player,
+        NPC,
+        Monster,
+    }
+
+    public enum MirDirection
+    {
+        Up,
+        UpRight,
+        Right,
+        DownRight,
+        Down,
+        DownLeft,
+        Left,
+        UpLeft,
+    }
+
+    public enum MirAction
+    {
+        Standing,
+        Moving,
+        Attack,
+        Spell,
+    }
+
+    public enum MagicType
+    {
+        None,
+        Heal,
+        FireBall,
+        ThunderBolt,
+    }
 }

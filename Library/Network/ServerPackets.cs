@@ -685,3 +685,12 @@ namespace Library.Network.ServerPackets
         public string Message { get; set; }
     }
 }
+
+namespace Library.Network.ServerPackets
+{
+    /// <summary>The NPCs and monsters on the character's map.</summary>
+    public sealed class MapObjects : Packet
+    {
+        public System.Collections.Generic.List<ClientMapObject> Objects { get; set; }
+    }
+}

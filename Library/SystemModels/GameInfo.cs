@@ -101,6 +101,11 @@ namespace Library.SystemModels
     }
 
     /// <summary>A map: its file under Data/Map, and its name.</summary>
+    public sealed class MagicInfo : DBObject
+    {
+        public MagicType Magic { get; set; }
+    }
+
     public sealed class MapInfo : DBObject
     {
         public string FileName { get; set; }

@@ -56,5 +56,12 @@ namespace Client.Controls
             UpButton = new DXButton { Parent = this, Location = new Point(108, 1), Size = new Size(16, 18), Label = { Text = "+" } };
             UpButton.MouseClick += (o, e) => Value++;
         }
+
+        /// <summary>A box narrower than its text box and buttons keeps its text box inside it.</summary>
+        public override void OnSizeChanged(Size oValue, Size nValue)
+        {
+            base.OnSizeChanged(oValue, nValue);
+            if (ValueTextBox != null) ValueTextBox.Size = new Size(Math.Min(85, nValue.Width), 18);
+        }
     }
 }

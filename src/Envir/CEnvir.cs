@@ -26,6 +26,7 @@ namespace Client.Envir
 
         /// <summary>The client's own saved settings (window places and sizes), in Settings.json beside the program.</summary>
         public static Session Session = new Session(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.json"));
+        public static DBCollection<UserModels.AutoHuntSettings> AutoHuntSettings = Session.GetCollection<UserModels.AutoHuntSettings>();
 
         /// <summary>The items the character keeps in storage, as the server last sent them.</summary>
         public static ClientUserItem[] Storage;
@@ -123,6 +124,7 @@ namespace Client.Envir
             };
             DXControl.ActiveScene = GameScene.Game = new GameScene(p.MapIndex);
             GameScene.Game.ReceiveChat($"{p.Name}, level {p.Level} {p.Class}, has entered the game.", MessageType.System);
+            GameScene.Game.LoadMapData();
         }
 
         private static void Process(S.ScrollingMessage p)
@@ -480,8 +482,9 @@ namespace Client.Envir
         {
             if (GameScene.Game == null) return;
 
-            GameScene.Game.MapControl.MapInfo = Globals.MapInfoList.Binding.FirstOrDefault(x => x.Index == p.MapIndex);
             GameScene.Game.User.CurrentLocation = p.Location;
+            GameScene.Game.MapControl.MapInfo = Globals.MapInfoList.Binding.FirstOrDefault(x => x.Index == p.MapIndex);
+            GameScene.Game.LoadMapData();
             GameScene.Game.InstanceBrowserBox.UpdateButtonStates();
         }
 
@@ -553,6 +556,14 @@ namespace Client.Envir
         private static void Process(S.ContractBoardSuggestedReward p)
         {
             GameScene.Game?.ContractBoardBox.ApplySuggestedReward(p.SuggestedReward, p.MinSuggestedReward, p.MaxSuggestedReward);
+        }
+
+        private static void Process(S.MapObjects p)
+        {
+            foreach (ClientMapObject ob in p.Objects)
+                GameScene.Game?.MapControl.AddObject(ob.Race == ObjectType.NPC
+                    ? new NPCObject { ObjectID = ob.ObjectID, Name = ob.Name, CurrentLocation = ob.Location }
+                    : new MapObject { ObjectID = ob.ObjectID, Name = ob.Name, Race = ob.Race, CurrentLocation = ob.Location });
         }
 
         private static void Process(S.IslandSanctuaryStatus p)

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using Library;
+using Library.SystemModels;
 
 namespace Client.Models
 {
@@ -17,5 +20,14 @@ namespace Client.Models
         public int CompanyRank { get; set; }
         /// <summary>Company seals.</summary>
         public long Company { get; set; }
+
+        public Dictionary<MagicInfo, ClientUserMagic> Magics { get; } = new Dictionary<MagicInfo, ClientUserMagic>();
+        public int CurrentHP { get; set; }
+        public int CurrentMP { get; set; }
+        public Stats Stats { get; set; } = new Stats();
+        public DateTime NextMagicTime { get; set; }
+        /// <summary>The spell to cast next, and the cast's action, set by auto-hunt.</summary>
+        public MagicType MagicType { get; set; }
+        public ObjectAction MagicAction { get; set; }
     }
 }

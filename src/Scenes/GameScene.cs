@@ -8,6 +8,7 @@ using Client.Scenes.Views;
 using Library;
 using Library.SystemModels;
 using Library.Network;
+using MirDB;
 using C = Library.Network.ClientPackets;
 
 namespace Client.Scenes
@@ -75,6 +76,18 @@ namespace Client.Scenes
         public NPCGuildTerritoryDialog NPCGuildTerritoryBox;
         public NPCBrimetixForgeDialog NPCBrimetixForgeBox;
         public MapControl MapControl;
+        /// <summary>The current map's navigation graph, vendors and kept routes, read when the map is entered.</summary>
+        public NavGraph NavGraph;
+        public VendorMapFile Vendors;
+        public MovementRoutesFile MovementRoutes;
+        public AutoHuntDialog AutoHuntBox;
+
+        public bool AutoHunt_Revive, AutoHunt_BuyPotions, AutoHunt_BuyAmulets, AutoHunt_BuyPoisons;
+        public bool AutoHunt_AutoEquipTalisman, AutoHunt_AutoEquipGreenPoison, AutoHunt_AutoEquipRedPoison;
+        public int AutoHunt_HpPotionThreshold = 50, AutoHunt_MpPotionThreshold = 30, AutoHunt_BuyPotionCount = 50, AutoHunt_BuyHealingPotionCount = 50;
+        public int AutoHunt_BuyManaPotionCount = 50, AutoHunt_BuyAmuletCount = 50, AutoHunt_BuyPoisonGreenCount = 20, AutoHunt_BuyPoisonRedCount = 20;
+        /// <summary>The spells (by index) auto-hunt may cast.</summary>
+        public HashSet<int> AutoHunt_SelectedMagicIndices = new HashSet<int>();
         public GroupDialog GroupBox;
         public InstanceBrowserDialog InstanceBrowserBox;
         public VortexDialog VortexBox;
@@ -111,6 +124,10 @@ namespace Client.Scenes
             Game = this;
             Size = Config.GameSize;
             BackColour = Color.FromArgb(24, 28, 24);
+            LoadAutoHuntSettings();
+
+            // The map goes first, behind every window.
+            MapControl = new MapControl { Parent = this, MapInfo = Globals.MapInfoList.Binding.FirstOrDefault(x => x.Index == mapIndex) };
 
             ChatBox = new ChatLogDialog { Parent = this };
             ChatBox.Location = new Point(10, Size.Height - ChatBox.Size.Height - 10);
@@ -160,7 +177,6 @@ namespace Client.Scenes
             NPCGuildPanelBox = new NPCGuildPanelDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
             NPCGuildTerritoryBox = new NPCGuildTerritoryDialog { Parent = this, Visible = false, Location = new Point(200, 100) };
             NPCBrimetixForgeBox = new NPCBrimetixForgeDialog { Parent = this, Visible = false, Location = new Point(130, 60) };
-            MapControl = new MapControl { Parent = this, IsControl = false, MapInfo = Globals.MapInfoList.Binding.FirstOrDefault(x => x.Index == mapIndex) };
             GroupBox = new GroupDialog { Parent = this, Visible = false };
             InstanceBrowserBox = new InstanceBrowserDialog { Parent = this, Visible = false, Location = new Point(100, 80) };
             VortexBox = new VortexDialog { Parent = this, Visible = false, Location = new Point(140, 100) };
@@ -174,6 +190,7 @@ namespace Client.Scenes
             ContractBoardBox = new ContractBoardDialog { Parent = this, Visible = false, Location = new Point(40, 40) };
             ContractBoardBox.LoadSettings();
             RequestWhenOpened(ContractBoardBox, () => new C.ContractBoardRequestInfo());
+            AutoHuntBox = new AutoHuntDialog { Parent = this, Visible = false, Location = new Point(150, 80) };
             IslandSanctuaryBox = new IslandSanctuaryDialog { Parent = this, Visible = false, Location = new Point(100, 60) };
             IslandReopenButton = new DXButton { Parent = this, Visible = false, Location = new Point((Size.Width - 110) / 2, 8), Size = new Size(110, 22), ButtonType = ButtonType.SmallButton, Label = { Text = "Island Sanctuary" } };
             IslandReopenButton.MouseClick += (o, e) => IslandSanctuaryBox.ShowPanel();
@@ -217,6 +234,7 @@ namespace Client.Scenes
             MenuBox.AddButton("Codex", CodexBox);
             MenuBox.AddButton("Contract Board", ContractBoardBox);
             MenuBox.AddButton("Island Sanctuary", () => IslandSanctuaryBox.Show());
+            MenuBox.AddButton("Auto Hunt", AutoHuntBox);
             MenuBox.AddHeading("NPCs");
             MenuBox.AddButton("Castle Tax", () => TalkTo("Castle Tax", NPCCastleTaxBox.Show));
             MenuBox.AddButton("Class Change Master", () => TalkTo("Class Change Master", NPCClassChangeBox.Show));
@@ -259,6 +277,45 @@ namespace Client.Scenes
         {
             IslandReopenButton.Visible = visible;
             IslandOverlayLabel.Visible = IslandSanctuaryBox.OnIsland && IslandSanctuaryBox.CanGather;
+        }
+
+        /// <summary>Reads the current map's navigation graph (made when missing), vendors and routes, and tells what it found.</summary>
+        public void LoadMapData()
+        {
+            NavGraph = NavGraphLoader.LoadForCurrentMap();
+            Vendors = VendorLoader.LoadForCurrentMap();
+            MovementRoutes = MovementRoutesLoader.LoadForCurrentMap();
+            ReceiveChat($"{MapControl.MapInfo?.Description}: a way graph of {NavGraph?.Nodes.Count ?? 0} points, {Vendors?.Vendors.Count ?? 0} vendors and {MovementRoutes?.Routes.Count ?? 0} routes kept.", MessageType.System);
+        }
+
+        /// <summary>The auto-hunt settings kept from an earlier game, if any.</summary>
+        private void LoadAutoHuntSettings()
+        {
+            UserModels.AutoHuntSettings row = CEnvir.AutoHuntSettings.Binding.FirstOrDefault();
+            if (row == null) return;
+
+            AutoHunt_Revive = row.AutoRevive;
+            AutoHunt_BuyPotions = row.BuyPotions;
+            AutoHunt_BuyAmulets = row.BuyAmulets;
+            AutoHunt_BuyPoisons = row.BuyPoisons;
+            AutoHunt_HpPotionThreshold = row.HpPotionThreshold;
+            AutoHunt_MpPotionThreshold = row.MpPotionThreshold;
+            AutoHunt_BuyPotionCount = row.BuyPotionCount;
+            AutoHunt_BuyHealingPotionCount = row.BuyHealingPotionCount;
+            AutoHunt_BuyManaPotionCount = row.BuyManaPotionCount;
+            AutoHunt_BuyAmuletCount = row.BuyAmuletCount;
+            AutoHunt_BuyPoisonGreenCount = row.BuyPoisonGreenCount;
+            AutoHunt_BuyPoisonRedCount = row.BuyPoisonRedCount;
+            AutoHunt_SelectedMagicIndices = new HashSet<int>((row.AutoMagicList ?? string.Empty).Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).Select(int.Parse));
+        }
+
+        /// <summary>Keeps the spells chosen for auto-hunt with the other auto-hunt settings, and writes the settings file.</summary>
+        public void SaveAutoHuntSettings()
+        {
+            DBCollection<UserModels.AutoHuntSettings> settings = CEnvir.AutoHuntSettings;
+            UserModels.AutoHuntSettings row = settings.Binding.FirstOrDefault() ?? settings.CreateNewObject();
+            row.AutoMagicList = string.Join(",", AutoHunt_SelectedMagicIndices);
+            CEnvir.Session.Save(true);
         }
 
         public void ClearIslandSanctuaryOverlay()

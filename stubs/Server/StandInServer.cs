@@ -22,6 +22,18 @@ namespace Server
         public int Port { get; }
         public Character Character { get; } = new Character();
 
+        /// <summary>The NPCs and monsters on the character's map.</summary>
+        public static readonly List<ClientMapObject> MapObjects = new List<ClientMapObject>
+        {
+            new ClientMapObject { ObjectID = 101, Name = "Castle Tax", Race = ObjectType.NPC, Location = new System.Drawing.Point(16, 6) },
+            new ClientMapObject { ObjectID = 102, Name = "Gambling Master", Race = ObjectType.NPC, Location = new System.Drawing.Point(24, 12) },
+            new ClientMapObject { ObjectID = 103, Name = "Brimetix's Forge", Race = ObjectType.NPC, Location = new System.Drawing.Point(31, 7) },
+            new ClientMapObject { ObjectID = 104, Name = "Race Registrar", Race = ObjectType.NPC, Location = new System.Drawing.Point(34, 20) },
+            new ClientMapObject { ObjectID = 201, Name = "Deer", Race = ObjectType.Monster, Location = new System.Drawing.Point(22, 24) },
+            new ClientMapObject { ObjectID = 202, Name = "Deer", Race = ObjectType.Monster, Location = new System.Drawing.Point(8, 26) },
+            new ClientMapObject { ObjectID = 203, Name = "Oma Warrior", Race = ObjectType.Monster, Location = new System.Drawing.Point(33, 14) },
+        };
+
         private readonly TcpListener _listener;
         private readonly List<Connection> _connections = new List<Connection>();
         private readonly DateTime _started = DateTime.Now;
@@ -80,6 +92,7 @@ namespace Server
                         MapIndex = Character.MapIndex,
                         Location = Character.Location,
                     });
+                    connection.Enqueue(new S.MapObjects { Objects = MapObjects });
                     connection.Enqueue(WorldEvents());
                     connection.Enqueue(new S.BrimetixSnapshots { Snapshots = Character.PromotedItems });
                     connection.Enqueue(InventoryInfo());
