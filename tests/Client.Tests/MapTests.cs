@@ -159,6 +159,7 @@ namespace Client.Tests
                 ClickCell(new Point(24, 12), MouseButtons.Right);
                 GameSession.PumpUntil(() => GameSession.Chat.Contains("That way to Gambling Master is kept already."));
                 Assert.Contains("Gambling Master is kept as a vendor already.", GameSession.Chat);
+                Assert.False(VendorSaver.SaveCurrentVendor("Gambling Master", 999, new Point(24, 12)));
                 Assert.False(MovementRoutesSaver.SaveRoute("Castle Tax", new List<Point>()));
                 Assert.False(VendorSaver.SaveCurrentVendor(null));
                 Assert.Single(MovementRoutesLoader.LoadForCurrentMap().Routes);
