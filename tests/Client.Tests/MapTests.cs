@@ -100,7 +100,7 @@ namespace Client.Tests
                 Assert.All(path.Skip(1).Zip(path, (b, a) => Library.Functions.Distance(a, b)), step => Assert.Equal(1, step));
                 Assert.Contains(path, p => p.Y == 16 && (p.X < 14 || p.X > 28));
 
-                List<Point> plan = new NavPlanner(GameScene.Game.NavGraph).Plan(new Point(20, 20), new Point(20, 10));
+                List<Point> plan = map.Waypoints;
                 Assert.Equal(GameScene.Game.NavGraph.FindClosest(new Point(20, 20)).Location, plan.First());
                 Assert.Equal(GameScene.Game.NavGraph.FindClosest(new Point(20, 10)).Location, plan.Last());
             }

@@ -34,8 +34,9 @@ namespace Client.Scenes.Views
         public int Height { get; private set; }
         public Cell[,] Cells { get; private set; } = new Cell[0, 0];
 
-        /// <summary>The way to the cell last clicked, from the user's cell (empty when there is none).</summary>
+        /// <summary>The way to the cell last clicked, from the user's cell (empty when there is none), and the navigation graph's waypoints toward it.</summary>
         public List<Point> Path { get; private set; } = new List<Point>();
+        public List<Point> Waypoints { get; private set; } = new List<Point>();
 
         private MapInfo _mapInfo;
         public MapInfo MapInfo
@@ -56,6 +57,7 @@ namespace Client.Scenes.Views
 
                 foreach (DXControl label in Controls.ToArray()) label.Dispose();
                 Path = new List<Point>();
+                Waypoints = new List<Point>();
                 Size = new Size(Width * CellSize, Height * CellSize);
                 if (MapObject.User != null) AddObject(MapObject.User);
             }
@@ -89,6 +91,7 @@ namespace Client.Scenes.Views
                         : ob == MapObject.User ? Color.DodgerBlue
                         : ob?.Race == ObjectType.NPC ? Color.Gold
                         : ob?.Race == ObjectType.Monster ? Color.IndianRed
+                        : Waypoints.Contains(new Point(x, y)) ? Color.FromArgb(90, 170, 180)
                         : Path.Contains(new Point(x, y)) ? Color.FromArgb(40, 110, 120)
                         : Color.FromArgb(36, 48, 36);
                     PresentTexture(null, this, new Rectangle(area.X + x * CellSize, area.Y + y * CellSize, CellSize - 1, CellSize - 1), colour, this);
@@ -97,18 +100,17 @@ namespace Client.Scenes.Views
 
         /// <summary>
         /// The way to a cell, keeping live monsters at a distance: one tile path, or, where that search gives up (a long
-        /// way), a tile path between each two waypoints of the navigation graph's plan.
+        /// way), a tile path between each two of the waypoints that the navigation graph's plan gives (kept in Waypoints).
         /// </summary>
         public List<Point> FindWay(Point start, Point goal)
         {
             Pathfinder pathfinder = new Pathfinder(this) { AvoidMonsterRadius = 1, AvoidMonsterWeight = 10 };
+            Waypoints = GameScene.Game?.NavGraph == null ? new List<Point>() : new NavPlanner(GameScene.Game.NavGraph) { Map = this, WallProximityRadius = 1, WallProximityWeight = 2 }.Plan(start, goal);
             List<Point> way = pathfinder.FindPath(start, goal);
-            if (way.Count > 0 || GameScene.Game?.NavGraph == null) return way;
+            if (way.Count > 0 || Waypoints.Count == 0) return way;
 
-            List<Point> waypoints = new NavPlanner(GameScene.Game.NavGraph) { Map = this, WallProximityRadius = 1, WallProximityWeight = 2 }.Plan(start, goal);
-            waypoints.Add(goal);
             way.Add(start);
-            foreach (Point waypoint in waypoints.Where(x => x != start))
+            foreach (Point waypoint in Waypoints.Concat(new[] { goal }).Where(x => x != start))
             {
                 List<Point> leg = pathfinder.FindPath(way[way.Count - 1], waypoint);
                 if (leg.Count == 0) return new List<Point>();
