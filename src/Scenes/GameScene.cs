@@ -269,7 +269,7 @@ namespace Client.Scenes
         {
             if (e.KeyCode == System.Windows.Forms.Keys.Q) e.Handled = ChocoboRaceBox.TryUseAbility(HorseRaceAbilityType.Dash);
             else if (e.KeyCode == System.Windows.Forms.Keys.E) e.Handled = ChocoboRaceBox.TryUseAbility(HorseRaceAbilityType.SlowBomb);
-            else if (e.KeyCode == System.Windows.Forms.Keys.G && IslandSanctuaryBox.OnIsland && IslandSanctuaryBox.CanGather) e.Handled = IslandSanctuaryBox.TryGather();
+            else if (e.KeyCode == System.Windows.Forms.Keys.G) e.Handled = IslandSanctuaryBox.TryGather();
         }
 
         /// <summary>Shows or hides the island window's reopen button; the gather hint follows the island's latest status.</summary>
@@ -309,13 +309,12 @@ namespace Client.Scenes
             AutoHunt_SelectedMagicIndices = new HashSet<int>((row.AutoMagicList ?? string.Empty).Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).Select(int.Parse));
         }
 
-        /// <summary>Keeps the spells chosen for auto-hunt with the other auto-hunt settings, and writes the settings file.</summary>
+        /// <summary>Keeps the spells chosen for auto-hunt with the other auto-hunt settings (the caller writes the settings file).</summary>
         public void SaveAutoHuntSettings()
         {
             DBCollection<UserModels.AutoHuntSettings> settings = CEnvir.AutoHuntSettings;
             UserModels.AutoHuntSettings row = settings.Binding.FirstOrDefault() ?? settings.CreateNewObject();
             row.AutoMagicList = string.Join(",", AutoHunt_SelectedMagicIndices);
-            CEnvir.Session.Save(true);
         }
 
         public void ClearIslandSanctuaryOverlay()

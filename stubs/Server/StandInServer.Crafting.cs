@@ -16,6 +16,9 @@ namespace Server
 
         private S.CraftingState CraftingState() => new S.CraftingState { Level = Character.CraftingLevel, Experience = Character.CraftingExperience, FavouriteRecipeIndex = Character.FavouriteRecipe };
 
+        /// <summary>How many of the named item the inventory holds.</summary>
+        private long Held(string itemName) => Character.Inventory.Where(x => x.Info?.ItemName == itemName).Sum(x => x.Count);
+
         /// <summary>How many of the item the character holds, in the inventory and in storage.</summary>
         private long Owned(ItemInfo info) => Character.Inventory.Concat(Character.Storage).Where(x => x.InfoIndex == info?.Index).Sum(x => x.Count);
 
@@ -155,7 +158,7 @@ namespace Server
 
             List<ClientRecipeMaterial> materials = recipe.Materials ?? new List<ClientRecipeMaterial>();
             if (!Character.LearnedRecipes.ContainsKey(recipe.RecipeIndex)) Chat("You have not learned that recipe.");
-            else if (materials.Any(x => Character.Inventory.Where(i => i.Info?.ItemName == x.ItemName).Sum(i => i.Count) < (long)x.Amount * amount)) Chat("You are missing materials.");
+            else if (materials.Any(x => Held(x.ItemName) < (long)x.Amount * amount)) Chat("You are missing materials.");
             else
             {
                 foreach (ClientRecipeMaterial material in materials) Take(ItemNamed(material.ItemName), (long)material.Amount * amount, Character.Inventory);

@@ -95,7 +95,7 @@ namespace Server
                 {
                     Configured = true, Fed = island.Fed != null, FeedItemName = island.FeedItemName, StandingInPasture = island.OnIsland,
                     ReadyToCollect = island.Fed + island.PastureTime <= now, CollectRemaining = island.Fed + island.PastureTime > now ? island.Fed.Value + island.PastureTime - now : TimeSpan.Zero,
-                    CanFeed = island.OnIsland && island.Fed == null && IslandHeld(island.FeedItemName) > 0, CanCollect = island.OnIsland && island.Fed + island.PastureTime <= now,
+                    CanFeed = island.OnIsland && island.Fed == null && Held(island.FeedItemName) > 0, CanCollect = island.OnIsland && island.Fed + island.PastureTime <= now,
                 },
                 DailyTasks = island.Tasks.Select((task, i) => new IslandSanctuaryDailyTaskStatus
                 {
@@ -104,14 +104,12 @@ namespace Server
                 }).ToList(),
                 WorkshopRecipes = island.Recipes.Select((recipe, i) => new IslandSanctuaryWorkshopRecipeStatus
                 {
-                    RecipeIndex = i, Label = $"{recipe.ResultName} ({recipe.Amount} {recipe.ItemName})", CanCraft = island.OnIsland && IslandHeld(recipe.ItemName) >= recipe.Amount,
+                    RecipeIndex = i, Label = $"{recipe.ResultName} ({recipe.Amount} {recipe.ItemName})", CanCraft = island.OnIsland && Held(recipe.ItemName) >= recipe.Amount,
                 }).ToList(),
                 MaxVisitors = IslandState.MaxVisitors,
                 VisitorCount = island.Visitors.Count,
             };
         }
-
-        private long IslandHeld(string itemName) => Character.Inventory.Where(x => x.InfoIndex == ItemNamed(itemName).Index).Sum(x => x.Count);
 
         private void IslandResult(bool success, string message) => Send(new S.IslandSanctuaryActionResult { Success = success, Message = message });
 
@@ -125,7 +123,7 @@ namespace Server
             }
             string message = action();
             IslandResult(message != null, message ?? refusal);
-            Send(InventoryInfo());
+            if (message != null) Send(InventoryInfo());
         }
 
         private void Process(C.RequestIslandSanctuaryStatus p) => Send(IslandStatus());
@@ -197,7 +195,7 @@ namespace Server
         private void Process(C.IslandSanctuaryPastureFeed p) => IslandAction(() =>
         {
             ItemInfo feed = ItemNamed(Island.FeedItemName);
-            if (Island.Fed != null || IslandHeld(Island.FeedItemName) < 1) return null;
+            if (Island.Fed != null || Held(Island.FeedItemName) < 1) return null;
             Take(feed, 1, Character.Inventory);
             Island.Fed = DateTime.Now;
             return $"You feed the pasture 1 {Island.FeedItemName}.";
@@ -215,7 +213,7 @@ namespace Server
         {
             if (p.RecipeIndex < 0 || p.RecipeIndex >= Island.Recipes.Length) return null;
             (string itemName, int amount, string resultName) = Island.Recipes[p.RecipeIndex];
-            if (IslandHeld(itemName) < amount || !GiveItem(ItemNamed(resultName), 1, false)) return null;
+            if (Held(itemName) < amount || !GiveItem(ItemNamed(resultName), 1, false)) return null;
             Take(ItemNamed(itemName), amount, Character.Inventory);
             Island.Exp += 10;
             return $"You craft 1 {resultName} in the workshop (+10 exp).";
