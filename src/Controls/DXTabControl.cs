@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Windows.Forms;
 
 namespace Client.Controls
 {
@@ -38,12 +39,14 @@ namespace Client.Controls
             if (SelectedTab == null) SelectedTab = tab;
         }
 
-        /// <summary>Lines up the buttons of the pages whose button is shown.</summary>
+        /// <summary>Lines up the buttons of the pages whose button is shown, each as wide as its label's text needs.</summary>
         public override void Process()
         {
             int x = 0;
             foreach (DXTab tab in Controls.OfType<DXTab>().Where(tab => tab.TabButton.Visible))
             {
+                DXLabel label = tab.TabButton.Label;
+                tab.TabButton.Size = new Size(TextRenderer.MeasureText(label.Text, label.Font).Width + 10, tab.TabButton.Size.Height);
                 tab.TabButton.Location = new Point(x, 0);
                 x += tab.TabButton.Size.Width + 2;
             }

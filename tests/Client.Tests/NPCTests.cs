@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Windows.Forms;
 using Client.Controls;
 using Client.Envir;
 using Client.Scenes;
@@ -85,6 +87,15 @@ namespace Client.Tests
                 GameSession.PumpUntil(() => GameSession.Button(company, "BT Rewards").Visible);
                 Assert.Equal(BeastTribe.Aurean, session.Server.Character.Tribe);
                 Assert.False(GameSession.Button(company, "Join Curaic").Visible);
+
+                GameSession.PumpUntil(() => GameSession.Button(company, "BT Rewards").DisplayArea.Right <= company.DisplayArea.Right);
+                Rectangle tab = GameSession.Button(company, "BT Rewards").DisplayArea;
+                CEnvir.MouseClick(new MouseEventArgs(MouseButtons.Left, 1, tab.X + tab.Width / 2, tab.Y + tab.Height / 2, 0));
+                GameSession.PumpUntil(() => GameSession.All<DXButton>(company).Count(b => b.Label.Text == "Buy" && b.IsVisible) == 3);
+                long potions = GameSession.Held("Mana Potion");
+                GameSession.Click(GameSession.All<DXButton>(company).First(b => b.Label.Text == "Buy" && b.IsVisible));
+                GameSession.PumpUntil(() => GameSession.Held("Mana Potion") == potions + 10);
+                Assert.Equal(4420, session.Server.Character.Company);
 
                 CEnvir.Enqueue(new C.SetBeastTribe { Tribe = BeastTribe.Wood });
                 GameSession.PumpUntil(() => GameSession.Chat.Contains("You are of the Aurean tribe already."));
