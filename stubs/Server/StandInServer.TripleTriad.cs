@@ -59,8 +59,8 @@ namespace Server
                 Chat($"There is no player named {p.PlayerName}.");
             else if (_game != null)
                 Chat("You are already in a game.");
-            else if (Character.Deck.Count == 0)
-                Chat("Your deck is empty.");
+            else if (Character.Deck.Count < DeckSize)
+                Chat($"A game needs a full deck of {DeckSize} cards.");
             else
                 StartTripleTriad(Character.Name, Character.Deck, OtherPlayerName, OtherPlayerDeck);
         }
@@ -82,7 +82,7 @@ namespace Server
             if (p.ChallengerObjectID != OtherPlayerObjectID || _game != null) return;
 
             if (!p.Accepted) Chat($"You declined {OtherPlayerName}'s challenge.");
-            else if (Character.Deck.Count == 0) Chat("Your deck is empty.");
+            else if (Character.Deck.Count < DeckSize) Chat($"A game needs a full deck of {DeckSize} cards.");
             else StartTripleTriad(OtherPlayerName, OtherPlayerDeck, Character.Name, Character.Deck);
         }
 

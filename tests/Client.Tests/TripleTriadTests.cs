@@ -118,6 +118,12 @@ namespace Client.Tests
                 string shown = result.StartsWith("Win") ? "You Win!" : result.StartsWith("Lose") ? "You Lose!" : "Draw!";
                 Assert.Contains(shown, GameSession.Texts(dialog));
                 Assert.DoesNotContain(dialog.Controls.OfType<TripleTriadGridCell>(), c => c.HasCard);
+
+                GameSession.Click(Deck(dialog)[0]);
+                GameSession.PumpUntil(() => Deck(dialog).Count(x => x.HasCard) == 4);
+                Invite(dialog, "Mira");
+                GameSession.PumpUntil(() => GameSession.Chat.EndsWith("A game needs a full deck of 5 cards."));
+                Assert.DoesNotContain("Your Turn", GameSession.Texts(dialog));
             }
         }
 
