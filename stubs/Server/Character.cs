@@ -14,7 +14,7 @@ namespace Server
         public long HuntGold = 1500;
         /// <summary>Premium currency, bought with money: none, so purchases that need it are refused as unpaid.</summary>
         public long GameGold;
-        public int MapIndex = 1;
+        public int MapIndex = StandInServer.StartMapIndex;
         public Point Location = new Point(20, 20);
         /// <summary>Company seals, the weekly challenges' reward.</summary>
         public long Company = 5000;

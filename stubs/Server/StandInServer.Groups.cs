@@ -26,8 +26,8 @@ namespace Server
         private readonly List<S.ClientVortexPoint> _vortex = new List<S.ClientVortexPoint>
         {
             new S.ClientVortexPoint { Index = 1, Name = "Home", Location = new Point(20, 20) },
-            new S.ClientVortexPoint { Index = 2, Name = "Spider Den Gate", Location = new Point(45, 12) },
-            new S.ClientVortexPoint { Index = 3, Name = "Dragon Peak", Location = new Point(80, 77) },
+            new S.ClientVortexPoint { Index = 2, Name = "Spider Den Gate", Location = new Point(35, 12) },
+            new S.ClientVortexPoint { Index = 3, Name = "Dragon Peak", Location = new Point(30, 27) },
         };
 
         private void MoveCharacter(int mapIndex, Point location)
@@ -35,6 +35,7 @@ namespace Server
             Character.MapIndex = mapIndex;
             Character.Location = location;
             Send(new S.MapChanged { MapIndex = mapIndex, Location = location });
+            if (mapIndex == StartMapIndex) Send(new S.MapObjects { Objects = MapObjects });
         }
 
         private void Process(C.RequestInstanceList p) => Send(new S.InstanceList { Instances = Globals.InstanceInfoList.Binding });

@@ -22,7 +22,10 @@ namespace Server
         public int Port { get; }
         public Character Character { get; } = new Character();
 
-        /// <summary>The NPCs and monsters on the character's map.</summary>
+        /// <summary>The start map, the one map that holds NPCs and monsters.</summary>
+        public const int StartMapIndex = 1;
+
+        /// <summary>The NPCs and monsters on the start map.</summary>
         public static readonly List<ClientMapObject> MapObjects = new List<ClientMapObject>
         {
             new ClientMapObject { ObjectID = 101, Name = "Castle Tax", Race = ObjectType.NPC, Location = new System.Drawing.Point(16, 6) },

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Client.Controls;
+using Client.Models;
 using Client.Scenes;
 using Client.Scenes.Views;
 using Library;
@@ -47,6 +48,8 @@ namespace Client.Tests
                 GameSession.Click(instances.LeaveInstanceButton);
                 GameSession.PumpUntil(() => GameScene.Game.MapControl.MapInfo.Description == "Bichon Province");
                 Assert.Equal(new Point(20, 20), GameScene.Game.User.CurrentLocation);
+                GameSession.PumpUntil(() => GameScene.Game.MapControl.Cells[24, 12].Objects.OfType<NPCObject>().Any(x => x.Name == "Gambling Master"));
+                Assert.Equal(ObjectType.Monster, GameScene.Game.MapControl.Cells[33, 14].Objects.Single().Race);
             }
         }
 
@@ -87,11 +90,12 @@ namespace Client.Tests
                 VortexDialog vortex = GameScene.Game.VortexBox;
                 GameSession.Click(GameSession.MenuButton("Vortex"));
                 GameSession.PumpUntil(() => vortex.VortexLabels.Count == 3);
-                Assert.Equal("Dragon Peak (80,77)", vortex.VortexLabels[2].Text);
+                Assert.Equal("Dragon Peak (30,27)", vortex.VortexLabels[2].Text);
 
                 GameSession.Click(vortex.VortexLabels[2]);
                 GameSession.Click(vortex.TeleportButton);
-                GameSession.PumpUntil(() => GameScene.Game.User.CurrentLocation == new Point(80, 77));
+                GameSession.PumpUntil(() => GameScene.Game.User.CurrentLocation == new Point(30, 27));
+                GameSession.PumpUntil(() => GameScene.Game.MapControl.Cells[30, 27].Objects.Contains(GameScene.Game.User));
 
                 GameSession.Click(GameSession.MenuButton("Vortex"));
                 GameSession.Click(vortex.VortexLabels[0]);
