@@ -59,6 +59,17 @@ namespace Server
         }
 
         public IslandState Island { get; } = new IslandState();
+        private DateTime _islandChecked = DateTime.Now;
+
+        /// <summary>While the character is on the island, sends its status once when a gather zone's cooldown, a crop's growth or the pasture's wait has ended since the last look.</summary>
+        private void IslandReady()
+        {
+            DateTime now = DateTime.Now, last = _islandChecked;
+            _islandChecked = now;
+            IslandState island = Island;
+            IEnumerable<DateTime?> ready = island.NodeReady.Select(x => (DateTime?)x).Concat(island.Planted.Select(x => x + island.GrowTime)).Append(island.Fed + island.PastureTime);
+            if (island.OnIsland && ready.Any(x => x > last && x <= now)) Send(IslandStatus());
+        }
 
         private S.IslandSanctuaryStatus IslandStatus()
         {

@@ -125,6 +125,7 @@ namespace Server
                     ReturnDispatch();
                     RunRace();
                     EndCrafting();
+                    IslandReady();
                     _connections.RemoveAll(connection => !connection.Connected && connection.ReceiveList.IsEmpty);
                     foreach (Connection connection in _connections)
                         while (connection.ReceiveList.TryDequeue(out Packet packet))

@@ -19,6 +19,7 @@ namespace Client.Tests
             using (GameSession session = new GameSession())
             {
                 session.Server.Island.GrowTime = TimeSpan.FromSeconds(1);
+                session.Server.Island.GatherCooldown = TimeSpan.FromSeconds(2);
                 IslandSanctuaryDialog island = GameScene.Game.IslandSanctuaryBox;
                 GameSession.Click(GameSession.MenuButton("Island Sanctuary"));
                 GameSession.PumpUntil(() => GameSession.Texts(island).Contains("Pioneer rank: Pioneer I"));
@@ -29,9 +30,13 @@ namespace Client.Tests
                 GameSession.PumpUntil(() => island.OnIsland && island.CanGather);
                 Assert.True(GameScene.Game.IslandOverlayLabel.Visible);
                 PressG();
-                GameSession.PumpUntil(() => GameSession.Held("Herb") == 5);
-                Assert.Contains("You gather 1 Herb at the Herb Meadow (+10 exp).", GameSession.Chat);
-                GameSession.PumpUntil(() => GameSession.Texts(island).Any(t => t.Contains("Herb Meadow [Herb] — CD 00:")));
+                GameSession.PumpUntil(() => GameSession.Chat.Contains("You gather 1 Herb at the Herb Meadow (+10 exp)."));
+                Assert.Equal(5, GameSession.Held("Herb"));
+                GameSession.PumpUntil(() => GameSession.Texts(island).Any(t => t.Contains("Herb Meadow [Herb] — CD 00:")) && island.CanGather);
+                PressG();
+                GameSession.PumpUntil(() => GameSession.Texts(island).Any(t => t.Contains("Ore Vein [Ore] — CD 00:")));
+                Assert.False(island.CanGather);
+                GameSession.PumpUntil(() => island.CanGather);
 
                 GameSession.Click(GameSession.Button(island, "Plant"));
                 GameSession.PumpUntil(() => GameSession.Texts(island).Any(t => t.Contains("North plot: Herb — growing")));
@@ -40,12 +45,10 @@ namespace Client.Tests
                 GameSession.PumpUntil(() => GameSession.Chat.Contains("No crop is ready to harvest."));
                 Assert.Equal(5, GameSession.Held("Herb"));
 
-                System.Threading.Thread.Sleep(1000);
-                CEnvir.Enqueue(new C.RequestIslandSanctuaryStatus());
                 GameSession.PumpUntil(() => GameSession.Button(island, "Harvest").Enabled);
                 GameSession.Click(GameSession.Button(island, "Harvest"));
                 GameSession.PumpUntil(() => GameSession.Held("Herb") == 8);
-                GameSession.PumpUntil(() => GameSession.Texts(island).Any(t => t.Contains("Sanctuary exp: 30")));
+                GameSession.PumpUntil(() => GameSession.Texts(island).Any(t => t.Contains("Sanctuary exp: 40")));
 
                 GameSession.Click(GameSession.Button(island, "Leave"));
                 GameSession.PumpUntil(() => !island.OnIsland);
