@@ -20,7 +20,16 @@ namespace Client
             BackColor = Color.Black;
             DoubleBuffered = true;
 
-            MouseDown += (o, e) => CEnvir.MouseDown(e);
+            MouseDown += (o, e) =>
+            {
+                // A press on the scene takes the keys back from a text box; the box returns to the form on the next frame.
+                if (ActiveControl is TextBox box)
+                {
+                    Controls.Remove(box);
+                    Focus();
+                }
+                CEnvir.MouseDown(e);
+            };
             MouseUp += (o, e) => CEnvir.MouseUp(e);
             MouseMove += (o, e) => CEnvir.MouseMove(e);
             MouseClick += (o, e) => CEnvir.MouseClick(e);

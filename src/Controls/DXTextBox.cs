@@ -72,16 +72,23 @@ namespace Client.Controls
             TextBox.Enabled = Enabled;
         }
 
+        /// <summary>A hidden text box is taken off the form; one that had the focus gives it back to the form.</summary>
         public override void OnIsVisibleChanged(bool oValue, bool nValue)
         {
             base.OnIsVisibleChanged(oValue, nValue);
-            if (!nValue) TextBox.Parent = null;
+            if (nValue) return;
+            bool focused = TextBox.ContainsFocus;
+            TextBox.Parent = null;
+            if (focused) CEnvir.Target?.Focus();
         }
 
         protected override void Dispose(bool disposing)
         {
+            bool focused = TextBox.ContainsFocus;
             base.Dispose(disposing);
-            if (disposing) TextBox.Dispose();
+            if (!disposing) return;
+            TextBox.Dispose();
+            if (focused) CEnvir.Target?.Focus();
         }
     }
 }
