@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Client.Controls;
 using Client.Envir;
@@ -70,6 +71,10 @@ namespace Client.Tests
 
                 GameSession.Click(GameScene.Game.InventoryBox.Grid.Grid[0]);
                 Assert.False(select.Visible);
+
+                GameScene.Game.NPCCompanionStorageBox.Companions.Add(null);
+                select.SetLinkAndShow(null);
+                Assert.Equal(5, GameSession.All<DXLabel>(select).Count(l => l.Text.Contains("  Lv")));
             }
         }
 
@@ -139,6 +144,19 @@ namespace Client.Tests
                 GameSession.Click(GameSession.MenuButton("Hero"));
                 GameSession.PumpUntil(() => hero.GoldLabel.Text == "Gold: 1,250,000");
                 Assert.Equal("No Hero", hero.HeroStatusLabel.Text);
+                Assert.True(hero.Support1Button.Enabled);
+
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    hero.UpdateHeroInfo(session.Server.Character.Gold, false, MirClass.Warrior, false);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
+                Assert.Equal("Gold: 1.250.000", hero.GoldLabel.Text);
                 Assert.True(hero.Support1Button.Enabled);
                 Assert.False(hero.SummonButton.Enabled);
 

@@ -31,6 +31,7 @@ namespace Client.Tests
             using (GameSession session = new GameSession())
             {
                 ContractBoardDialog board = Open();
+                Assert.Equal(3, Combo(board, 3).SelectedItem);
                 Combo(board, "all").SelectedItem = "all";
                 Combo(board, ContractType.Boss).SelectedItem = ContractType.Normal;
                 Combo(board, 3).SelectedItem = 3;

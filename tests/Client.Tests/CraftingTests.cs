@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Client.Controls;
@@ -131,6 +132,10 @@ namespace Client.Tests
                 GameSession.Click(GameSession.All<DXButton>(codex).Single(b => b.Label.Text.StartsWith("Ring Bearer")));
                 GameSession.Click(Cell("Silver Ring"));
                 Assert.Contains("You don't have 'Silver Ring' in your inventory.", GameSession.Chat);
+                Assert.True(codex.DisplayArea.Contains(GameSession.All<DXLabel>(codex).Single(l => l.Text == "Rewards").Parent.DisplayArea));
+
+                codex.UpdateCodexInfo(new List<Library.ClientUserCodex> { new Library.ClientUserCodex { CodexIndex = 9, CodexName = "Lost Relics", RequiredItemIndexes = new List<int> { 999 } } });
+                Assert.Contains(GameSession.All<DXButton>(codex), b => b.Label.Text == "Other (1)");
             }
         }
     }

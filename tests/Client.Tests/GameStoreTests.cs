@@ -46,7 +46,7 @@ namespace Client.Tests
                 Assert.Equal(1350, GameScene.Game.User.HuntGold);
                 GameSession.PumpUntil(() => store.TopItems.Count == 1);
                 Assert.Contains("Health Potion", GameSession.Texts(store).Last());
-                Assert.Contains("You bought 3 x Health Potion.", GameSession.Chat);
+                GameSession.PumpUntil(() => GameSession.Chat.Contains("You bought 3 x Health Potion."));
                 Assert.Equal(GameSession.Held("Health Potion"), GameScene.Game.InventoryBox.Grid.Grid[0].Item.Count);
             }
         }
@@ -107,7 +107,7 @@ namespace Client.Tests
                 window.ValueTextBox.TextBox.Text = "mira";
                 GameSession.Click(window.ConfirmButton);
                 GameSession.PumpUntil(() => store.HuntGoldBox.Value == 1450);
-                Assert.Contains("You gifted 1 x Health Potion to Mira.", GameSession.Chat);
+                GameSession.PumpUntil(() => GameSession.Chat.Contains("You gifted 1 x Health Potion to Mira."));
             }
         }
 

@@ -55,6 +55,7 @@ namespace Client.Tests
                 Assert.False(island.CanGather);
                 GameSession.PumpUntil(() => island.CanGather);
 
+                Assert.False(GameSession.Button(island, "Plant").DisplayArea.IntersectsWith(GameSession.Button(island, "Harvest").DisplayArea));
                 GameSession.Click(GameSession.Button(island, "Plant"));
                 GameSession.PumpUntil(() => GameSession.Texts(island).Any(t => t.Contains("North plot: Herb — growing")));
                 Assert.False(GameSession.Button(island, "Harvest").Enabled);

@@ -175,6 +175,7 @@ namespace Client.Tests
                 AutoHuntDialog box = GameScene.Game.AutoHuntBox;
                 GameSession.All<DXCheckBox>(box).First(c => c.Label.Text == "Auto Revive").Checked = true;
                 GameSession.All<DXNumberBox>(box).First().Value = 35;
+                GameScene.Game.AutoHunt_SelectedMagicIndices.UnionWith(new[] { 4, 9 });
                 GameSession.Click(GameSession.Button(box, "Save"));
                 Assert.False(box.Visible);
             }
@@ -187,6 +188,7 @@ namespace Client.Tests
                 Assert.True(GameScene.Game.AutoHunt_Revive);
                 Assert.True(GameSession.All<DXCheckBox>(box).First(c => c.Label.Text == "Auto Revive").Checked);
                 Assert.Equal(35, GameSession.All<DXNumberBox>(box).First().Value);
+                Assert.Equal(new[] { 4, 9 }, GameScene.Game.AutoHunt_SelectedMagicIndices.OrderBy(x => x));
             }
         }
     }

@@ -66,7 +66,7 @@ namespace Client.Tests
 
                 GameSession.Click(Plus(health));
                 GameSession.PumpUntil(() => GameSession.Texts(health).Contains("Spent: 1/5"));
-                Assert.All(paragon.Rows, row => Assert.True(Plus(row).Visible));
+                Assert.All(paragon.Rows, row => Assert.Equal(row != armour, Plus(row).Visible));
                 GameSession.Click(Plus(health));
                 GameSession.PumpUntil(() => GameSession.Texts(health).Contains("Spent: 2/5"));
                 Assert.Equal(4, GameScene.Game.User.ParagonSpentStats.Count);

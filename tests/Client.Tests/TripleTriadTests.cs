@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using Client.Controls;
 using Client.Scenes;
@@ -135,8 +136,11 @@ namespace Client.Tests
                 TripleTriadDialog dialog = Open();
                 session.Server.TripleTriadInvite();
                 GameSession.PumpUntil(() => GameScene.Game.Controls.OfType<DXMessageBox>().Any());
-                GameSession.Click(GameScene.Game.Controls.OfType<DXMessageBox>().Single().YesButton);
+                DXMessageBox mira = GameScene.Game.Controls.OfType<DXMessageBox>().Single();
+                dialog.ShowInvite("Kestrel", 999);
+                GameSession.Click(mira.YesButton);
                 GameSession.PumpUntil(() => MyTurn(dialog));
+                GameSession.Click(GameScene.Game.Controls.OfType<DXMessageBox>().Single().NoButton);
                 Assert.Contains("Mira", GameSession.Texts(dialog));
                 Assert.Single(dialog.Controls.OfType<TripleTriadGridCell>(), c => c.HasCard);
 
@@ -144,6 +148,19 @@ namespace Client.Tests
                 GameSession.Click(GameScene.Game.Controls.OfType<DXMessageBox>().Single().YesButton);
                 GameSession.PumpUntil(() => GameSession.Chat.Contains("You gave up against Mira."));
                 Assert.Contains("You Lose!", GameSession.Texts(dialog));
+                Assert.True(GameSession.All<DXLabel>(dialog).Single(l => l.Text.StartsWith("Final Time: ")).Visible);
+
+                session.Server.TripleTriadInvite();
+                GameSession.PumpUntil(() => GameScene.Game.Controls.OfType<DXMessageBox>().Any());
+                GameSession.Click(GameScene.Game.Controls.OfType<DXMessageBox>().Single().YesButton);
+                GameSession.PumpUntil(() => MyTurn(dialog));
+                Stopwatch closing = Stopwatch.StartNew();
+                GameSession.PumpUntil(() => closing.ElapsedMilliseconds > 5500);
+                Assert.True(dialog.Visible);
+                Assert.Equal(5, Hand(dialog).Count);
+                GameSession.Click(GameSession.Button(dialog, "Give Up"));
+                GameSession.Click(GameScene.Game.Controls.OfType<DXMessageBox>().Single().YesButton);
+                GameSession.PumpUntil(() => GameSession.Texts(dialog).Contains("You Lose!"));
 
                 GameSession.Click(GameSession.Button(dialog, "Invites: ON"));
                 Assert.Equal("Invites: OFF", GameSession.Button(dialog, "Invites: OFF").Label.Text);

@@ -31,6 +31,11 @@ namespace Client.Tests
                 Assert.Contains("Festival Hunt", tracker.Lines.Select(l => l.Text));
                 Assert.StartsWith("Time: 5", tracker.Lines[2].Text);
 
+                TimeSpan left = dialog.Events[0].TimeRemaining;
+                System.Threading.Thread.Sleep(2500);
+                CEnvir.GameLoop();
+                Assert.True(left - dialog.Events[0].TimeRemaining >= TimeSpan.FromSeconds(2));
+
                 session.Server.Kill("Hen");
                 GameSession.PumpUntil(() => dialog.Rows[1].ProgressLabels[1].Text == "1 / 15");
                 Assert.Contains("Hen: 1 / 15", tracker.Lines.Select(l => l.Text));

@@ -203,11 +203,7 @@ namespace Client.Scenes.Views
             row.BuyPoisonRedCount = game.AutoHunt_BuyPoisonRedCount;
             row.BuyHealingPotionCount = game.AutoHunt_BuyHealingPotionCount;
             row.BuyManaPotionCount = game.AutoHunt_BuyManaPotionCount;
-            // Saving always clears the selected magic list, both in game state and in the stored
-            // row.
-            game.AutoHunt_SelectedMagicIndices.Clear();
-            row.AutoMagicList = string.Empty;
-
+            // The selected magic list is kept: SaveAutoHuntSettings writes it to the stored row.
             game.SaveAutoHuntSettings();
 
             // Any failure in this block is logged and swallowed, so the window still closes even

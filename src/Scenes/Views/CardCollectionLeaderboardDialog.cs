@@ -76,12 +76,12 @@ namespace Client.Scenes.Views
                 RequestLeaderboard(0);
             };
 
-            // 95 pixels are kept for the title, combo box, header and close button; with a
-            // 500-high client area of, say, 470, rows = 375 / 22 = 17.
+            // 95 pixels are kept for the title, combo box, header and close button.
             int visibleHeight = Math.Max(50, ClientArea.Height - 95);
-            // Clamped to 1..MaxVisibleRows so a very short window still shows one row and a tall
-            // one never indexes past _rows.
-            _visibleRowCount = Math.Max(1, Math.Min(MaxVisibleRows, (ClientArea.Height - 95) / 22));
+            // Rows start 82 pixels down and end above the 30-pixel close button row; with a
+            // client area of, say, 470, rows = 358 / 22 = 16. Clamped to 1..MaxVisibleRows so a
+            // very short window still shows one row and a tall one never indexes past _rows.
+            _visibleRowCount = Math.Max(1, Math.Min(MaxVisibleRows, (ClientArea.Height - 112) / 22));
 
             // Scrollbar
             _scrollBar = new DXVScrollBar

@@ -52,10 +52,10 @@ namespace Client.Scenes.Views
         public CodexDialog()
         {
             TitleLabel.Text = "Codex";
-            SetClientSize(new Size(800, 550));
+            SetClientSize(new Size(880, 550));
             Movable = true;
             // The columns are laid out left to right: categories (150), collections (150), details
-            // (350), rewards (200), with 5 to 10 pixel gaps inside the 800-pixel client area.
+            // (350), rewards (200), with 5 to 10 pixel gaps inside the 880-pixel client area.
             int leftPanelWidth = 150;
             int leftPanelX = ClientArea.X + 5;
             int leftPanelY = ClientArea.Y + 5;
@@ -275,7 +275,6 @@ namespace Client.Scenes.Views
 
             Codexes = codexes ?? new List<ClientUserCodex>();
             CategorizeCodexes();
-            UpdateCategoryDisplay();
 
             // Update the current collections list
             if (!CategorizedCodexes.ContainsKey(SelectedCategory))
@@ -283,6 +282,7 @@ namespace Client.Scenes.Views
                 // Fall back to "All" if previous category no longer exists
                 SelectedCategory = "All";
             }
+            UpdateCategoryDisplay();
             
             // The category list is taken by reference from the dictionary. CategorizeCodexes
             // clears the dictionary and builds new lists, so this must be assigned again after
@@ -332,8 +332,7 @@ namespace Client.Scenes.Views
                     if (codex.RequiredItemIndexes != null && codex.RequiredItemIndexes.Count > 0)
                     {
                         // Only the first required item decides the guessed category. If its item
-                        // info is not found, category stays null or empty, and the dictionary
-                        // lookup below will throw on a null key.
+                        // info is not found, the codex goes under "Other".
                         ItemInfo itemInfo = Globals.ItemInfoList.Binding.FirstOrDefault(x => x.Index == codex.RequiredItemIndexes[0]);
                         
                         if (itemInfo != null)
@@ -363,6 +362,8 @@ namespace Client.Scenes.Views
                                     break;
                             }
                         }
+                        else
+                            category = "Other";
                     }
                     else
                     {

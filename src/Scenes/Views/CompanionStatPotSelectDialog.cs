@@ -110,7 +110,7 @@ namespace Client.Scenes.Views
                 };
                 // The index is copied into a local so each row's click handler sends its own
                 // companion.
-                var companionIndex = comp.Index;
+                var companionIndex = comp?.Index ?? 0;
                 row.MouseClick += (o, e) =>
                 {
                     if (e.Button != MouseButtons.Left) return;

@@ -518,9 +518,11 @@ namespace Client.Scenes.Views
             var savedHours = GetSavedHours();
             _autoSuggestBox.Checked = autoSuggestEnabled;
 
-            // The boss goes first: choosing one switches the type to Boss, and the saved type is
-            // applied after it.
+            // The restored boss leaves the type and monster alone; the saved type is applied after
+            // it.
+            _syncingMonsterBossSelection = true;
             if (_bossCombo?.ListBox != null && bossIndex > 0 && IsBossMonster(bossIndex)) _bossCombo.ListBox.SelectItem(bossIndex);
+            _syncingMonsterBossSelection = false;
             if (_contractTypeCombo?.ListBox != null) _contractTypeCombo.ListBox.SelectItem(savedType);
             if (_filterCombo?.ListBox != null) _filterCombo.ListBox.SelectItem(savedFilter);
             if (_countBox?.TextBox != null) _countBox.TextBox.Text = savedKills.ToString();
@@ -792,12 +794,12 @@ namespace Client.Scenes.Views
                 if (item.Label.Text.StartsWith(rawSearch, StringComparison.OrdinalIgnoreCase)) return item;
 
                 var normalizedText = NormalizeSearchText(item.Label.Text);
-                if (normalizedText.StartsWith(normalizedSearch, StringComparison.Ordinal)) return item;
+                if (normalizedSearch.Length > 0 && normalizedText.StartsWith(normalizedSearch, StringComparison.Ordinal)) return item;
 
                 if (containsMatch == null && item.Label.Text.IndexOf(rawSearch, StringComparison.OrdinalIgnoreCase) >= 0)
                     containsMatch = item;
 
-                if (normalizedMatch == null && normalizedText.Contains(normalizedSearch))
+                if (normalizedMatch == null && normalizedSearch.Length > 0 && normalizedText.Contains(normalizedSearch))
                     normalizedMatch = item;
             }
 
@@ -837,7 +839,11 @@ namespace Client.Scenes.Views
 
             _bossListInitialized = true;
 
+            // Filling the list is no choice of the player's, so the type and monster stay as they
+            // are.
+            _syncingMonsterBossSelection = true;
             if (firstItem != null) _bossCombo.ListBox.SelectedItem = firstItem;
+            _syncingMonsterBossSelection = false;
         }
 
         /// <summary>

@@ -381,11 +381,12 @@ namespace Client.Scenes.Views
             };
             UseHuntGoldBox.Location = new Point(158 - UseHuntGoldBox.Size.Width, 85);
             // Switching currency changes each entry's effective price. That affects which entries
-            // are listed (only those priced above 0) and the price sort order, so the list is
-            // rebuilt as well as the total.
+            // are listed (only those priced above 0) and the price sort order, so the folders and
+            // the list are rebuilt as well as the total.
             UseHuntGoldBox.CheckedChanged += (o, e) =>
             {
                 UpdateBuyTotal(o, e);
+                BuildFolderTree();
                 RefreshItems();
             };
 

@@ -268,7 +268,9 @@ namespace Client.Scenes.Views
             {
                 bool isSelected = SelectedPage != null && SelectedPage.Index == page.Index;
                 string pageTitle = page.Title ?? "Page";
-                int textWidth = TextRenderer.MeasureText(pageTitle, new Font(Config.FontName, 8.5F)).Width;
+                int textWidth;
+                using (Font titleFont = new Font(Config.FontName, 8.5F))
+                    textWidth = TextRenderer.MeasureText(pageTitle, titleFont).Width;
                 // The tab width is the title width plus 16 pixels of padding, kept between 70 and
                 // 120. A 30-pixel title gets 70, and a 200-pixel title gets 120 with its text cut
                 // off.

@@ -145,8 +145,8 @@ namespace Client.Scenes.Views
         {
             if (!IsDisposed && GoldLabel != null && HeroStatusLabel != null)
             {
-                // The "Gold: " prefix and comma grouping must stay in step with the parsing in
-                // UpdateButtonStates. For example, 1234567 becomes "Gold: 1,234,567".
+                // The "Gold: " prefix and the culture's digit grouping must stay in step with the
+                // parsing in UpdateButtonStates. For example, 1234567 becomes "Gold: 1,234,567".
                 GoldLabel.Text = string.Format("Gold: {0:N0}", gold);
 
                 if (hasHero)
@@ -184,10 +184,10 @@ namespace Client.Scenes.Views
             {
                 if (GoldLabel.Text.Contains("Gold: "))
                 {
-                    // Only the prefix and commas are removed. Text with any other separator fails
-                    // TryParse and counts as not enough gold.
+                    // The prefix and commas are removed, and the culture's own group separator,
+                    // which the label's format used, is accepted too.
                     string goldText = GoldLabel.Text.Replace("Gold: ", "").Replace(",", "");
-                    if (long.TryParse(goldText, out long gold))
+                    if (long.TryParse(goldText, System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentCulture, out long gold))
                     {
                         // Creating a hero needs at least 1,000,000 gold. "Gold: 999,999" keeps the
                         // class buttons disabled, while "Gold: 1,000,000" enables them.

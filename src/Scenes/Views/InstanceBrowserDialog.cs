@@ -182,7 +182,7 @@ namespace Client.Scenes.Views
             // No entry id is sent, so the request names no post.
             RemoveButton.MouseClick += (o, e) => { if (!GameScene.Game.Observer) CEnvir.Enqueue(new RemovePartyFinderEntry()); };
 
-            ApplyButton = new DXButton { Size = new Size(70, SmallButtonHeight), ButtonType = ButtonType.SmallButton, Label = { Text = "Join" }, Location = new Point(400, Size.Height - 40), Parent = this, Enabled = false };
+            ApplyButton = new DXButton { Size = new Size(45, SmallButtonHeight), ButtonType = ButtonType.SmallButton, Label = { Text = "Join" }, Location = new Point(430, Size.Height - 40), Parent = this, Enabled = false };
             ApplyButton.MouseClick += ApplyButton_Click;
 
 
@@ -499,7 +499,7 @@ namespace Client.Scenes.Views
         {
             if (GameScene.Game?.MapControl?.MapInfo == null) return false;
 
-            return true;
+            return Instances.Any(x => x.MapIndex == GameScene.Game.MapControl.MapInfo.Index);
         }
 
 

@@ -75,7 +75,7 @@ namespace Client.Scenes.Views
             _plantButton = CreateActionButton(this, "Plant", 240, row1, 60);
             _plantButton.MouseClick += (o, e) => EnqueueIfAllowed(new IslandSanctuaryPlantCrop());
 
-            _harvestButton = CreateActionButton(this, "Harvest", 280, row1, 65);
+            _harvestButton = CreateActionButton(this, "Harvest", 305, row1, 50);
             _harvestButton.MouseClick += (o, e) => EnqueueIfAllowed(new IslandSanctuaryHarvestCrop());
 
             int row2 = 428;
@@ -291,7 +291,7 @@ namespace Client.Scenes.Views
             }
 
             CanGather = anyCanGather;
-            _nodesLabel.Text = nodes.Length > 0 ? nodes.ToString() : "No gather nodes configured yet.";
+            _nodesLabel.Text = p.Nodes?.Count > 0 ? nodes.ToString() : "No gather nodes configured yet.";
             // Visitors can see nodes but never gather on another player's island.
             _gatherButton.Enabled = !GameScene.Game.Observer && p.OnIsland && anyCanGather && !p.IsVisitor;
             ApplyPhase2Status(p);

@@ -27,6 +27,7 @@ namespace Client.Scenes.Views
         public override bool AutomaticVisiblity => false;
 
         private const int BulkSpiritCount = 20;
+        private C.NPCBrimetixCraft _pendingCraft;
 
         public override void OnIsVisibleChanged(bool oValue, bool nValue)
         {
@@ -434,7 +435,7 @@ namespace Client.Scenes.Views
                     Count = recipe.Material1Amount
                 }
             };
-            // The material cells stay locked until ProcessCraftResult unlocks the inventory.
+            // The material cells stay locked until ProcessCraftResult unlocks them.
             source1.Locked = true;
 
             if (recipe.Material2 != null)
@@ -448,6 +449,7 @@ namespace Client.Scenes.Views
                 source2.Locked = true;
             }
 
+            _pendingCraft = craft;
             CEnvir.Enqueue(craft);
             GameScene.Game.ReceiveChat($"Crafting {recipe.Result.ItemName}...", MessageType.System);
         }
@@ -512,6 +514,8 @@ namespace Client.Scenes.Views
                     // info's own index.
                     updated.InfoIndex = p.PromotedSnapshot?.InfoIndex ?? resolvedInfo.Index;
                 }
+                else
+                    updated.Complete();
             }
             else if (p.UpdatedEquipment != null)
             {
@@ -567,10 +571,10 @@ namespace Client.Scenes.Views
 
         public void ProcessCraftResult(S.NPCBrimetixCraft p)
         {
-            // Every inventory cell is unlocked here, not only the material cells that
-            // TryCraftSteel locked.
-            foreach (var cell in GameScene.Game.InventoryBox.Grid.Grid)
-                cell.Locked = false;
+            // Only the material cells that TryCraftSteel locked are unlocked, so cells locked for
+            // a pending promote or dismantle stay locked.
+            UnlockLink(_pendingCraft?.Material1);
+            UnlockLink(_pendingCraft?.Material2);
 
             if (p.Success)
                 GameScene.Game.ReceiveChat("Brimetix craft successful. Check your inventory.", MessageType.System);

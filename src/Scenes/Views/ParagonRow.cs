@@ -123,9 +123,8 @@ namespace Client.Scenes.Views
             SpentLabel.Text = string.Format("Spent: {0}/{1}", GameScene.Game.User.ParagonSpentStats[Info.Stat], Info.Maximum);
 
             int points = GameScene.Game.User.ParagonLevel - GameScene.Game.User.ParagonSpentStats.Count;
-            // The button hides only when no points are left. A stat already at its maximum still
-            // shows the button.
-            SpendButton.Visible = points > 0;
+            // The button hides when no points are left, or when the stat is at its maximum.
+            SpendButton.Visible = points > 0 && GameScene.Game.User.ParagonSpentStats[Info.Stat] < Info.Maximum;
         }
 
         /// <summary>

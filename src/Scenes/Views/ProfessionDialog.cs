@@ -341,11 +341,13 @@ namespace Client.Scenes.Views
             // checks.
             Professions = professions ?? new List<ClientUserProfession>();
             Recipes = recipes ?? new List<ClientUserRecipe>();
-            // Selections are kept across updates, but the details panel is not refreshed here. It
-            // shows the old values until the player clicks again. SelectedRecipe may also still
-            // point to an object from the previous list.
+            // Selections are kept across updates by their index, pointed at the new objects, and
+            // the details panel shows the new values.
+            SelectedProfession = Professions.FirstOrDefault(x => x.ProfessionIndex == SelectedProfession?.ProfessionIndex);
+            SelectedRecipe = Recipes.FirstOrDefault(x => x.RecipeIndex == SelectedRecipe?.RecipeIndex);
             UpdateProfessionDisplay();
             UpdateRecipeDisplay();
+            UpdateRecipeDetails();
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace Client.Scenes.Views
             _scrollPosition += 2;
             // The label has left the view on the left, so it restarts just past the right edge
             // (label x = 805).
-            if (_scrollPosition > _messageWidth + Size.Width)
+            if (_scrollPosition > _messageWidth + 5)
             {
                 _scrollPosition = -Size.Width;
             }

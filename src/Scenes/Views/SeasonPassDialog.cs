@@ -245,19 +245,20 @@ namespace Client.Scenes.Views
                 NextTierLabel.Text = "Next Tier: 0 XP";
                 PremiumPriceLabel.Text = "";
 
-                // Rows are hidden here without touching the scrollbar. UpdateRewardDisplay is not
-                // called on this path.
+                // Rows and the scrollbar are hidden here. UpdateRewardDisplay is not called on this
+                // path, and it keeps them hidden while the season is inactive.
                 foreach (var row in RewardRows)
                     row.Visible = false;
+                RewardScrollBar.Visible = false;
                 return;
             }
 
             SeasonNameLabel.Text = seasonPass.SeasonName;
             DescriptionLabel.Text = seasonPass.Description;
 
-            if (seasonPass.TimeRemaining.TotalDays > 0)
+            if (seasonPass.TimeRemaining.TotalDays >= 1)
                 TimeRemainingLabel.Text = $"Time Remaining: {(int)seasonPass.TimeRemaining.TotalDays} days, {seasonPass.TimeRemaining.Hours} hours";
-            else if (seasonPass.TimeRemaining.TotalHours > 0)
+            else if (seasonPass.TimeRemaining.TotalHours >= 1)
                 TimeRemainingLabel.Text = $"Time Remaining: {(int)seasonPass.TimeRemaining.TotalHours} hours, {seasonPass.TimeRemaining.Minutes} minutes";
             else
                 TimeRemainingLabel.Text = $"Time Remaining: {(int)seasonPass.TimeRemaining.TotalMinutes} minutes";
@@ -368,11 +369,11 @@ namespace Client.Scenes.Views
 
         /// <summary>
         /// Rebinds the row pool to the rewards at the current scroll position, sorted by tier. A
-        /// null reward list hides every row and the scrollbar.
+        /// null reward list or an inactive season hides every row and the scrollbar.
         /// </summary>
         private void UpdateRewardDisplay()
         {
-            if (SeasonPass?.Rewards == null)
+            if (SeasonPass?.Rewards == null || !SeasonPass.IsActive)
             {
                 foreach (var row in RewardRows)
                     row.Visible = false;
@@ -586,6 +587,9 @@ namespace Client.Scenes.Views
         {
             Reward = reward;
             TierLabel.Text = $"Tier {reward.Tier}";
+            // A reward whose item is not found shows an empty cell, not the last reward's item.
+            FreeRewardCell.Item = null;
+            PremiumRewardCell.Item = null;
 
             // Free reward
             if (reward.FreeRewardItemIndex > 0)

@@ -262,17 +262,19 @@ namespace Client.Scenes.Views
             // short-lived.
             _gameState = 3; // GameEnded
             
-            // The reset clears _gameStartTime to MinValue, so the final-time block below never
-            // runs on this path and the timer label stays at "Time: 00:00" (hidden).
+            // The reset clears _gameStartTime to MinValue, so the start time is kept for the final
+            // time shown below.
+            DateTime gameStartTime = _gameStartTime;
             ResetGame();
             
             // Show final time
-            if (_gameStartTime != DateTime.MinValue)
+            if (gameStartTime != DateTime.MinValue)
             {
-                TimeSpan elapsed = DateTime.Now - _gameStartTime;
+                TimeSpan elapsed = DateTime.Now - gameStartTime;
                 int minutes = (int)elapsed.TotalMinutes;
                 int seconds = elapsed.Seconds;
                 _timerLabel.Text = $"Final Time: {minutes:D2}:{seconds:D2}";
+                _timerLabel.Visible = true;
             }
             
             // Any result not listed in the switch keeps the white colour and leaves the turn text
@@ -298,11 +300,13 @@ namespace Client.Scenes.Views
             // Close and reset the dialog after 5 seconds
             System.Windows.Forms.Timer closeTimer = new System.Windows.Forms.Timer { Interval = 5000 };
             // This is a one-shot timer that stops and disposes itself on its first tick. After 5
-            // seconds it hides the window and resets again, wiping whatever result text was shown.
+            // seconds it hides the window and resets again, wiping whatever result text was shown,
+            // unless a new game has started by then.
             closeTimer.Tick += (o, e) =>
             {
                 closeTimer.Stop();
                 closeTimer.Dispose();
+                if (_gameState != 0) return;
                 Visible = false;
                 ResetGame();
             };
@@ -790,8 +794,8 @@ namespace Client.Scenes.Views
 
         public void ShowInvite(string playerName, uint challengerObjectID)
         {
-            // This field is shared, so a second invite before answering the first replaces the
-            // stored id, and both boxes would answer for the newer challenger.
+            // Each box answers its own challenger, even when a second invite arrives before the
+            // first is answered.
             _pendingChallengerObjectID = challengerObjectID; // Store challenger ObjectID for response
             
             DXMessageBox inviteBox = new DXMessageBox(
@@ -804,15 +808,15 @@ namespace Client.Scenes.Views
             // counts as declining.
             inviteBox.YesButton.MouseClick += (o, e) => 
             {
-                CEnvir.Enqueue(new TripleTriadGameInviteResponse { ChallengerObjectID = _pendingChallengerObjectID, Accepted = true });
+                CEnvir.Enqueue(new TripleTriadGameInviteResponse { ChallengerObjectID = challengerObjectID, Accepted = true });
             };
             inviteBox.NoButton.MouseClick += (o, e) => 
             {
-                CEnvir.Enqueue(new TripleTriadGameInviteResponse { ChallengerObjectID = _pendingChallengerObjectID, Accepted = false });
+                CEnvir.Enqueue(new TripleTriadGameInviteResponse { ChallengerObjectID = challengerObjectID, Accepted = false });
             };
             inviteBox.CloseButton.MouseClick += (o, e) => 
             {
-                CEnvir.Enqueue(new TripleTriadGameInviteResponse { ChallengerObjectID = _pendingChallengerObjectID, Accepted = false });
+                CEnvir.Enqueue(new TripleTriadGameInviteResponse { ChallengerObjectID = challengerObjectID, Accepted = false });
             };
         }
 

@@ -43,10 +43,10 @@ namespace Client.Scenes.Views
             ScrollBar.Location = new Point(Size.Width - 14, 0);
             ScrollBar.VisibleSize = Size.Height;
 
-            TextPanel.Location = new Point(0, 9);
+            TextPanel.Location = new Point(9, 9);
             // The panel is inset 9 pixels on each side and leaves room for the scroll bar plus a
-            // 1-pixel gap. At 250 by 100 the panel is 226 by 82.
-            TextPanel.Size = new Size(Size.Width - ScrollBar.Size.Width - 1 - 9, Size.Height - 18);
+            // 1-pixel gap. At 250 by 100 the panel is 217 by 82.
+            TextPanel.Size = new Size(Size.Width - ScrollBar.Size.Width - 1 - 18, Size.Height - 18);
 
             ScrollBar.VisibleSize = TextPanel.Size.Height;
             // The scroll bar sits inside the same 9-pixel margin. At a width of 250 it starts at X
@@ -325,8 +325,8 @@ namespace Client.Scenes.Views
                     TimeSpan ts = evt.TimeRemaining;
                     if (ts.TotalSeconds > 0)
                     {
-                        // Decrement by elapsed seconds
-                        ts = ts.Subtract(TimeSpan.FromSeconds(1));
+                        // Decrement by the time elapsed since the last tick
+                        ts = ts.Subtract(CEnvir.Now - LastUpdateTime);
                         // Clamps at zero so the label never shows a negative time.
                         if (ts.TotalSeconds < 0) ts = TimeSpan.Zero;
                         string timeText = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
