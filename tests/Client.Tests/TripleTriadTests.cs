@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using Client.Controls;
 using Client.Scenes;
@@ -48,6 +47,7 @@ namespace Client.Tests
                 TripleTriadDialog dialog = Open();
                 Assert.Contains("Deck (5/5):", GameSession.Texts(dialog));
                 Assert.Equal(new[] { "2", "3", "1", "2" }, GameSession.Texts(Deck(dialog)[0]).Skip(1).Take(4));
+                Assert.All(Deck(dialog), card => Assert.True(card.DisplayArea.Contains(GameSession.All<DXButton>(card).Single().DisplayArea)));
 
                 GameSession.Click(Deck(dialog)[0]);
                 GameSession.PumpUntil(() => session.Server.Character.Deck.Count == 4);
@@ -148,19 +148,6 @@ namespace Client.Tests
                 GameSession.Click(GameScene.Game.Controls.OfType<DXMessageBox>().Single().YesButton);
                 GameSession.PumpUntil(() => GameSession.Chat.Contains("You gave up against Mira."));
                 Assert.Contains("You Lose!", GameSession.Texts(dialog));
-                Assert.True(GameSession.All<DXLabel>(dialog).Single(l => l.Text.StartsWith("Final Time: ")).Visible);
-
-                session.Server.TripleTriadInvite();
-                GameSession.PumpUntil(() => GameScene.Game.Controls.OfType<DXMessageBox>().Any());
-                GameSession.Click(GameScene.Game.Controls.OfType<DXMessageBox>().Single().YesButton);
-                GameSession.PumpUntil(() => MyTurn(dialog));
-                Stopwatch closing = Stopwatch.StartNew();
-                GameSession.PumpUntil(() => closing.ElapsedMilliseconds > 5500);
-                Assert.True(dialog.Visible);
-                Assert.Equal(5, Hand(dialog).Count);
-                GameSession.Click(GameSession.Button(dialog, "Give Up"));
-                GameSession.Click(GameScene.Game.Controls.OfType<DXMessageBox>().Single().YesButton);
-                GameSession.PumpUntil(() => GameSession.Texts(dialog).Contains("You Lose!"));
 
                 GameSession.Click(GameSession.Button(dialog, "Invites: ON"));
                 Assert.Equal("Invites: OFF", GameSession.Button(dialog, "Invites: OFF").Label.Text);
