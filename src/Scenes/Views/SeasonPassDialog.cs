@@ -587,7 +587,8 @@ namespace Client.Scenes.Views
         {
             Reward = reward;
             TierLabel.Text = $"Tier {reward.Tier}";
-            // A reward whose item is not found shows an empty cell, not the last reward's item.
+            // A reward with no item or gold, or whose item is not found, shows an empty cell, not
+            // the last reward's item.
             FreeRewardCell.Item = null;
             PremiumRewardCell.Item = null;
 
@@ -615,10 +616,6 @@ namespace Client.Scenes.Views
                     FreeRewardCell.Item = goldItem;
                 }
             }
-            else
-            {
-                FreeRewardCell.Item = null;
-            }
 
             // Premium reward
             if (reward.PremiumRewardItemIndex > 0)
@@ -638,10 +635,6 @@ namespace Client.Scenes.Views
                     var goldItem = new ClientUserItem(goldItemInfo, reward.PremiumRewardGold);
                     PremiumRewardCell.Item = goldItem;
                 }
-            }
-            else
-            {
-                PremiumRewardCell.Item = null;
             }
 
             // Build reward text

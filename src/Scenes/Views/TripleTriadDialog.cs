@@ -55,7 +55,6 @@ namespace Client.Scenes.Views
         private bool _isPlayer1 = false;
         private byte _gameState = 0;
         private bool _invitesEnabled = true; // Track invite toggle state
-        private uint _pendingChallengerObjectID = 0; // Store challenger ObjectID for invite response
         /// <summary>
         /// Holds up to five card ids in slot order. It mirrors the server copy, because every local
         /// change sends the whole list again.
@@ -796,8 +795,6 @@ namespace Client.Scenes.Views
         {
             // Each box answers its own challenger, even when a second invite arrives before the
             // first is answered.
-            _pendingChallengerObjectID = challengerObjectID; // Store challenger ObjectID for response
-            
             DXMessageBox inviteBox = new DXMessageBox(
                 playerName + " has challenged you to a game of Triple Triad!",
                 "Triple Triad Challenge", 
