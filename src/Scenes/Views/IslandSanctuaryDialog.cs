@@ -19,7 +19,7 @@ namespace Client.Scenes.Views
         private readonly DXLabel _expLabel;
         private readonly DXLabel _statusLabel;
         private readonly DXLabel _nodesLabel;
-        private readonly DXLabel _phase2Label;
+        private readonly DXLabel _activitiesLabel;
         private readonly DXTextBox _inviteNameBox;
         private readonly DXButton _gatherButton;
         private readonly DXButton _enterButton;
@@ -58,7 +58,7 @@ namespace Client.Scenes.Views
             _expLabel = new DXLabel { Parent = this, Location = new Point(15, 62), Size = new Size(390, 20), ForeColour = Color.LightGray };
             _statusLabel = new DXLabel { Parent = this, Location = new Point(15, 88), Size = new Size(390, 32), ForeColour = Color.White, DrawFormat = TextFormatFlags.WordBreak };
             _nodesLabel = new DXLabel { Parent = this, Location = new Point(15, 124), Size = new Size(390, 88), ForeColour = Color.White, DrawFormat = TextFormatFlags.WordBreak };
-            _phase2Label = new DXLabel { Parent = this, Location = new Point(15, 218), Size = new Size(390, 140), ForeColour = Color.FromArgb(200, 220, 200), DrawFormat = TextFormatFlags.WordBreak };
+            _activitiesLabel = new DXLabel { Parent = this, Location = new Point(15, 218), Size = new Size(390, 140), ForeColour = Color.FromArgb(200, 220, 200), DrawFormat = TextFormatFlags.WordBreak };
 
             _inviteNameBox = new DXTextBox { Parent = this, Location = new Point(15, 368), Size = new Size(140, 20), Visible = false };
 
@@ -219,7 +219,7 @@ namespace Client.Scenes.Views
             if (p == null) return;
 
             // Both indices are reset on every status, so the Craft and Claim Daily buttons never
-            // send a recipe or task picked from an older status. ApplyPhase2Status sets them again
+            // send a recipe or task picked from an older status. ApplyActivitiesStatus sets them again
             // only if something is currently available.
             OnIsland = p.OnIsland;
             CanGather = false;
@@ -235,8 +235,8 @@ namespace Client.Scenes.Views
                 _expLabel.Text = "";
                 _statusLabel.Text = "Ask an admin to set the island map and regions.";
                 _nodesLabel.Text = "";
-                _phase2Label.Text = "";
-                SetPhase2ButtonsEnabled(false);
+                _activitiesLabel.Text = "";
+                SetActivityButtonsEnabled(false);
                 _gatherButton.Enabled = false;
                 _enterButton.Enabled = false;
                 _leaveButton.Enabled = false;
@@ -294,7 +294,7 @@ namespace Client.Scenes.Views
             _nodesLabel.Text = p.Nodes?.Count > 0 ? nodes.ToString() : "No gather nodes configured yet.";
             // Visitors can see nodes but never gather on another player's island.
             _gatherButton.Enabled = !GameScene.Game.Observer && p.OnIsland && anyCanGather && !p.IsVisitor;
-            ApplyPhase2Status(p);
+            ApplyActivitiesStatus(p);
             UpdateIslandPanelVisibility(p.OnIsland);
         }
 
@@ -344,9 +344,9 @@ namespace Client.Scenes.Views
             }
         }
 
-        private void ApplyPhase2Status(IslandSanctuaryStatus p)
+        private void ApplyActivitiesStatus(IslandSanctuaryStatus p)
         {
-            StringBuilder phase2 = new StringBuilder();
+            StringBuilder activities = new StringBuilder();
             bool anyCanPlant = false;
             bool anyCanHarvest = false;
             bool anyPastureFeedable = false;
@@ -363,7 +363,7 @@ namespace Client.Scenes.Views
 
             if (p.CropPlots != null && p.CropPlots.Count > 0)
             {
-                phase2.AppendLine("Crop plots:");
+                activities.AppendLine("Crop plots:");
                 foreach (IslandSanctuaryCropPlotStatus plot in p.CropPlots)
                 {
                     string state;
@@ -374,9 +374,9 @@ namespace Client.Scenes.Views
                     else
                         state = $"growing {plot.GrowRemaining:mm\\:ss}";
 
-                    phase2.Append("  ").Append(plot.Label).Append(": ");
-                    if (plot.Planted) phase2.Append(plot.CropName).Append(" — ");
-                    phase2.AppendLine(state);
+                    activities.Append("  ").Append(plot.Label).Append(": ");
+                    if (plot.Planted) activities.Append(plot.CropName).Append(" — ");
+                    activities.AppendLine(state);
                     if (plot.CanPlant) anyCanPlant = true;
                     if (plot.CanHarvest) anyCanHarvest = true;
                 }
@@ -384,17 +384,17 @@ namespace Client.Scenes.Views
 
             if (p.Pasture != null && p.Pasture.Configured)
             {
-                phase2.Append("Pasture: ");
+                activities.Append("Pasture: ");
                 if (p.Pasture.ReadyToCollect)
-                    phase2.AppendLine(p.Pasture.StandingInPasture ? "READY to collect" : "ready to collect");
+                    activities.AppendLine(p.Pasture.StandingInPasture ? "READY to collect" : "ready to collect");
                 else if (p.Pasture.Fed)
-                    phase2.AppendLine($"fed — {p.Pasture.CollectRemaining:mm\\:ss} remaining");
+                    activities.AppendLine($"fed — {p.Pasture.CollectRemaining:mm\\:ss} remaining");
                 else if (!string.IsNullOrEmpty(p.Pasture.FeedItemName))
-                    phase2.AppendLine(p.Pasture.StandingInPasture
+                    activities.AppendLine(p.Pasture.StandingInPasture
                         ? "stand here — need 1x " + p.Pasture.FeedItemName + " to feed"
                         : "not fed — need 1x " + p.Pasture.FeedItemName);
                 else
-                    phase2.AppendLine(p.Pasture.StandingInPasture ? "stand here to feed" : "not fed");
+                    activities.AppendLine(p.Pasture.StandingInPasture ? "stand here to feed" : "not fed");
 
                 if (p.Pasture.CanFeed) anyPastureFeedable = true;
                 if (p.Pasture.CanCollect) anyPastureCollectable = true;
@@ -402,16 +402,16 @@ namespace Client.Scenes.Views
 
             if (p.DailyTasks != null && p.DailyTasks.Count > 0)
             {
-                phase2.AppendLine("Daily tasks (each claim once per day, reset at midnight):");
+                activities.AppendLine("Daily tasks (each claim once per day, reset at midnight):");
                 foreach (IslandSanctuaryDailyTaskStatus task in p.DailyTasks)
                 {
                     string taskProgress = task.Claimed
                         ? "claimed"
                         : $"{task.CurrentCount}/{task.RequiredCount}";
-                    phase2.Append("  ").Append(task.Description).Append(" — ").Append(taskProgress);
+                    activities.Append("  ").Append(task.Description).Append(" — ").Append(taskProgress);
                     if (!task.Claimed)
-                        phase2.Append(" (+").Append(task.ExpReward).Append(" exp)");
-                    phase2.AppendLine();
+                        activities.Append(" (+").Append(task.ExpReward).Append(" exp)");
+                    activities.AppendLine();
 
                     // Only the first claimable task is remembered. Each press of Claim Daily
                     // claims that single task, and the refreshed status after the result then
@@ -424,10 +424,10 @@ namespace Client.Scenes.Views
 
             if (p.WorkshopRecipes != null && p.WorkshopRecipes.Count > 0)
             {
-                phase2.AppendLine("Workshop:");
+                activities.AppendLine("Workshop:");
                 foreach (IslandSanctuaryWorkshopRecipeStatus recipe in p.WorkshopRecipes)
                 {
-                    phase2.Append("  ").Append(recipe.Label).Append(recipe.CanCraft ? " — craft ready" : "").AppendLine();
+                    activities.Append("  ").Append(recipe.Label).Append(recipe.CanCraft ? " — craft ready" : "").AppendLine();
                     // As with daily tasks, the first craftable recipe in server order is the one
                     // the Craft button sends.
                     if (recipe.CanCraft && _craftRecipeIndex < 0) _craftRecipeIndex = recipe.RecipeIndex;
@@ -438,13 +438,13 @@ namespace Client.Scenes.Views
             // The owner always sees the count against capacity, even when full. The second branch
             // applies only when the first did not.
             if (p.PersonalInstance && !p.IsVisitor && p.MaxVisitors > 0)
-                phase2.AppendLine($"Visitors: {p.VisitorCount}/{p.MaxVisitors}");
+                activities.AppendLine($"Visitors: {p.VisitorCount}/{p.MaxVisitors}");
             else if (canInvite && p.VisitorCount > 0)
-                phase2.AppendLine($"Visitors on island: {p.VisitorCount}");
+                activities.AppendLine($"Visitors on island: {p.VisitorCount}");
 
             // TrimEnd removes the newline left by the last AppendLine, so the label has no blank
             // trailing line.
-            _phase2Label.Text = phase2.Length > 0 ? phase2.ToString().TrimEnd() : "Phase 2 features not configured yet.";
+            _activitiesLabel.Text = activities.Length > 0 ? activities.ToString().TrimEnd() : "Phase 2 features not configured yet.";
 
             // Farming, pasture and workshop actions require the owner to be on the island.
             // Visitors and off-island players see these buttons disabled.
@@ -462,7 +462,7 @@ namespace Client.Scenes.Views
             _inviteButton.Enabled = !GameScene.Game.Observer && canInvite;
         }
 
-        private void SetPhase2ButtonsEnabled(bool enabled)
+        private void SetActivityButtonsEnabled(bool enabled)
         {
             _plantButton.Enabled = enabled;
             _harvestButton.Enabled = enabled;
