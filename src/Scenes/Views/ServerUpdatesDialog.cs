@@ -59,11 +59,11 @@ namespace Client.Scenes.Views
                 DrawFormat = TextFormatFlags.WordBreak
             };
             // Second column, levels 10 and 11.
-            DXLabel label = new DXLabel();
-            label.Parent = this;
-            label.Location = new Point(150, 50);
-            label.Size = new Size(400, 200);
-            label.Text = "LVL 10\n"
+            DXLabel secondColumnLabel = new DXLabel();
+            secondColumnLabel.Parent = this;
+            secondColumnLabel.Location = new Point(150, 50);
+            secondColumnLabel.Size = new Size(400, 200);
+            secondColumnLabel.Text = "LVL 10\n"
             + "CriticalChance 10\n"
             + "LifeSteal 5\n"
            + "Fire Resistance 5\n"
@@ -82,15 +82,15 @@ namespace Client.Scenes.Views
            + "Holy Attack 10\n"
            + " Dark Attack 10\n"
             + "Phantom Attack 10";
-            label.ForeColour = Color.White;
-            label.BackColour = Color.Black;
-            label.DrawFormat = TextFormatFlags.WordBreak;
+            secondColumnLabel.ForeColour = Color.White;
+            secondColumnLabel.BackColour = Color.Black;
+            secondColumnLabel.DrawFormat = TextFormatFlags.WordBreak;
             // Third column, levels 13 to 19.
-            DXLabel label1 = new DXLabel();
-            label1.Parent = this;
-            label1.Location = new Point(300, 50);
-            label1.Size = new Size(400, 200);
-            label1.Text = "LVL 13\n"
+            DXLabel thirdColumnLabel = new DXLabel();
+            thirdColumnLabel.Parent = this;
+            thirdColumnLabel.Location = new Point(300, 50);
+            thirdColumnLabel.Size = new Size(400, 200);
+            thirdColumnLabel.Text = "LVL 13\n"
              + "Block Chance 7\n"
             + " Evasion Chance 7\n"
             + " Health % 10\n"
@@ -110,15 +110,15 @@ namespace Client.Scenes.Views
             + " Max SC 20\n"
             + "Max DC 20\n"
             + "Max MC 20";
-            label1.ForeColour = Color.White;
-            label1.BackColour = Color.Black;
-            label1.DrawFormat = TextFormatFlags.WordBreak;
+            thirdColumnLabel.ForeColour = Color.White;
+            thirdColumnLabel.BackColour = Color.Black;
+            thirdColumnLabel.DrawFormat = TextFormatFlags.WordBreak;
             // Fourth column, levels 21 to 25.
-            DXLabel label2 = new DXLabel();
-            label2.Parent = this;
-            label2.Location = new Point(450, 50);
-            label2.Size = new Size(400, 200);
-            label2.Text = "LVL 21\n"
+            DXLabel fourthColumnLabel = new DXLabel();
+            fourthColumnLabel.Parent = this;
+            fourthColumnLabel.Location = new Point(450, 50);
+            fourthColumnLabel.Size = new Size(400, 200);
+            fourthColumnLabel.Text = "LVL 21\n"
             + " Mana 500\n"
            + "Algility 5\n"
            + "Attack Speed 5\n"
@@ -135,9 +135,9 @@ namespace Client.Scenes.Views
             + "Dark attack 15\n"
             + "Phantom Attack 15\n"
             + "Luck 1"; 
-            label2.ForeColour = Color.White;
-            label2.BackColour = Color.Black;
-            label2.DrawFormat = TextFormatFlags.WordBreak;
+            fourthColumnLabel.ForeColour = Color.White;
+            fourthColumnLabel.BackColour = Color.Black;
+            fourthColumnLabel.DrawFormat = TextFormatFlags.WordBreak;
         }
 
         /// <summary>
