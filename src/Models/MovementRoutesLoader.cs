@@ -53,8 +53,7 @@ namespace Client.Models
             try
             {
                 var json = File.ReadAllText(path);
-                var res = JsonConvert.DeserializeObject<MovementRoutesFile>(json);
-                return res;
+                return JsonConvert.DeserializeObject<MovementRoutesFile>(json);
             }
             catch { return null; }
         }

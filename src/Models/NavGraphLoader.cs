@@ -28,8 +28,7 @@ namespace Client.Models
                 string path = Path.Combine(@".\Data\Nav", "nav.config.json");
                 if (!File.Exists(path)) return new NavConfig();
                 string json = File.ReadAllText(path);
-                var cfg = JsonConvert.DeserializeObject<NavConfig>(json) ?? new NavConfig();
-                return cfg;
+                return JsonConvert.DeserializeObject<NavConfig>(json) ?? new NavConfig();
             }
             catch
             {

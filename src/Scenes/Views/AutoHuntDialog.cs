@@ -217,8 +217,7 @@ namespace Client.Scenes.Views
                 // The file check only feeds the log lines. It does not decide whether the save
                 // runs.
                 var dbFile = ".\\Data\\AutoHuntSettings.db";
-                bool fileExists = System.IO.File.Exists(dbFile);
-                CEnvir.SaveError($"AUTOHUNT_DB_SAVE: Database file exists at {dbFile} = {fileExists}");
+                CEnvir.SaveError($"AUTOHUNT_DB_SAVE: Database file exists at {dbFile} = {System.IO.File.Exists(dbFile)}");
                 
                 // With no session, nothing is written to the database, but the game-side values
                 // set above remain.
@@ -227,8 +226,7 @@ namespace Client.Scenes.Views
                     CEnvir.Session.Save(true);
                     CEnvir.SaveError("AUTOHUNT_DB_SAVE: Database save completed successfully");
                     CEnvir.SaveError($"AUTOHUNT_DB_SAVE: After save - AutoHuntSettings.Binding.Count = {CEnvir.AutoHuntSettings?.Binding?.Count ?? -1}");
-                    bool fileExists2 = System.IO.File.Exists(dbFile);
-                    CEnvir.SaveError($"AUTOHUNT_DB_SAVE: Database file exists after save = {fileExists2}");
+                    CEnvir.SaveError($"AUTOHUNT_DB_SAVE: Database file exists after save = {System.IO.File.Exists(dbFile)}");
                 }
                 else
                 {

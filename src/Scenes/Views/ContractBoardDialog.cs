@@ -92,9 +92,8 @@ namespace Client.Scenes.Views
             SetClientSize(new Size(820, 385));
             Movable = true;
 
-            var row1Top = ClientArea.Y + 8;
-            var row1Y = row1Top;
-            var row2Y = row1Top + 28;
+            var row1Y = ClientArea.Y + 8;
+            var row2Y = row1Y + 28;
 
             var monsterLabel = new DXLabel
             {
@@ -357,8 +356,8 @@ namespace Client.Scenes.Views
             {
                 Parent = this,
                 Location = new Point(ClientArea.Right - 18, tableTop),
-                Size = new Size(14, 9 * RowHeight),
-                VisibleSize = 9,
+                Size = new Size(14, MaxVisibleRows * RowHeight),
+                VisibleSize = MaxVisibleRows,
                 MaxValue = 0,
                 MinValue = 0,
                 Change = 1,
@@ -590,7 +589,7 @@ namespace Client.Scenes.Views
             // Clamping before packing keeps each value inside its bit field, so one field can
             // never spill into its neighbour.
             var kills = ClampInt(ParseIntOrDefault(_countBox?.TextBox?.Text, DefaultKills), 1, 2000);
-            var hours = ClampInt(ParseIntOrDefault(_durationBox?.TextBox?.Text, 24), 1, 168);
+            var hours = ClampInt(ParseIntOrDefault(_durationBox?.TextBox?.Text, DefaultHours), 1, 168);
 
             // Worked example: auto on, filter "mine" (2), type Boss (1), 20 kills and 24 hours
             // packs as 0x40000000 | 1 | 2<<1 | 1<<3 | 20<<5 | 24<<16 = 0x4018028D.

@@ -155,7 +155,7 @@ namespace Client.Scenes.Views
             _partyFinderScrollBar.ValueChanged += (o, e) => { if (_partyFinderListPanel != null) _partyFinderListPanel.Location = new Point(0, -(_partyFinderScrollBar.Value * PartyFinderRowHeight)); };
             _partyFinderListPanel.MouseWheel += _partyFinderScrollBar.DoMouseWheel;
             // Add instruction label for safe zones
-            var safeZoneLabelInstance = new DXLabel
+            new DXLabel
             {
                 Parent = this,
                 Location = new Point(12, 242),
@@ -375,14 +375,13 @@ namespace Client.Scenes.Views
             {
                 var instance = Instances[i];
 
-                var namelabel = new DXLabel
+                var label = new DXLabel
                 {
                     Parent = _instanceListPanel,
                     Location = new Point(10, 10 + i * InstanceRowHeight),
                     Size = new Size(464, 20),
                     Text = $"{instance.Name} ({instance.MinPlayers}-{instance.CurrentPlayers}/{instance.MaxPlayers}) [Lv.{instance.MinLevel}-{instance.MaxLevel}]"
                 };
-                var label = namelabel;
 
                 // Determine if instance is usable
                 if (!instance.Enabled)

@@ -163,10 +163,10 @@ namespace Client.Scenes.Views
             };
             // Item holds the byte sent as ActivityType; Enroll reads it back from SelectedItem, so
             // these values must stay bytes.
-            var listItem1 = new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Questing" }, Item = (byte)0 };
-            var listItem2 = new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Leveling" }, Item = (byte)1 };
-            var listItem3 = new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Dungeon" }, Item = (byte)2 };
-            var listItem4 = new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Other" }, Item = (byte)3 };
+            new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Questing" }, Item = (byte)0 };
+            new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Leveling" }, Item = (byte)1 };
+            new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Dungeon" }, Item = (byte)2 };
+            new DXListBoxItem { Parent = _activityComboBox.ListBox, Label = { Text = "Other" }, Item = (byte)3 };
             _activityComboBox.ListBox.SelectItem((byte)0);
 
             // Bottom row
