@@ -40,8 +40,7 @@ namespace Client.Scenes.Views
         private const int CardCellWidth = 100;
         private const int CardCellHeight = 140;
         /// <summary>
-        /// CardSpacing (10) is used both as the pixel gap between cells and as the number of cards
-        /// shown at once, so changing it changes both.
+        /// The pixel gap between cells and the margin from the client area's edge.
         /// </summary>
         private const int CardSpacing = 10;
 
@@ -106,10 +105,10 @@ namespace Client.Scenes.Views
                 Parent = this,
                 Location = new Point(ClientArea.X + ClientArea.Width - 20, ClientArea.Y + 50),
                 Size = new Size(16, ClientArea.Height - 70),
-                VisibleSize = CardSpacing,
+                VisibleSize = CardsPerRow * VisibleRows,
                 MaxValue = 0,
                 MinValue = 0,
-                Change = 5 // Scroll 1 row at a time (5 cards)
+                Change = CardsPerRow // Scroll 1 row at a time
             };
             // The scrollbar value is a card index, not a row, so each change re-lays out the
             // visible window of cells.
@@ -189,19 +188,19 @@ namespace Client.Scenes.Views
             }
 
             _scrollBar.MaxValue = cards.Count; // Scroll by individual cards
-            _scrollBar.VisibleSize = CardSpacing;
+            _scrollBar.VisibleSize = CardsPerRow * VisibleRows;
             
             // Reset scroll to start if needed
-            if (_scrollBar.Value + CardSpacing > cards.Count)
+            if (_scrollBar.Value + CardsPerRow * VisibleRows > cards.Count)
             {
-                _scrollBar.Value = Math.Max(0, cards.Count - CardSpacing);
+                _scrollBar.Value = Math.Max(0, cards.Count - CardsPerRow * VisibleRows);
             }
             
             // Update scroll index based on scrollbar value
             _scrollIndex = _scrollBar.Value / CardsPerRow; // Convert card index to row index
             
             // Show scrollbar if we have more cards than visible
-            _scrollBar.Visible = cards.Count > CardSpacing;
+            _scrollBar.Visible = cards.Count > CardsPerRow * VisibleRows;
 
             UpdateCardDisplay();
             
@@ -227,7 +226,7 @@ namespace Client.Scenes.Views
             int startIndex = _scrollBar.Value;
             // Anything past the end of the list is simply never reached by the loop, so a short
             // last page needs no special case.
-            int endIndex = startIndex + CardSpacing;
+            int endIndex = startIndex + CardsPerRow * VisibleRows;
             
             // Show/hide cards based on scroll
             for (int i = 0; i < _cardCells.Count; i++)
