@@ -315,7 +315,7 @@ namespace Client.Scenes.Views
             // Only the left part of image 69, percent of its width, is drawn, centred over the bar
             // background.
             PresentTexture(image.Image, this,
-                new SD.Rectangle(ExperienceBar.DisplayArea.X + x, ExperienceBar.DisplayArea.Y + y, (int)(image.Width * percent), (int)image.Height),
+                new SD.Rectangle(ExperienceBar.DisplayArea.X + x, ExperienceBar.DisplayArea.Y + y, (int)(image.Width * percent), image.Height),
                 Color.White, ExperienceBar);
         }
 

@@ -298,7 +298,7 @@ namespace Client.Scenes.Views
             _nameLabel.ForeColour = Color.Gold;
             _countLabel.ForeColour = Color.Gold;
             // Semi-transparent dark grey behind the header row.
-            BackColour = Color.FromArgb(unchecked((int)0x64323232));
+            BackColour = Color.FromArgb(0x64323232);
         }
 
         private void UpdateDisplay()
