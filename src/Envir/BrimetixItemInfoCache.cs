@@ -67,9 +67,7 @@ namespace Client.Envir
             }
 
             // This lookup neither builds nor caches, so it may return a statless definition.
-            var existingInfo = Globals.ItemInfoList?.Binding?.FirstOrDefault(x => x.Index == infoIndex);
-
-            return existingInfo;
+            return Globals.ItemInfoList?.Binding?.FirstOrDefault(x => x.Index == infoIndex);
         }
 
         public static ItemInfo Resolve(ItemInfo baseInfo, BrimetixPromotedItemSnapshot snapshot)
