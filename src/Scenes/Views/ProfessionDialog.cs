@@ -541,7 +541,7 @@ namespace Client.Scenes.Views
 
                 // Scales experience to the bar width. For example, a 380 wide bar at 250 / 1000
                 // gives 95 pixels. Math.Max(1, ...) avoids dividing by zero.
-                int expBarWidth = (int)((decimal)ExpBarBackground.Size.Width * SelectedProfession.Experience / Math.Max(1m, SelectedProfession.MaxExperience));
+                int expBarWidth = (int)(ExpBarBackground.Size.Width * SelectedProfession.Experience / Math.Max(1m, SelectedProfession.MaxExperience));
                 // Clamped so experience above the maximum cannot draw past the background.
                 ExpBarFill.Size = new Size(Math.Min(expBarWidth, ExpBarBackground.Size.Width), 20);
             }

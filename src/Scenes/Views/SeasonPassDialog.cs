@@ -300,7 +300,7 @@ namespace Client.Scenes.Views
                 if (currentTierExperienceNeeded > 0)
                 {
                     // Calculate progress percentage for current tier
-                    float progress = Math.Min(1.0f, Math.Max(0.0f, (float)currentProgressInTier / (float)currentTierExperienceNeeded));
+                    float progress = Math.Min(1.0f, Math.Max(0.0f, (float)currentProgressInTier / currentTierExperienceNeeded));
                     // The ratio is clamped to 0..1, so the fill never overflows its background.
                     // For example, 0.5 of a 560-pixel background gives a 280-pixel fill.
                     int progressWidth = (int)(ProgressBarBackground.Size.Width * progress);
