@@ -37,6 +37,7 @@ namespace Client.Scenes.Views
         /// </summary>
         private const int CardsPerRow = 5;
         private const int VisibleRows = 2;
+        private const int VisibleCards = CardsPerRow * VisibleRows;
         private const int CardCellWidth = 100;
         private const int CardCellHeight = 140;
         /// <summary>
@@ -105,7 +106,7 @@ namespace Client.Scenes.Views
                 Parent = this,
                 Location = new Point(ClientArea.X + ClientArea.Width - 20, ClientArea.Y + 50),
                 Size = new Size(16, ClientArea.Height - 70),
-                VisibleSize = CardsPerRow * VisibleRows,
+                VisibleSize = VisibleCards,
                 MaxValue = 0,
                 MinValue = 0,
                 Change = CardsPerRow // Scroll 1 row at a time
@@ -188,19 +189,19 @@ namespace Client.Scenes.Views
             }
 
             _scrollBar.MaxValue = cards.Count; // Scroll by individual cards
-            _scrollBar.VisibleSize = CardsPerRow * VisibleRows;
+            _scrollBar.VisibleSize = VisibleCards;
             
             // Reset scroll to start if needed
-            if (_scrollBar.Value + CardsPerRow * VisibleRows > cards.Count)
+            if (_scrollBar.Value + VisibleCards > cards.Count)
             {
-                _scrollBar.Value = Math.Max(0, cards.Count - CardsPerRow * VisibleRows);
+                _scrollBar.Value = Math.Max(0, cards.Count - VisibleCards);
             }
             
             // Update scroll index based on scrollbar value
             _scrollIndex = _scrollBar.Value / CardsPerRow; // Convert card index to row index
             
             // Show scrollbar if we have more cards than visible
-            _scrollBar.Visible = cards.Count > CardsPerRow * VisibleRows;
+            _scrollBar.Visible = cards.Count > VisibleCards;
 
             UpdateCardDisplay();
             
@@ -226,7 +227,7 @@ namespace Client.Scenes.Views
             int startIndex = _scrollBar.Value;
             // Anything past the end of the list is simply never reached by the loop, so a short
             // last page needs no special case.
-            int endIndex = startIndex + CardsPerRow * VisibleRows;
+            int endIndex = startIndex + VisibleCards;
             
             // Show/hide cards based on scroll
             for (int i = 0; i < _cardCells.Count; i++)
